@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// This class decreases a particle system's emission rate over time.
+/// </summary>
+public class DecreaseEmissionOverTime : MonoBehaviour {
+    [SerializeField] private float decreasePerSec = 500;
+    private ParticleSystem particleSys;
+
+    #region Unity Lifecycle Methods
+
+    private void Start() {
+      // Needs a ParticleSystem on the same GameObject.
+      particleSys = GetComponent<ParticleSystem>();
+      ParticleSystem.EmissionModule emissionModule = particleSys.emission;
+      emissionModule.rateOverTime = 0;
+    }
+
+    private void Update() {
+      // EmissionModule is a struct handle, so writes through this local copy still reach the
+      // particle system.
+      ParticleSystem.EmissionModule emissionModule = particleSys.emission;
+      // Reads only the constant part of the rate curve.
+      emissionModule.rateOverTime = emissionModule.rateOverTime.constant - Time.deltaTime * decreasePerSec;
+    }
+
+    #endregion
+}
