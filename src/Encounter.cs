@@ -366,8 +366,8 @@ public class Encounter : MonoBehaviour
         baseValueDifficultyMultiplier = Main.BalancingConfig.DifficultyMultiplier * difficultyMultiplierPerEncounter;
         // encounterIndex must be within the balancing arrays for the current game mode, or
         // indexing throws.
-        baseHealthValue = Main.GameManager.CurrentGameMode == GameMode.Core ? Main.BalancingConfig.BossHealthLevels[encounterIndex] : Main.BalancingConfig.BossHealthLevelsEndless[encounterIndex];
-        baseAttackValue = Main.GameManager.CurrentGameMode == GameMode.Core ? Main.BalancingConfig.EncounterAttackStrength[encounterIndex] : Main.BalancingConfig.EncounterAttackStrengthEndless[encounterIndex];
+        baseHealthValue = Main.GameManager.CurrentGameMode == GameMode.Campaign ? Main.BalancingConfig.BossHealthLevels[encounterIndex] : Main.BalancingConfig.BossHealthLevelsEndless[encounterIndex];
+        baseAttackValue = Main.GameManager.CurrentGameMode == GameMode.Campaign ? Main.BalancingConfig.EncounterAttackStrength[encounterIndex] : Main.BalancingConfig.EncounterAttackStrengthEndless[encounterIndex];
         // Physical strength is never scaled in endless mode, while magic and special actions use
         // the per-index endless difficulty. Outside endless mode these multipliers are not reset
         // here and keep their earlier values.

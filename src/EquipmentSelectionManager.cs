@@ -119,7 +119,7 @@ public class EquipmentSelectionManager : MonoBehaviour
                 }
                 if (equipment.type == Equipment.Type.PowerUp)
                 {
-                    Main.PowerUpsManager.AddPowerUp(equipment.powerUp);
+                    Main.PowerUpsManager.AddPowerUp(equipment.powerUp, Main.PowerUpsManager.PowerUpButtonsInInventory.Count);
                 }
             }
 

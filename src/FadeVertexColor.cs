@@ -44,7 +44,7 @@ public class FadeVertexColor : MonoBehaviour
             mesh.colors = originalColors;
         }
 
-        DOTween.To(() => 0, UpdateColors, 1, fadeTime).SetEase(easeFunction).OnComplete(() =>
+        DOTween.To(() => 0f, UpdateColors, 1f, fadeTime).SetEase(easeFunction).OnComplete(() =>
         {
             Destroy(gameObject);
         });

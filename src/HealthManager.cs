@@ -240,7 +240,7 @@ public class HealthManager : MonoBehaviour
     
     public void IncreaseMaxHealth(float amount)
     {
-        var validGameState = Main.GameManager.CurrentGameState != GameState.Initialize && Main.GameManager.CurrentGameState != GameState.NoState;
+        var validGameState = Main.GameManager.CurrentGameState != GameState.ResetGame && Main.GameManager.CurrentGameState != GameState.NoState;
         
         if ((Main.EncounterManager.CurrentEncounterIndex == 0 || Main.EncounterManager.EncountersDefeatedThisRun > 0) && validGameState)
             Main.AudioManager.PlayEvent(Main.AudioManager.maxHealthIncreased, this);

@@ -20,7 +20,7 @@ public class LevelSelectButton : MonoBehaviour {
     
     private bool unlocked;
 
-    public Level Level => level;
+    public Level Level { get => level; set => level = value; }
     public Button ButtonComponent => buttonComponent;
 
     // Called by UI EventTrigger at PointerEnter.

@@ -125,7 +125,7 @@ public class ModDongle : MonoBehaviour
         {
             Main.UIFeedbackManager.ScreenShakeNew(Vector3.up * .5f, 1);
             NopeAnimation();
-            Main.ModifierManager.DisplayDescription(Main.LocalizationManager.modifierMaxLevel.GetLocalizedString(), tweenDelay: .5f);
+            Main.ModifierManager.DisplayDescription(Main.LocalizationManager.modifierMaxLevel.GetLocalizedString(), blinkDuration: .5f);
             return;
         }
         if (Main.PlayerInventory.Chips >= modifier.CurrentCost)
@@ -147,7 +147,7 @@ public class ModDongle : MonoBehaviour
         else
         {
             NopeAnimation();
-            Main.ModifierManager.DisplayDescription(Main.LocalizationManager.modifierNotEnoughChips.GetLocalizedString(), tweenDelay: .5f);
+            Main.ModifierManager.DisplayDescription(Main.LocalizationManager.modifierNotEnoughChips.GetLocalizedString(), blinkDuration: .5f);
         }
         // Runs on every path, including a failed purchase, so the tag always shows the price of
         // the next level.
@@ -231,7 +231,7 @@ public class ModDongle : MonoBehaviour
     {
         StartFloatingAnimation();
         Main.ModifierManager.ModCoinCostDisplay.SetText(modifier.CurrentCost + "");
-        Main.ModifierManager.DisplayDescription(modifier.Description(), tweenDelay: .5f);
+        Main.ModifierManager.DisplayDescription(modifier.Description(), blinkDuration: .5f);
     }
 
     public void Deselect()

@@ -152,6 +152,8 @@ public class SaveGameManager : MonoBehaviour
 		return Path.Combine(SaveDirectoryLegacy, SaveFilePrefix + slotNumber + SaveFileExtensionLegacy);
 	}
 
+	public void SaveGame() => SaveGame(currentSlot);
+
 	public void SaveGame(int slotNumber, bool _isAutoSave = false)
 	{
 		string saveFilePathNew = GetSaveFilePath(slotNumber);

@@ -400,7 +400,7 @@ public class SkillCheckManager : MonoBehaviour
         var criticalSuccess = false;
         var result = 1f;
         skillCheckInProgress = true;
-        fillLoopA = Main.AudioManager.PlayLoopingSound(Main.AudioManager.skillCheckFill, this, volume: 1);
+        fillLoopA = Main.AudioManager.PlayLoopingSound(Main.AudioManager.skillCheckFill, this, volumeScale: 1);
         
         // When a pass runs out without input, the outer loop starts a new pass with a fresh random
         // duration (±10%), so the bar refills from 0 until the player stops it.
@@ -520,7 +520,7 @@ public class SkillCheckManager : MonoBehaviour
         var result = 1f;
         skillCheckInProgress = true;
         triggerInterruption = false;
-        fillLoopB = Main.AudioManager.PlayLoopingSound(Main.AudioManager.skillCheckAim, this, volume: 1);
+        fillLoopB = Main.AudioManager.PlayLoopingSound(Main.AudioManager.skillCheckAim, this, volumeScale: 1);
         // Crosshair movement starts before the intro delays, so it is already moving when the
         // panel lands.
         StartCoroutine(MoveCrossHairs(skillCheckDurationMultiplier));
@@ -694,7 +694,7 @@ public class SkillCheckManager : MonoBehaviour
         var result = 1f;
         skillCheckInProgress = true;
         triggerInterruption = false;
-        fillLoopC = Main.AudioManager.PlayLoopingSound(Main.AudioManager.skillCheckSpellCast, this, volume: 1);
+        fillLoopC = Main.AudioManager.PlayLoopingSound(Main.AudioManager.skillCheckSpellCast, this, volumeScale: 1);
         // One full 0→1→0 cycle lasts about the scaled duration, ±10%.
         StartCoroutine(AnimatePentagram(skillCheckCDuration * skillCheckDurationMultiplier * Random.Range(.9f,1.1f)));
         

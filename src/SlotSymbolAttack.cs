@@ -231,7 +231,7 @@ public class SlotSymbolAttack : SlotSymbol
                 SpinnerWheelManager manager = Main.SpinnerWheelManager;
                 // The wheel is deselected before it is respun and executed again. The respin is
                 // awaited, so this coroutine ends only after it finishes.
-                yield return manager.RespinAndExecuteWheels(new System.Collections.Generic.List<int>() { executingWheel.WheelIndex }, executingWheel.WheelIndex + 1, isMandatory: true);
+                yield return manager.RespinAndExecuteWheels(new System.Collections.Generic.List<int>() { executingWheel.WheelIndex }, executingWheel.WheelIndex + 1, null, true);
             }
 
             yield return null;

@@ -89,7 +89,7 @@ public class SlotSymbolCoin : SlotSymbol
         {
             executingWheel.DeSelect();
             SpinnerWheelManager manager = Main.SpinnerWheelManager;
-            yield return manager.RespinAndExecuteWheels(new System.Collections.Generic.List<int>() { executingWheel.WheelIndex }, executingWheel.WheelIndex + 1, isMandatory: true);
+            yield return manager.RespinAndExecuteWheels(new System.Collections.Generic.List<int>() { executingWheel.WheelIndex }, executingWheel.WheelIndex + 1, null, true);
         }
 
         yield return null;

@@ -173,7 +173,7 @@ public class SpinnerWheelManager : MonoBehaviour
 
         Main.StartStopButton.Show();
         Main.StartStopButton.SelectButton();
-        Main.StartStopButton.RegisterPointerDownEvent(() => StopCurrentWheel(), buttonLabelStop.GetLocalizedString());
+        Main.StartStopButton.RegisterPointerDownEvent(() => StopCurrentWheel(), buttonLabelStop.GetLocalizedString(), false);
         
         Main.UIFeedbackManager.ScreenShakeNew(Vector3.up, 1f);
         
@@ -306,7 +306,7 @@ public class SpinnerWheelManager : MonoBehaviour
                 if (debugPrints)
                     Debug.Log("Spinning " + wheel.gameObject.name);
                     
-                wheel.Spin(Main.BalancingConfig.baseSpinSpeedWheels * Main.MultiplierManager.CurrentWheelSpeedModifier);
+                wheel.Spin(Main.BalancingConfig.baseSpinSpeedWheels * Main.MultiplierManager.CurrentWheelSpeedModifier, false, false);
             }
         }
 
@@ -409,7 +409,7 @@ public class SpinnerWheelManager : MonoBehaviour
 
         currentWheelIndex = -1;
         spinSequence = null;
-        Main.GameManager.SwitchState(GameState.ExecutingSlots);
+        Main.GameManager.SwitchState(GameState.ExecutingSlots, gameObject);
     }
 
     void HideSpinButtons()
@@ -457,7 +457,7 @@ public class SpinnerWheelManager : MonoBehaviour
                 }
                 
                 yield return StartCoroutine(wheel.ExecuteCurrentSymbol(critIndex,
-                    Main.MultiplierManager.AdditionalExecutions + 1));
+                    Main.MultiplierManager.AdditionalExecutions + 1, false));
                 yield return new WaitForSeconds(0.1f + Main.TutorialManager.CurrentAdditionalExecutionTime);
             }
         }
@@ -468,7 +468,7 @@ public class SpinnerWheelManager : MonoBehaviour
             yield return StartCoroutine(Main.EncounterManager.CurrentEncounter.PoisonCoroutine());
         
         if (Main.EncounterManager.CurrentEncounter && !Main.EncounterManager.CurrentEncounter.Defeated)
-            Main.GameManager.SwitchState(GameState.UsePowerUps);
+            Main.GameManager.SwitchState(GameState.UsePowerUps, gameObject);
     }
 
     public void AddSlotSymbol(SlotSymbol newSymbol)
@@ -636,7 +636,7 @@ public class SpinnerWheelManager : MonoBehaviour
         foreach (var wheel in wheels)
             wheel.PopulateSymbolDisplays(false);
         
-        Main.GameManager.SwitchState(GameState.Spinning);
+        Main.GameManager.SwitchState(GameState.Spinning, gameObject);
     }
 
     public void HandleSpinningEnter()
@@ -795,7 +795,7 @@ public class SpinnerWheelManager : MonoBehaviour
             }
             
             wheelsExecuted++;
-            yield return StartCoroutine(wheel.ExecuteCurrentSymbol(symbolsExecute, 1));
+            yield return StartCoroutine(wheel.ExecuteCurrentSymbol(symbolsExecute, 1, false));
             
             if (debugPrints)
                 Debug.Log($"Executed nudged wheel {wheel.WheelIndex} with symbol {wheel.SelectedSymbol.DisplayName}, symbols count: {symbolsExecute}");

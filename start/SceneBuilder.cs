@@ -1,0 +1,241 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using FMODUnity;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.Localization;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Start
+{
+    /// <summary>
+    /// Builds the one scene in code, as the scene file would hold it: a GameObject for Main and for
+    /// every manager and screen, each serialized field filled (a manager or screen points at its one
+    /// instance, any other component gets a blank child carrying it, a prefab an inactive template),
+    /// the inspector's handlers wired, and content from data/.
+    /// </summary>
+    public class SceneBuilder
+    {
+        static readonly Assembly GameAssembly = typeof(Main).Assembly;
+
+        // Fields that hold prefabs though their names do not say so.
+        static readonly HashSet<string> PrefabFields = new HashSet<string> { "newEncounterTitleCard", "newLevelTitleCard" };
+
+        // Components that the scripts fetch with GetComponent on their own object.
+        static readonly Dictionary<Type, Type[]> Companions = new Dictionary<Type, Type[]>
+        {
+            { typeof(UpgradeShopOption), new[] { typeof(Button) } },
+            { typeof(PowerUpButton), new[] { typeof(Button) } },
+            { typeof(SlotSymbolInventoryIcon), new[] { typeof(Button) } },
+            { typeof(StartStopButton), new[] { typeof(Button), typeof(EventTrigger) } },
+            { typeof(TutorialNote), new[] { typeof(TMPro.TextMeshProUGUI), typeof(Button) } },
+            { typeof(SelectablePlaceholder), new[] { typeof(Selectable) } },
+        };
+
+        // The handlers the scene wires in the inspector: the component's Button onClick to a method.
+        static readonly Dictionary<Type, string> ClickHandlers = new Dictionary<Type, string>
+        {
+            { typeof(LevelSelectButton), "EnterLevel" },
+            { typeof(UpgradeShopOption), "Click" },
+            { typeof(PowerUpButton), "Execute" },
+            { typeof(ModDongle), "Click" },
+            { typeof(EquipmentSelectionButton), "Click" },
+        };
+
+        // Array lengths that the scene gives; other arrays and lists of components stay empty.
+        static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
+        {
+            { "SpinnerWheelManager.wheels", 5 },
+        };
+
+        readonly Dictionary<Type, Component> singletons = new Dictionary<Type, Component>();
+        readonly HashSet<Component> wired = new HashSet<Component>();
+        public readonly Dictionary<string, InputAction> Actions = new Dictionary<string, InputAction>();
+        public DataLoader Data { get; private set; }
+        public GameObject Root { get; private set; }
+        GameObject prefabs;
+
+        public static bool IsSceneType(Type t)
+        {
+            if (t.IsAbstract || !typeof(MonoBehaviour).IsAssignableFrom(t) || t.Assembly != GameAssembly) return false;
+            return t == typeof(Main) || t.Name.EndsWith("Manager") || typeof(UIScreenUGUI).IsAssignableFrom(t)
+                || t == typeof(StartStopButton) || t == typeof(PlayerInventory) || t == typeof(PlayerSpawnPosition)
+                || t == typeof(InGameConsole);
+        }
+
+        public void Build(string dataPath)
+        {
+            Root = new GameObject("Scene");
+            Root.SetActive(false);
+            prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+
+            foreach (var type in GameAssembly.GetTypes().Where(IsSceneType).OrderBy(t => t.Name))
+            {
+                var go = new GameObject(type.Name);
+                go.transform.SetParent(Root.transform, false);
+                singletons[type] = AddWithCompanions(go, type);
+            }
+            var eventSystem = new GameObject("EventSystem");
+            eventSystem.transform.SetParent(Root.transform, false);
+            eventSystem.AddComponent<EventSystem>();
+
+            Data = new DataLoader(this, dataPath);
+            Data.Load();
+
+            foreach (var component in singletons.Values.ToList()) Wire(component, 0);
+            Root.SetActive(true);
+        }
+
+        public Component AddWithCompanions(GameObject go, Type type)
+        {
+            if (Companions.TryGetValue(type, out var companions))
+                foreach (var t in companions) if (go.GetComponent(t) == null) go.AddComponent(t);
+            return go.GetComponent(type) ?? go.AddComponent(type);
+        }
+
+        /// <summary>
+        /// A template built as a prefab would be: inactive, outside the scene, fully wired.
+        /// </summary>
+        public Component MakeTemplate(Type type, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(prefabs.transform, false);
+            var component = AddWithCompanions(go, type);
+            Wire(component, 0);
+            return component;
+        }
+
+        public static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) yield return f;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fills every serialized field that the scene would fill and that data has not set.
+        /// </summary>
+        public void Wire(Component component, int depth)
+        {
+            if (!wired.Add(component)) return;
+            var type = component.GetType();
+            var owner = component.transform;
+            // A screen keeps its contents under its root, which it shows and hides.
+            var rootField = type.GetField("rootTransform", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (rootField != null && rootField.GetValue(component) == null)
+            {
+                var root = Blank("rootTransform", owner, typeof(RectTransform));
+                rootField.SetValue(component, root.transform);
+                owner = root.transform;
+            }
+            foreach (var field in SerializedFields(type))
+            {
+                if (field == rootField) continue;
+                var current = field.GetValue(component);
+                var value = Fill(field, field.FieldType, current, owner, type, depth);
+                if (!ReferenceEquals(value, current)) field.SetValue(component, value);
+            }
+            if (ClickHandlers.TryGetValue(type, out var method))
+            {
+                var button = SerializedFields(type).Where(f => f.FieldType == typeof(Button)).Select(f => f.GetValue(component) as Button).FirstOrDefault(b => b != null)
+                    ?? component.GetComponent<Button>();
+                var handler = type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
+                button.onClick.AddListener(() => handler.Invoke(component, null));
+            }
+        }
+
+        object Fill(FieldInfo field, Type fieldType, object current, Transform owner, Type ownerType, int depth)
+        {
+            string key = ownerType.Name + "." + field.Name;
+            if (fieldType == typeof(string)) return current ?? "";
+            if (fieldType == typeof(LocalizedString))
+                return current is LocalizedString ls && !ls.IsEmpty ? current : new LocalizedString(ownerType.Name, field.Name);
+            if (fieldType == typeof(EventReference))
+                return ((EventReference)current).IsNull ? new EventReference { Path = "event:/" + ownerType.Name + "/" + field.Name } : current;
+            if (fieldType == typeof(InputActionReference))
+            {
+                if (current != null) return current;
+                var action = new InputAction(field.Name);
+                Actions[field.Name] = action;
+                return InputActionReference.Create(action);
+            }
+            if (fieldType.IsArray)
+            {
+                var element = fieldType.GetElementType();
+                var array = current as Array;
+                if (array != null && array.Length > 0) return current;
+                int length = typeof(Component).IsAssignableFrom(element) || element == typeof(GameObject) ? ArrayLengths.GetValueOrDefault(key) : 0;
+                array = Array.CreateInstance(element, length);
+                for (int i = 0; i < length; i++) array.SetValue(FillObject(field.Name + i, element, owner, depth), i);
+                return array;
+            }
+            if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
+                return current ?? System.Activator.CreateInstance(fieldType);
+            if (typeof(Object).IsAssignableFrom(fieldType))
+            {
+                if (current as Object != null) return current;
+                if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || PrefabFields.Contains(field.Name))
+                {
+                    if (fieldType == typeof(GameObject)) return MakeTemplate(typeof(Transform), field.Name).gameObject;
+                    return typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract ? MakeTemplate(fieldType, field.Name) : null;
+                }
+                return FillObject(field.Name, fieldType, owner, depth);
+            }
+            if (current == null && fieldType.IsClass && fieldType.GetCustomAttribute<SerializableAttribute>() != null && fieldType.GetConstructor(Type.EmptyTypes) != null)
+                return System.Activator.CreateInstance(fieldType);
+            return current;
+        }
+
+        object FillObject(string name, Type type, Transform owner, int depth)
+        {
+            var single = Singleton(type, name);
+            if (single != null) return single;
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) return Data.Find(type, name);
+            if (type == typeof(GameObject)) return Blank(name, owner, null);
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                if (type.IsAbstract || depth > 4) return null;
+                var component = Blank(name, owner, type).GetComponent(type);
+                Wire(component, depth + 1);
+                return component;
+            }
+            // Sprites, materials, textures and the other assets: a blank placeholder.
+            var ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
+            if (ctor == null) return null;
+            var asset = (Object)ctor.Invoke(null);
+            asset.name = name;
+            return asset;
+        }
+
+        Component Singleton(Type type, string name)
+        {
+            var matches = singletons.Where(s => type.IsAssignableFrom(s.Key)).Select(s => s.Value).ToList();
+            if (matches.Count == 1) return matches[0];
+            if (matches.Count == 0 || type == typeof(MonoBehaviour) || type == typeof(Component) || type == typeof(Behaviour)) return null;
+            // Several screens share a base type: the field's name tells which one.
+            string stem = name.Replace("Screen", "").Replace("Menu", "").ToLowerInvariant();
+            return matches.FirstOrDefault(m => m.GetType().Name.ToLowerInvariant().StartsWith(stem));
+        }
+
+        GameObject Blank(string name, Transform parent, Type component)
+        {
+            var go = component == typeof(RectTransform) ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            go.transform.SetParent(parent, false);
+            if (component != null && component != typeof(Transform) && component != typeof(RectTransform)) AddWithCompanions(go, component);
+            return go;
+        }
+
+        public T Get<T>() where T : Component => (T)singletons[typeof(T)];
+    }
+}

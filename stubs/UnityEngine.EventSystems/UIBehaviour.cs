@@ -1,0 +1,28 @@
+// Stand-in for UnityEngine.EventSystems.UIBehaviour, the base of the UI components (Unity UI, com.unity.ugui).
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake()
+        {
+        }
+
+        protected virtual void OnEnable()
+        {
+        }
+
+        protected virtual void Start()
+        {
+        }
+
+        protected virtual void OnDisable()
+        {
+        }
+
+        protected virtual void OnDestroy()
+        {
+        }
+
+        public virtual bool IsActive() => isActiveAndEnabled;
+    }
+}

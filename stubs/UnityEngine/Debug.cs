@@ -1,0 +1,46 @@
+// Stand-in for UnityEngine.Debug and LogType: logs go to standard output and Application.logMessageReceived (Unity engine, UnityEngine.CoreModule).
+using System;
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+    public enum LogType
+    {
+        Error = 0,
+        Assert = 1,
+        Warning = 2,
+        Log = 3,
+        Exception = 4
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) => Write(message, LogType.Log);
+        public static void Log(object message, Object context) => Write(message, LogType.Log);
+        public static void LogWarning(object message) => Write(message, LogType.Warning);
+        public static void LogWarning(object message, Object context) => Write(message, LogType.Warning);
+        public static void LogError(object message) => Write(message, LogType.Error);
+        public static void LogError(object message, Object context) => Write(message, LogType.Error);
+
+        public static void LogException(Exception exception) => LogException(exception, null);
+
+        public static void LogException(Exception exception, Object context)
+        {
+            string condition = exception == null ? "Null" : exception.GetType().Name + ": " + exception.Message;
+            Emit(condition, exception?.StackTrace ?? "", LogType.Exception);
+        }
+
+        private static void Write(object message, LogType type)
+        {
+            string condition = message?.ToString() ?? "Null";
+            string stackTrace = type == LogType.Log ? "" : new StackTrace(2, true).ToString();
+            Emit(condition, stackTrace, type);
+        }
+
+        private static void Emit(string condition, string stackTrace, LogType type)
+        {
+            Console.Out.WriteLine(condition);
+            Application.RaiseLog(condition, stackTrace, type);
+        }
+    }
+}

@@ -1,0 +1,93 @@
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent, invoking listeners in order (Unity engine, UnityEngine.CoreModule).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+
+    public abstract class UnityEventBase
+    {
+        private readonly List<Delegate> listeners = new List<Delegate>();
+
+        public void RemoveAllListeners() => listeners.Clear();
+
+        protected void Add(Delegate call)
+        {
+            if (call != null)
+            {
+                listeners.Add(call);
+            }
+        }
+
+        protected void Remove(Delegate call)
+        {
+            int index = listeners.FindIndex(l => l.Equals(call));
+            if (index >= 0)
+            {
+                listeners.RemoveAt(index);
+            }
+        }
+
+        protected Delegate[] Snapshot() => listeners.ToArray();
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) => Add(call);
+        public void RemoveListener(UnityAction call) => Remove(call);
+
+        public void Invoke()
+        {
+            foreach (Delegate d in Snapshot())
+            {
+                ((UnityAction)d)();
+            }
+        }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => Add(call);
+        public void RemoveListener(UnityAction<T0> call) => Remove(call);
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate d in Snapshot())
+            {
+                ((UnityAction<T0>)d)(arg0);
+            }
+        }
+    }
+
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (Delegate d in Snapshot())
+            {
+                ((UnityAction<T0, T1>)d)(arg0, arg1);
+            }
+        }
+    }
+
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+        {
+            foreach (Delegate d in Snapshot())
+            {
+                ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
+            }
+        }
+    }
+}
