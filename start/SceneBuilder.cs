@@ -53,6 +53,26 @@ namespace Start
             { "SpinnerWheelManager.wheels", 5 },
         };
 
+        // The managers whose Awake and Start the others rely on come first in the scene.
+        static readonly Type[] First = { typeof(Main), typeof(GameManager), typeof(SaveGameManager), typeof(SettingsManager), typeof(BalancingManager), typeof(LocalizationManager) };
+
+        // Blank objects that the scene fills with children the code looks for.
+        static readonly Dictionary<string, (Type type, int count)> Children = new Dictionary<string, (Type, int)>
+        {
+            { "LightBulbManager.lightBulbsParent", (typeof(SpriteRenderer), 4) },
+        };
+
+        // Where the scene nests one field's object under another's, and which start hidden.
+        static readonly Dictionary<string, string> Parents = new Dictionary<string, string>
+        {
+            { "InGameConsole.consoleOutputText", "consoleObject" },
+            { "CheatManager.labelsLayoutGroup", "labelsParent" },
+            { "UIManager.safetyDialogueConfirmButton", "safetyDialogue" },
+            { "UIManager.safetyDialogueCancelButton", "safetyDialogue" },
+            { "UIManager.safetyDialogueMessage", "safetyDialogue" },
+        };
+        static readonly HashSet<string> Inactive = new HashSet<string> { "InGameConsole.consoleObject", "UIManager.safetyDialogue" };
+
         readonly Dictionary<Type, Component> singletons = new Dictionary<Type, Component>();
         readonly HashSet<Component> wired = new HashSet<Component>();
         public readonly Dictionary<string, InputAction> Actions = new Dictionary<string, InputAction>();
@@ -75,12 +95,18 @@ namespace Start
             prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
 
-            foreach (var type in GameAssembly.GetTypes().Where(IsSceneType).OrderBy(t => t.Name))
+            foreach (var type in GameAssembly.GetTypes().Where(IsSceneType).OrderBy(t => Array.IndexOf(First, t) is var i && i >= 0 ? i : First.Length).ThenBy(t => t.Name))
             {
                 var go = new GameObject(type.Name);
                 go.transform.SetParent(Root.transform, false);
                 singletons[type] = AddWithCompanions(go, type);
             }
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.transform.SetParent(Root.transform, false);
+            camera.AddComponent<Camera>();
+            var terrain = new GameObject("Terrain").AddComponent<Terrain>();
+            terrain.transform.SetParent(Root.transform, false);
+            terrain.terrainData = new TerrainData { terrainLayers = new[] { new TerrainLayer(), new TerrainLayer(), new TerrainLayer(), new TerrainLayer() } };
             var eventSystem = new GameObject("EventSystem");
             eventSystem.transform.SetParent(Root.transform, false);
             eventSystem.AddComponent<EventSystem>();
@@ -142,9 +168,17 @@ namespace Start
             foreach (var field in SerializedFields(type))
             {
                 if (field == rootField) continue;
+                string key = type.Name + "." + field.Name;
+                var parent = owner;
+                if (Parents.TryGetValue(key, out var parentField))
+                {
+                    var holder = type.GetField(parentField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component);
+                    parent = holder is GameObject g ? g.transform : ((Component)holder).transform;
+                }
                 var current = field.GetValue(component);
-                var value = Fill(field, field.FieldType, current, owner, type, depth);
+                var value = Fill(field, field.FieldType, current, parent, type, depth);
                 if (!ReferenceEquals(value, current)) field.SetValue(component, value);
+                if (Inactive.Contains(key)) (value is GameObject go ? go : ((Component)value).gameObject).SetActive(false);
             }
             if (ClickHandlers.TryGetValue(type, out var method))
             {
@@ -190,14 +224,14 @@ namespace Start
                     if (fieldType == typeof(GameObject)) return MakeTemplate(typeof(Transform), field.Name).gameObject;
                     return typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract ? MakeTemplate(fieldType, field.Name) : null;
                 }
-                return FillObject(field.Name, fieldType, owner, depth);
+                return FillObject(field.Name, fieldType, owner, depth, key);
             }
             if (current == null && fieldType.IsClass && fieldType.GetCustomAttribute<SerializableAttribute>() != null && fieldType.GetConstructor(Type.EmptyTypes) != null)
                 return System.Activator.CreateInstance(fieldType);
             return current;
         }
 
-        object FillObject(string name, Type type, Transform owner, int depth)
+        object FillObject(string name, Type type, Transform owner, int depth, string key = null)
         {
             var single = Singleton(type, name);
             if (single != null) return single;
@@ -205,15 +239,29 @@ namespace Start
             if (type == typeof(GameObject)) return Blank(name, owner, null);
             if (typeof(Component).IsAssignableFrom(type))
             {
-                if (type.IsAbstract || depth > 4) return null;
+                // An abstract field type (LayoutGroup, Renderer...) gets the first concrete kind.
+                if (type.IsAbstract) type = type.Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract).OrderBy(t => t.Name).FirstOrDefault();
+                if (type == null || depth > 4) return null;
                 var component = Blank(name, owner, type).GetComponent(type);
+                if (key != null && Children.TryGetValue(key, out var child))
+                    for (int i = 0; i < child.count; i++) Blank(name + i, component.transform, child.type);
                 Wire(component, depth + 1);
                 return component;
             }
-            // Sprites, materials, textures and the other assets: a blank placeholder.
-            var ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
-            if (ctor == null) return null;
-            var asset = (Object)ctor.Invoke(null);
+            return Placeholder(type, name);
+        }
+
+        /// <summary>
+        /// Sprites, materials, textures and the other assets: a blank placeholder of that name.
+        /// </summary>
+        public static Object Placeholder(Type type, string name)
+        {
+            Object asset;
+            if (type == typeof(Sprite)) asset = Sprite.Create(new Texture2D(4, 4, TextureFormat.RGBA32, false), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+            else if (type == typeof(Texture2D) || type == typeof(Texture)) asset = new Texture2D(4, 4, TextureFormat.RGBA32, false);
+            else if (type == typeof(Material)) asset = new Material((Shader)null);
+            else if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null) asset = (Object)System.Activator.CreateInstance(type, true);
+            else return null;
             asset.name = name;
             return asset;
         }

@@ -131,6 +131,11 @@ namespace UnityEngine
                         wait = Wait.Coroutine;
                         other.waiters.Add(this);
                         return;
+                    case CustomYieldInstruction custom:
+                        // Asked from the next frame on, as Unity does.
+                        stack.Push(custom);
+                        wait = Wait.NextFrame;
+                        return;
                     case IEnumerator nested:
                         stack.Push(nested);
                         continue;
