@@ -379,8 +379,6 @@ public class UIFeedbackManager : MonoBehaviour
         popup.transform.position = position;
         popup.TextObject.fontSize = fontSize;
         popup.SetText(text);
-        // An animator that sits on another object than the text leaves the text unset.
-        if (popup.TextObject.text != text) popup.TextObject.SetText(text);
         popup.SetSize(size);
 
         float side = Random.value > 0.5f ? 1f : -1f;

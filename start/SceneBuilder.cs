@@ -71,6 +71,11 @@ namespace Start
             { "UIManager.safetyDialogueCancelButton", "safetyDialogue" },
             { "UIManager.safetyDialogueMessage", "safetyDialogue" },
         };
+        // Components that the scene puts on the object of another field.
+        static readonly Dictionary<string, string> SameObject = new Dictionary<string, string>
+        {
+            { "TextPopup.textAnimator", "textObject" },
+        };
         static readonly HashSet<string> Inactive = new HashSet<string> { "InGameConsole.consoleObject", "UIManager.safetyDialogue" };
 
         readonly Dictionary<Type, Component> singletons = new Dictionary<Type, Component>();
@@ -176,6 +181,12 @@ namespace Start
                     parent = holder is GameObject g ? g.transform : ((Component)holder).transform;
                 }
                 var current = field.GetValue(component);
+                if (SameObject.TryGetValue(key, out var sameField) && current == null)
+                {
+                    var other = (Component)type.GetField(sameField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component);
+                    current = AddWithCompanions(other.gameObject, field.FieldType);
+                    field.SetValue(component, current);
+                }
                 var value = Fill(field, field.FieldType, current, parent, type, depth);
                 if (!ReferenceEquals(value, current)) field.SetValue(component, value);
                 if (Inactive.Contains(key)) (value is GameObject go ? go : ((Component)value).gameObject).SetActive(false);
