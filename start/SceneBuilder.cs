@@ -80,6 +80,7 @@ namespace Start
 
         readonly Dictionary<Type, Component> singletons = new Dictionary<Type, Component>();
         readonly HashSet<Component> wired = new HashSet<Component>();
+        public readonly List<Component> Built = new List<Component>();
         public readonly Dictionary<string, InputAction> Actions = new Dictionary<string, InputAction>();
         public DataLoader Data { get; private set; }
         public GameObject Root { get; private set; }
@@ -120,6 +121,7 @@ namespace Start
             Data.Load();
 
             foreach (var component in singletons.Values.ToList()) Wire(component, 0);
+            Data.ApplyScene(Built);
             Root.SetActive(true);
         }
 
@@ -160,6 +162,7 @@ namespace Start
         public void Wire(Component component, int depth)
         {
             if (!wired.Add(component)) return;
+            Built.Add(component);
             var type = component.GetType();
             var owner = component.transform;
             // A screen keeps its contents under its root, which it shows and hides.

@@ -16,8 +16,9 @@ namespace Tests
         public GameHost Host { get; }
         public string SaveFolder { get; }
 
-        public Harness(int seed = 1, string saveFolder = null)
+        public Harness(int seed = 1, string saveFolder = null, [System.Runtime.CompilerServices.CallerFilePath] string source = "")
         {
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetDirectoryName(source), "..", "data"));
             SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveFolder);
             UnityEngine.Random.InitState(seed);
