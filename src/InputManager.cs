@@ -323,7 +323,7 @@ public class InputManager : MonoBehaviour
             {
                 Main.UIManager.HideSafetyDialogue();
             }
-            else if (Main.UIManager.ScreenHistoryDepth > 1)
+            else if (Main.UIManager.ScreenHistoryDepth > 0)
             {
                 Main.UIManager.CloseCurrentUIScreen();
             }

@@ -137,6 +137,7 @@ public class SaveData
 	public int physicalAttackResistanceLevel = 0;
 	public int reducePowerUpUseCostLevel = 0;
 	public int reviveLevel = 0;
+	public int luckLevel = 0;
 
 	public int totalGems = 0;
 	public int beginnerBonusesPaid = 0;
@@ -173,6 +174,7 @@ public class SaveData
 		physicalAttackResistanceLevel = Main.ModifierManager.PhysicalAttackResistance.CurrentLevel;
 		reducePowerUpUseCostLevel = Main.ModifierManager.ReducePowerUpUseCost.CurrentLevel;
 		reviveLevel = Main.ModifierManager.Revive.CurrentLevel;
+		luckLevel = Main.ModifierManager.Luck.CurrentLevel;
 
 		totalGems = Main.PlayerInventory.Chips;
 

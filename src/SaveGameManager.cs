@@ -294,6 +294,7 @@ public class SaveGameManager : MonoBehaviour
 		{
 			Debug.Log($"Applied Revive Level: {_saveData.reviveLevel}");
 		}
+		Main.ModifierManager.Luck.SetLevel(_saveData.luckLevel);
 		Main.PlayerInventory.beginnerBonusesPaid = _saveData.beginnerBonusesPaid;
 		if (debugPrints)
 		{

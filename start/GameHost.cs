@@ -137,7 +137,8 @@ namespace Start
 
         static IEnumerable<GameObject> Walk(Transform t, float alpha)
         {
-            if (!t.gameObject.activeSelf) yield break;
+            // A renderer draws nothing of an object scaled to zero.
+            if (!t.gameObject.activeSelf || t.localScale == Vector3.zero) yield break;
             var group = t.GetComponent<CanvasGroup>();
             if (group != null && group.alpha <= 0f) yield break;
             yield return t.gameObject;

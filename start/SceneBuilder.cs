@@ -33,7 +33,6 @@ namespace Start
             { typeof(PowerUpButton), new[] { typeof(Button) } },
             { typeof(SlotSymbolInventoryIcon), new[] { typeof(Button) } },
             { typeof(StartStopButton), new[] { typeof(Button), typeof(EventTrigger) } },
-            { typeof(TutorialNote), new[] { typeof(TMPro.TextMeshProUGUI), typeof(Button) } },
             { typeof(SelectablePlaceholder), new[] { typeof(Selectable) } },
         };
 
@@ -45,12 +44,19 @@ namespace Start
             { typeof(PowerUpButton), "Execute" },
             { typeof(ModDongle), "Click" },
             { typeof(EquipmentSelectionButton), "Click" },
+            { typeof(ModifierManager), "RefundAllModifiers" },
+            { typeof(SlotSymbolInventoryIcon), "RemoveSymbolFromInventory" },
         };
 
         // Array lengths that the scene gives; other arrays and lists of components stay empty.
         static readonly Dictionary<string, int> ArrayLengths = new Dictionary<string, int>
         {
             { "SpinnerWheelManager.wheels", 5 },
+            { "SpinnerWheel.slotSymbolDisplays", 8 },
+            // A note in each group of the tutorial.
+            { "TutorialManager.tutorialNotesEquipmentSelection", 1 }, { "TutorialManager.tutorialNotesFirstSpin", 1 }, { "TutorialManager.tutorialNotesSecondSpin", 1 },
+            { "TutorialManager.tutorialNotesThirdSpin", 1 }, { "TutorialManager.tutorialNotesUpgradeShop", 1 }, { "TutorialManager.tutorialNotesSymbolInventory", 1 },
+            { "TutorialManager.tutorialNotesPowerUpsShop", 1 }, { "TutorialManager.tutorialNotesFirstPowerUpsPhase", 1 }, { "TutorialManager.tutorialNotesModShop", 1 },
         };
 
         // The managers whose Awake and Start the others rely on come first in the scene.
@@ -60,23 +66,44 @@ namespace Start
         static readonly Dictionary<string, (Type type, int count)> Children = new Dictionary<string, (Type, int)>
         {
             { "LightBulbManager.lightBulbsParent", (typeof(SpriteRenderer), 4) },
+            { "TutorialNote.animationParent", (typeof(Button), 1) },
         };
 
         // Where the scene nests one field's object under another's, and which start hidden.
         static readonly Dictionary<string, string> Parents = new Dictionary<string, string>
         {
             { "InGameConsole.consoleOutputText", "consoleObject" },
+            { "TutorialNote.textComponent", "animationParent" },
             { "CheatManager.labelsLayoutGroup", "labelsParent" },
             { "UIManager.safetyDialogueConfirmButton", "safetyDialogue" },
             { "UIManager.safetyDialogueCancelButton", "safetyDialogue" },
             { "UIManager.safetyDialogueMessage", "safetyDialogue" },
+            { "EquipmentSelectionManager.selectionButtonLayoutGroup", "weaponSelectionScreenParent" },
+            { "UpgradeShopOption.cardPrice", "priceParent" },
         };
-        // Components that the scene puts on the object of another field.
+        // Components that the scene puts on the object of another field ("": the script's own object).
         static readonly Dictionary<string, string> SameObject = new Dictionary<string, string>
         {
             { "TextPopup.textAnimator", "textObject" },
+            { "StartStopButton.buttonComponent", "" },
+            { "StartStopButton.eventTrigger", "" },
+            { "StartStopButton.canvasGroup", "" },
+            { "UIMenuButton.buttonComponent", "" },
+            { "EndlessModeManager.endlessModeButtonStartMenu", "StartMenuUGUI.m_EndlessModeButton" },
+            { "EndlessModeManager.endlessModeButtonPauseMenu", "PauseScreenUGui.m_EndlessModeButton" },
         };
-        static readonly HashSet<string> Inactive = new HashSet<string> { "InGameConsole.consoleObject", "UIManager.safetyDialogue" };
+        static readonly HashSet<string> Inactive = new HashSet<string> { "InGameConsole.consoleObject", "UIManager.safetyDialogue",
+            "StartSequenceManager.textSlots", "StartSequenceManager.textAnd", "StartSequenceManager.textDaggers", "StartSequenceManager.textSubtitle" };
+        // Texts that the scene writes into its text objects, each shown by a typewriter on it.
+        static readonly Dictionary<string, string> TypedTexts = new Dictionary<string, string>
+        {
+            { "StartSequenceManager.textSlots", "Title" }, { "StartSequenceManager.textAnd", "&" },
+            { "StartSequenceManager.textDaggers", "Placeholder" }, { "StartSequenceManager.textSubtitle", "Subtitle placeholder" },
+        };
+        // Fields that the scene leaves empty (a toggle in no group).
+        static readonly HashSet<string> Empty = new HashSet<string> { "Toggle.m_Group" };
+        // GameObject fields whose object the scene gives a component (a lock icon's image).
+        static readonly Dictionary<string, Type> Carrying = new Dictionary<string, Type> { { "ProgressIcon.lockIcon", typeof(Image) } };
 
         readonly Dictionary<Type, Component> singletons = new Dictionary<Type, Component>();
         readonly HashSet<Component> wired = new HashSet<Component>();
@@ -186,13 +213,15 @@ namespace Start
                 var current = field.GetValue(component);
                 if (SameObject.TryGetValue(key, out var sameField) && current == null)
                 {
-                    var other = (Component)type.GetField(sameField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component);
+                    var other = sameField == "" ? component : sameField.Contains('.') ? OtherField(sameField) : (Component)type.GetField(sameField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component);
                     current = AddWithCompanions(other.gameObject, field.FieldType);
                     field.SetValue(component, current);
+                    if (field.FieldType.Assembly == GameAssembly) Wire((Component)current, depth + 1);
                 }
                 var value = Fill(field, field.FieldType, current, parent, type, depth);
                 if (!ReferenceEquals(value, current)) field.SetValue(component, value);
                 if (Inactive.Contains(key)) (value is GameObject go ? go : ((Component)value).gameObject).SetActive(false);
+                if (TypedTexts.TryGetValue(key, out var typed)) { ((TMPro.TMP_Text)value).text = typed; ((Component)value).gameObject.AddComponent<Febucci.UI.TypewriterByCharacter>(); }
             }
             if (ClickHandlers.TryGetValue(type, out var method))
             {
@@ -203,9 +232,19 @@ namespace Start
             }
         }
 
+        // "Type.field": that field of another script of the scene, which is wired first.
+        Component OtherField(string path)
+        {
+            var parts = path.Split('.');
+            var owner = singletons[GameAssembly.GetType(parts[0])];
+            Wire(owner, 0);
+            return (Component)owner.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+        }
+
         object Fill(FieldInfo field, Type fieldType, object current, Transform owner, Type ownerType, int depth)
         {
             string key = ownerType.Name + "." + field.Name;
+            if (Empty.Contains(key)) return current;
             if (fieldType == typeof(string)) return current ?? "";
             if (fieldType == typeof(LocalizedString))
                 return current is LocalizedString ls && !ls.IsEmpty ? current : new LocalizedString(ownerType.Name, field.Name);
@@ -250,7 +289,7 @@ namespace Start
             var single = Singleton(type, name);
             if (single != null) return single;
             if (typeof(ScriptableObject).IsAssignableFrom(type)) return Data.Find(type, name);
-            if (type == typeof(GameObject)) return Blank(name, owner, null);
+            if (type == typeof(GameObject)) return Blank(name, owner, key != null ? Carrying.GetValueOrDefault(key) : null);
             if (typeof(Component).IsAssignableFrom(type))
             {
                 // An abstract field type (LayoutGroup, Renderer...) gets the first concrete kind.

@@ -15,6 +15,9 @@ namespace UnityEngine
 
     public static class Debug
     {
+        // The process's standard output, whatever Console.Out is pointed at later.
+        private static readonly System.IO.TextWriter s_Output = new System.IO.StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true };
+
         public static void Log(object message) => Write(message, LogType.Log);
         public static void Log(object message, Object context) => Write(message, LogType.Log);
         public static void LogWarning(object message) => Write(message, LogType.Warning);
@@ -39,7 +42,7 @@ namespace UnityEngine
 
         private static void Emit(string condition, string stackTrace, LogType type)
         {
-            Console.Out.WriteLine(condition);
+            s_Output.WriteLine(condition);
             Application.RaiseLog(condition, stackTrace, type);
         }
     }
