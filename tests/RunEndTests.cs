@@ -38,7 +38,7 @@ namespace Tests
         static object Fight(int encounterGlobal = 0, int[] queue = null) => new
         {
             currentEncounterIndex = 3, currentEncounterIndexGlobal = encounterGlobal, encountersDefeatedThisRun = 1, currentEncounterQueue = queue ?? new[] { 1 }, currentLevelIndex = 0, savedScore = 100,
-            slotSymbolsInInventoryGUIDs = new[] { "symbol-sword", "symbol-venom-dagger", "symbol-coin" }, slotSymbolLevels = new[] { 1, 1, 1 },
+            slotSymbolsInInventoryGUIDs = new[] { "symbol-sword", "symbol-venom-dagger" }, slotSymbolLevels = new[] { 1, 1 },
         };
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Tests
             int chips = Main.PlayerInventory.Chips, coins = Coins;
             game.Run("wait 4");
             Assert.Equal(GameState.UpgradeShop, game.State);
-            Assert.Contains(Coins - coins - 10, new[] { 10, 6, 3, 0 }); // the Scarecrow's reward and a quick kill's
+            Assert.True(new[] { 10, 6, 3, 0 }.Contains(Coins - coins - 10), $"{coins} {Coins}"); // the Scarecrow's reward and a quick kill's
             Assert.Equal(chips + 10, Main.PlayerInventory.Chips);
             Assert.Equal(200, Main.ScoreManager.CurrentScore);
             Assert.Equal(Main.HealthManager.MaxHealth, Main.HealthManager.CurrentHealth);
