@@ -94,10 +94,11 @@ namespace Start
         };
         static readonly HashSet<string> Inactive = new HashSet<string> { "InGameConsole.consoleObject", "UIManager.safetyDialogue",
             "StartSequenceManager.textSlots", "StartSequenceManager.textAnd", "StartSequenceManager.textDaggers", "StartSequenceManager.textSubtitle" };
-        // Texts that the scene writes into its text objects, each shown by a typewriter on it.
+        // Texts that the scene writes into its text objects, each shown by a typewriter on it (the
+        // title's words are placeholders).
         static readonly Dictionary<string, string> TypedTexts = new Dictionary<string, string>
         {
-            { "StartSequenceManager.textSlots", "Title" }, { "StartSequenceManager.textAnd", "&" },
+            { "StartSequenceManager.textSlots", "Title" }, { "StartSequenceManager.textAnd", "and" },
             { "StartSequenceManager.textDaggers", "Placeholder" }, { "StartSequenceManager.textSubtitle", "Subtitle placeholder" },
         };
         // Fields that the scene leaves empty (a toggle in no group).

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -61,14 +60,35 @@ namespace Tests
             return game;
         }
 
+        /// <summary>
+        /// Starts the game on a save whose run is in progress at the Bandit Chief, and resumes it.
+        /// </summary>
+        static Harness Resume(int seed, string symbols, string save = "", float maxHealth = 100, string session = "")
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "Save"));
+            var ids = symbols.Split(' ');
+            File.WriteAllText(Path.Combine(folder, "Save", "saveFile0.save"), "{\"saveGameVersion\":1.1,\"unlockLevelsIndices\":[0]," + save + "\"savedGameSession\":{"
+                + "\"currentEncounterIndex\":1,\"currentEncounterIndexGlobal\":1,\"encountersDefeatedThisRun\":1,\"currentEncounterQueue\":[0,1],\"currentLevelIndex\":0,\"currentMaxHealth\":" + maxHealth + "," + session
+                + "\"slotSymbolsInInventoryGUIDs\":[" + string.Join(",", ids.Select(i => "\"symbol-" + i + "\"")) + "],\"slotSymbolLevels\":[" + string.Join(",", ids.Select(i => "1")) + "]}}");
+            var game = new Harness(seed, folder);
+            game.Run("wait 8", "interact", "wait 3", "press m_ContinueButton", "wait 3");
+            return game;
+        }
+
+        /// <summary>
+        /// Stops the three wheels and lets the turn play out.
+        /// </summary>
+        static void Spin(Harness game) => game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 10");
+
         [Fact]
         public void InputDuringTheSplashFinishesItsText()
         {
             using var game = new Harness();
-            string typing = game.Run("wait 3.9", "look");
-            Assert.Contains("A slot", typing);
-            Assert.DoesNotContain("A slot machine roguelike", typing);
-            Assert.Contains("A slot machine roguelike", game.Run("interact", "look"));
+            string typing = game.Run("wait 4.1", "look");
+            Assert.Contains("Sub", typing);
+            Assert.DoesNotContain("Subtitle placeholder", typing);
+            Assert.Contains("Subtitle placeholder", game.Run("interact", "look"));
             Assert.Equal(GameState.SplashScreen, game.State);
         }
 
@@ -119,6 +139,7 @@ namespace Tests
             game.Run("wait 1");
             Assert.Equal(GameState.EquipmentSelect, game.State);
         }
+
         [Fact]
         public void EquipmentChoiceKeepsThreeNeedsAnAttackAndFillsTheWheels()
         {
@@ -141,6 +162,7 @@ namespace Tests
             Assert.All(Main.SpinnerWheelManager.Wheels.SelectMany(w => w.SlotSymbolDisplays), d => Assert.Contains(d.slotSymbol.name, equipped));
             Assert.Equal(GameState.NewLevel, game.State);
         }
+
         [Fact]
         public void LevelShowsItsTitleThenTheEncounterWithNameAndHealth()
         {
@@ -154,6 +176,92 @@ namespace Tests
             Assert.Equal(30f, Main.EncounterManager.CurrentEncounter.CurrentHealth);
             Assert.Contains("[text] Scarecrow", encounter);
             Assert.Contains("[text] 30", encounter);
+        }
+
+        [Fact]
+        public void StopButtonStopsTheWheelsLeftToRightAndTheSymbolsExecute()
+        {
+            using var game = FirstSpin(12, "Sword", "Coin", "Shield");
+            var wheels = Main.SpinnerWheelManager.Wheels.Take(3).ToList();
+            Assert.Equal(GameState.Spinning, game.State);
+            Assert.All(wheels, w => Assert.True(w.IsSpinning));
+            for (int stopped = 1; stopped <= 3; stopped++)
+            {
+                game.Run("press StartStopButton", "wait 0.5");
+                Assert.Equal(new[] { false, false, false }.Take(stopped).Concat(new[] { true, true }).Take(3), wheels.Select(w => w.IsSpinning));
+            }
+            Assert.Equal(new[] { "Coin", "Sword", "Shield" }, wheels.Select(w => w.SelectedSymbol.name));
+            game.Run("wait 4");
+            Assert.Equal(20f, Main.EncounterManager.CurrentEncounter.CurrentHealth);
+            Assert.Equal(2, Main.PlayerInventory.TotalCoins);
+            Assert.Equal(8f, Main.HealthManager.CurrentShield);
+            game.Run("wait 3");
+            Assert.Equal(4f, Main.HealthManager.CurrentShield); // the Scarecrow's attack of 4 meets the shield first
+            Assert.Equal(100f, Main.HealthManager.CurrentHealth);
+        }
+
+        [Fact]
+        public void SkillCheckTakesInteractAndScalesTheValueAndRespinRespins()
+        {
+            using var game = Resume(3, "fireball whirl clover");
+            game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 1.6");
+            var wheels = Main.SpinnerWheelManager.Wheels;
+            Assert.Equal(new[] { "Fireball", "Whirl", "Whirl" }, wheels.Take(3).Select(w => w.SelectedSymbol.name));
+            Assert.Contains("Skill check! Press to stop.", game.Run("look"));
+            game.Run("wait 1");
+            Assert.Equal(20f, Main.EncounterManager.CurrentEncounter.CurrentHealth);
+            game.Run("interact", "wait 0.3");
+            float damage = 20f - Main.EncounterManager.CurrentEncounter.CurrentHealth;
+            Assert.InRange(damage, 1f, 11f);
+            game.Run("wait 1");
+            Assert.True(wheels[0].IsSpinning);
+        }
+
+        [Fact]
+        public void EncounterAttackKillsThenTheReviveIsUsedThenTheRunEnds()
+        {
+            using var game = Resume(1, "coin", "\"reviveLevel\":1,", maxHealth: 3);
+            Spin(game);
+            Assert.Equal(GameState.Spinning, game.State);
+            Assert.Equal(1, Main.HealthManager.RevivesUsedThisRun);
+            Assert.Equal(3f, Main.HealthManager.CurrentHealth);
+            Spin(game); // the Bandit Chief's second turn raises its shield
+            Spin(game);
+            Assert.Equal(0f, Main.HealthManager.CurrentHealth);
+            Assert.Equal(GameState.GameOver, game.State);
+        }
+
+        [Fact]
+        public void PowerUpSpendsCoinsAndWorksUntilTheCoinsRunOutAndContinueEndsThePhase()
+        {
+            using var game = Resume(1, "coin", session: "\"currentMaxShield\":50,\"powerUpsInInventoryGUIDs\":[\"powerup-barrier\"],\"powerUpLevels\":[1],");
+            game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 4");
+            Assert.Equal(GameState.UsePowerUps, game.State);
+            Assert.Equal(10, Main.PlayerInventory.TotalCoins);
+            game.Run("press powerUpButtonPrefab(Clone)", "wait 0.5");
+            Assert.Equal(8, Main.PlayerInventory.TotalCoins);
+            Assert.Equal(15f, Main.HealthManager.CurrentShield);
+            game.Run("press powerUpButtonPrefab(Clone)", "press powerUpButtonPrefab(Clone)", "press powerUpButtonPrefab(Clone)", "press powerUpButtonPrefab(Clone)", "wait 0.5");
+            Assert.Equal(0, Main.PlayerInventory.TotalCoins);
+            Assert.Equal(60f, Main.HealthManager.CurrentShield); // the shield outgrows its max once, then is full
+            Assert.Contains("Not enough coins!", game.Run("press powerUpButtonPrefab(Clone)", "wait 0.5", "look"));
+            Assert.Equal(GameState.UsePowerUps, game.State);
+            Continue(game);
+            Assert.Equal(GameState.EncounterAttack, game.State);
+        }
+
+        [Fact]
+        public void ThreeBonusSymbolsCarryTheBonusOverAndHeartsHeal()
+        {
+            using var game = Resume(7, "clover heart");
+            Spin(game);
+            Assert.Equal(96f, Main.HealthManager.CurrentHealth);
+            Assert.Equal(GameState.Spinning, game.State);
+            Assert.Equal(0.6f, Main.BonusManager.TempBonusAttackPhysical, 3); // three clovers' 0.2 each, kept into this spin
+            game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.6");
+            Assert.Equal(new[] { "Heart", "Heart", "Clover" }, Main.SpinnerWheelManager.Wheels.Take(3).Select(w => w.SelectedSymbol.name));
+            game.Run("wait 4");
+            Assert.Equal(100f, Main.HealthManager.CurrentHealth);
         }
     }
 }

@@ -35,9 +35,9 @@ namespace Tests
         static int Coins => Main.PlayerInventory.TotalCoins;
 
         // A run at level 1's Scarecrow, met third (90 health), with attack symbols that need no skill check.
-        static object Fight(int encounterGlobal = 0, int[] queue = null) => new
+        static object Fight(int encounterGlobal = 0, int[] queue = null, int maxHealth = 100, int level = 0) => new
         {
-            currentEncounterIndex = 3, currentEncounterIndexGlobal = encounterGlobal, encountersDefeatedThisRun = 1, currentEncounterQueue = queue ?? new[] { 1 }, currentLevelIndex = 0, savedScore = 100,
+            currentMaxHealth = maxHealth, currentEncounterIndex = 3, currentEncounterIndexGlobal = encounterGlobal, encountersDefeatedThisRun = 1, currentEncounterQueue = queue ?? new[] { 1 }, currentLevelIndex = level, savedScore = 100,
             slotSymbolsInInventoryGUIDs = new[] { "symbol-sword", "symbol-venom-dagger" }, slotSymbolLevels = new[] { 1, 1 },
         };
 
@@ -52,17 +52,133 @@ namespace Tests
         [Fact]
         public void DefeatPaysCoinsChipsAndScoreHealsFullyThenOpensTheShop()
         {
-            using var game = Resume(Fight(), coins: 5, seed: int.Parse(Environment.GetEnvironmentVariable("RB_SEED") ?? "1"));
+            using var game = Resume(Fight(), coins: 5, seed: 2);
             SpinUntil(game, GameState.EncounterDefeat);
-            Assert.True(Main.HealthManager.CurrentHealth < Main.HealthManager.MaxHealth, $"{game.State} {Main.HealthManager.CurrentHealth}");
-            int chips = Main.PlayerInventory.Chips, coins = Coins;
+            Assert.True(Main.HealthManager.CurrentHealth < Main.HealthManager.MaxHealth);
             game.Run("wait 4");
             Assert.Equal(GameState.UpgradeShop, game.State);
-            Assert.True(new[] { 10, 6, 3, 0 }.Contains(Coins - coins - 10), $"{coins} {Coins}"); // the Scarecrow's reward and a quick kill's
-            Assert.Equal(chips + 10, Main.PlayerInventory.Chips);
+            Assert.Contains(Coins - 5 - 10, new[] { 10, 6, 3, 0 }); // the Scarecrow's reward and a quick kill's
+            Assert.Equal(10, Main.PlayerInventory.Chips);
             Assert.Equal(200, Main.ScoreManager.CurrentScore);
             Assert.Equal(Main.HealthManager.MaxHealth, Main.HealthManager.CurrentHealth);
             Assert.Contains("Upgrade shop", game.Run("look"));
+        }
+
+        static JsonElement SaveFile(Harness game, string folder, string pattern) =>
+            JsonDocument.Parse(File.ReadAllText(Directory.GetFiles(Path.Combine(game.SaveFolder, folder), pattern).Single())).RootElement;
+
+        [Fact]
+        public void GameOverTalliesTheScoreKeepsTheHighscoreEarnsChipsSavesUnlocksAndOpensTheModShop()
+        {
+            using var game = Resume(Fight(maxHealth: 3), coins: 5, seed: 2);
+            SpinUntil(game, GameState.GameOver);
+            Assert.Equal(GameState.GameOver, game.State);
+            game.Run("wait 15");
+            string screen = game.Run("look");
+            Assert.Contains("[text] GAME OVER", screen);
+            Assert.Contains("[text] 100", screen);
+            Assert.Equal(100, Main.ScoreManager.CurrentHighscore);
+            Assert.Equal(25, Main.PlayerInventory.Chips); // 10 for the score, topped up by the beginner bonus
+            var save = SaveFile(game, "Save", "saveFile0.save");
+            Assert.Equal(100, save.GetProperty("currentHighscore").GetInt32());
+            Assert.Equal(25, save.GetProperty("totalGems").GetInt32());
+            Assert.Equal("symbol-venom-dagger", save.GetProperty("unlockedSlotSymbolGUIDs")[0].GetString()); // first in the unlock order
+
+            game.Run("press buttonComponent 1", "wait 2");
+            Assert.Equal(GameState.NoGameSession, game.State);
+            Assert.Contains("m_BackButton", game.Run("look"));
+        }
+
+        [Fact]
+        public void RunAnalysisFileHoldsTheEncountersAndTurns()
+        {
+            using var game = Resume(Fight(), coins: 5, seed: 2);
+            SpinUntil(game, GameState.UpgradeShop);
+            game.Run("wait 1", "press buttonComponent 1", "wait 1");
+            var run = SaveFile(game, "Analysis", "runAnalysis_*.json").GetProperty("list")[0];
+            Assert.Equal(1, run.GetProperty("encountersDefeated").GetInt32());
+            var encounter = run.GetProperty("encounterReports")[0];
+            Assert.Equal("Scarecrow", encounter.GetProperty("name").GetString());
+            int turns = run.GetProperty("turnsPlayed").GetInt32();
+            Assert.True(turns > 1);
+            Assert.Equal(turns, encounter.GetProperty("turnsPlayedAgainst").GetInt32());
+            Assert.Equal(turns, run.GetProperty("turnReports").GetArrayLength());
+        }
+
+        [Fact]
+        public void FirstKillFinishedLevelAndFirstModifierTriggerTheirAchievements()
+        {
+            using var game = Resume(Fight(encounterGlobal: 1, queue: new int[0]), coins: 5, seed: 2);
+            var steam = Main.SteamManager;
+            Assert.False(steam.isFirstBloodUnlocked || steam.isPlainsOfPainUnlocked || steam.isBlackMarketUnlocked);
+            SpinUntil(game, GameState.UpgradeShop);
+            Assert.True(steam.isFirstBloodUnlocked);
+            Assert.True(steam.isPlainsOfPainUnlocked);
+            Assert.True(new Steamworks.Data.Achievement("PLAINS_OF_PAIN").State);
+            Assert.False(steam.isTheBlackCemeteryUnlocked);
+
+            game.Run("wait 1", "press buttonComponent 1", "wait 2");
+            Assert.Equal(GameState.LevelSelect, game.State); // the level is done: the shop's continue leads back to the map
+            game.Run("menu", "wait 1", "press m_ModifierShopButton", "wait 1");
+            Assert.Contains("Welcome to the mod shop!", game.Run("look"));
+            game.Run("press buttonComponent 4", "wait 1");
+            Assert.Equal(10 - 5, Main.PlayerInventory.Chips);
+            Assert.True(steam.isBlackMarketUnlocked);
+        }
+
+        [Fact]
+        public void BeatingTheFinalBossWinsTheGameAndEndsTheRun()
+        {
+            using var game = Resume(Fight(encounterGlobal: 3, queue: new int[0], maxHealth: 400, level: 1), coins: 5, seed: 2);
+            Assert.Equal("Bone King", Main.EncounterManager.CurrentEncounter.displayName);
+            SpinUntil(game, GameState.GameWon);
+            Assert.Equal(GameState.GameWon, game.State);
+            // The won story beat: each line waits for the continue button.
+            for (int i = 0; i < 8 && !Main.AnalysisManager.CurrentRunAnalysis.gameWon; i++) game.Run("wait 1", "press buttonComponent 1");
+            Assert.True(Main.AnalysisManager.CurrentRunAnalysis.gameWon);
+            Assert.Equal(GameState.GameWon, game.State);
+            Assert.Contains("You have won the game!", game.Run("look"));
+            game.Run("wait 4");
+            Assert.Equal(GameState.GameOver, game.State);
+            var run = SaveFile(game, "Analysis", "runAnalysis_*.json").GetProperty("list")[0];
+            Assert.True(run.GetProperty("gameWon").GetBoolean());
+            Assert.Equal(1, SaveFile(game, "Save", "saveFile0.save").GetProperty("arenaModeUnlocked").GetInt32());
+        }
+
+        /// <summary>
+        /// Presses the button named buttonComponent that sits under a component of type T.
+        /// </summary>
+        static void Press<T>(Harness game, Func<T, bool> which)
+        {
+            var buttons = game.Host.Buttons("buttonComponent");
+            game.Run("press buttonComponent " + (buttons.FindIndex(b => b.GetComponentInParent<T>() is T t && which(t)) + 1));
+        }
+
+        [Fact]
+        public void EndlessOnceUnlockedRunsTheArenaFromEquipmentAndTheStartShopAndScoresItsDamage()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "Save"));
+            File.WriteAllText(Path.Combine(folder, "Save", "saveFile0.save"), "{\"saveGameVersion\":1.1,\"arenaModeUnlocked\":1,\"unlockLevelsIndices\":[0]}");
+            using var game = new Harness(2, folder);
+            game.Run("wait 8", "interact", "wait 3", "press m_EndlessModeButton", "wait 3");
+            Assert.Equal(GameState.EquipmentSelect, game.State);
+            Assert.Equal("Arena", Main.LevelManager.currentLevel.name);
+            Press<EquipmentSelectionButton>(game, b => b.equipment.slotSymbol.name == "Sword");
+            Press<ContinueButtonManager>(game, c => true);
+            game.Run("wait 3");
+            Assert.Equal(GameState.UpgradeShop, game.State);
+            Assert.Equal(20, Coins); // the arena's start coins
+
+            game.Run("press buttonComponent 1", "wait 6");
+            Assert.Equal(GameState.Spinning, game.State);
+            Assert.Equal("ArenaBrute", Main.EncounterManager.CurrentEncounter.name.Replace("(Clone)", ""));
+            SpinUntil(game, GameState.EncounterAttack);
+            game.Run("wait 1");
+            int damage = Main.EndlessModeManager.CurrentDamageCached;
+            Assert.True(damage > 0);
+            Assert.Equal(damage, Main.ScoreManager.CurrentScore);
+            Assert.Contains("[text] " + damage.ToString().PadLeft(6, '0'), game.Run("look"));
         }
 
         [Fact]
