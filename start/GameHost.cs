@@ -131,11 +131,11 @@ namespace Start
         public static IEnumerable<GameObject> Visible()
         {
             foreach (var root in EngineHost.RootObjects())
-                foreach (var go in Walk(root.transform, 1f))
+                foreach (var go in Walk(root.transform))
                     yield return go;
         }
 
-        static IEnumerable<GameObject> Walk(Transform t, float alpha)
+        static IEnumerable<GameObject> Walk(Transform t)
         {
             // A renderer draws nothing of an object scaled to zero.
             if (!t.gameObject.activeSelf || t.localScale == Vector3.zero) yield break;
@@ -143,7 +143,7 @@ namespace Start
             if (group != null && group.alpha <= 0f) yield break;
             yield return t.gameObject;
             for (int i = 0; i < t.childCount; i++)
-                foreach (var go in Walk(t.GetChild(i), alpha))
+                foreach (var go in Walk(t.GetChild(i)))
                     yield return go;
         }
 
