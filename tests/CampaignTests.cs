@@ -21,7 +21,7 @@ namespace Tests
         /// Presses the Nth button named buttonComponent that sits under a component of type T
         /// matching the condition (the level map's gates, the equipment choice, the continue button).
         /// </summary>
-        static string Press<T>(Harness game, Func<T, bool> which = null)
+        internal static string Press<T>(Harness game, Func<T, bool> which = null)
         {
             var buttons = game.Host.Buttons("buttonComponent");
             int n = buttons.FindIndex(b => b.GetComponentInParent<T>() is T t && (which == null || which(t))) + 1;

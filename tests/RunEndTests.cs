@@ -127,6 +127,23 @@ namespace Tests
         }
 
         [Fact]
+        public void FinishingALevelOpensTheNextOnTheMapAndInTheSaveAndEntersIt()
+        {
+            using var game = Resume(Fight(encounterGlobal: 1, queue: new int[0]), coins: 5, seed: 2);
+            var levels = Main.BalancingConfig.Levels;
+            Assert.False(levels[1].unlocked);
+            SpinUntil(game, GameState.UpgradeShop);
+            game.Run("wait 1", "press buttonComponent 1", "wait 2");
+            Assert.Equal(GameState.LevelSelect, game.State);
+            Assert.True(levels[1].unlocked);
+            Assert.Contains(1, SaveFile(game, "Save", "saveFile0.save").GetProperty("unlockLevelsIndices").EnumerateArray().Select(i => i.GetInt32()));
+            CampaignTests.Press<LevelSelectButton>(game, b => b.Level == levels[1]);
+            game.Run("wait 1");
+            Assert.Same(levels[1], Main.LevelManager.currentLevel);
+            Assert.NotEqual(GameState.LevelSelect, game.State);
+        }
+
+        [Fact]
         public void BeatingTheFinalBossWinsTheGameAndEndsTheRun()
         {
             using var game = Resume(Fight(encounterGlobal: 3, queue: new int[0], maxHealth: 400, level: 1), coins: 5, seed: 2);
