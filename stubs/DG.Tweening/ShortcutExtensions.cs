@@ -47,14 +47,14 @@ namespace DG.Tweening
 
         public static Tweener DORotateQuaternion(this Transform target, Quaternion endValue, float duration) =>
             DOTween.Register(new ValueTweener<Quaternion>(() => target.rotation, q => target.rotation = q, endValue, duration,
-                TweenMath.SlerpUnclamped, TweenMath.Multiply), target);
+                Quaternion.SlerpUnclamped, (a, b) => a * b), target);
 
         public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato = 10,
             float elasticity = 1f, bool snapping = false)
         {
             Vector3 start = default;
             return Offset(target, duration, () => start = target.localPosition,
-                t => target.localPosition = TweenMath.Add(start, TweenPaths.Punch(punch, vibrato, elasticity, t)));
+                t => target.localPosition = start + TweenPaths.Punch(punch, vibrato, elasticity, t));
         }
 
         public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10,
@@ -62,7 +62,7 @@ namespace DG.Tweening
         {
             Vector3 start = default;
             return Offset(target, duration, () => start = target.localScale,
-                t => target.localScale = TweenMath.Add(start, TweenPaths.Punch(punch, vibrato, elasticity, t)));
+                t => target.localScale = start + TweenPaths.Punch(punch, vibrato, elasticity, t));
         }
 
         public static Tweener DOPunchRotation(this Transform target, Vector3 punch, float duration, int vibrato = 10,
@@ -70,7 +70,7 @@ namespace DG.Tweening
         {
             Quaternion start = default;
             return Offset(target, duration, () => start = target.localRotation,
-                t => target.localRotation = TweenMath.Multiply(start, TweenMath.Euler(TweenPaths.Punch(punch, vibrato, elasticity, t))));
+                t => target.localRotation = start * Quaternion.Euler(TweenPaths.Punch(punch, vibrato, elasticity, t)));
         }
 
         public static Tweener DOShakePosition(this Transform target, float duration, Vector3 strength, int vibrato = 10,
@@ -83,7 +83,7 @@ namespace DG.Tweening
                     start = target.localPosition;
                     path = TweenPaths.Shake(duration, strength, vibrato, randomness, fadeOut);
                 },
-                t => target.localPosition = TweenMath.Add(start, TweenPaths.Sample(path, t)));
+                t => target.localPosition = start + TweenPaths.Sample(path, t));
         }
 
         public static Tweener DOShakeRotation(this Transform target, float duration, Vector3 strength, int vibrato = 10,
@@ -96,7 +96,7 @@ namespace DG.Tweening
                     start = target.localRotation;
                     path = TweenPaths.Shake(duration, strength, vibrato, randomness, fadeOut);
                 },
-                t => target.localRotation = TweenMath.Multiply(start, TweenMath.Euler(TweenPaths.Sample(path, t))));
+                t => target.localRotation = start * Quaternion.Euler(TweenPaths.Sample(path, t)));
         }
 
         public static Tweener DOBlendableMoveBy(this Transform target, Vector3 byValue, float duration, bool snapping = false)
@@ -104,8 +104,8 @@ namespace DG.Tweening
             Vector3 applied = default;
             return Offset(target, duration, null, t =>
             {
-                Vector3 current = TweenMath.Scale(byValue, t);
-                target.position = TweenMath.Add(target.position, TweenMath.Sub(current, applied));
+                Vector3 current = byValue * t;
+                target.position += current - applied;
                 applied = current;
             });
         }
@@ -117,8 +117,8 @@ namespace DG.Tweening
             return Offset(target, duration, null, t =>
             {
                 Vector3 current = TweenPaths.Punch(punch, vibrato, elasticity, t);
-                Quaternion undone = TweenMath.Multiply(target.rotation, TweenMath.Inverse(TweenMath.Euler(applied)));
-                target.rotation = TweenMath.Multiply(undone, TweenMath.Euler(current));
+                Quaternion undone = target.rotation * Quaternion.Inverse(Quaternion.Euler(applied));
+                target.rotation = undone * Quaternion.Euler(current);
                 applied = current;
             });
         }
@@ -145,9 +145,9 @@ namespace DG.Tweening
             Func<Vector3, Vector3, float, Vector3> lerp = TweenMath.Lerp;
             if (mode == RotateMode.Fast)
             {
-                lerp = (a, b, t) => TweenMath.ToEuler(TweenMath.SlerpUnclamped(TweenMath.Euler(a), TweenMath.Euler(b), t));
+                lerp = (a, b, t) => Quaternion.SlerpUnclamped(Quaternion.Euler(a), Quaternion.Euler(b), t).eulerAngles;
             }
-            return DOTween.Register(new ValueTweener<Vector3>(() => TweenMath.ToEuler(getter()), v => setter(TweenMath.Euler(v)),
+            return DOTween.Register(new ValueTweener<Vector3>(() => getter().eulerAngles, v => setter(Quaternion.Euler(v)),
                 endValue, duration, lerp, TweenMath.Add), target);
         }
 

@@ -13,7 +13,7 @@ namespace DG.Tweening
             {
                 wave *= Math.Clamp(elasticity, 0f, 1f);
             }
-            return TweenMath.Scale(punch, (float)(wave * (1 - t)));
+            return punch * (float)(wave * (1 - t));
         }
 
         internal static Vector3[] Shake(float duration, Vector3 strength, int vibrato, float randomness, bool fadeOut)
