@@ -149,13 +149,15 @@ public class SettingsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only music volume, quality, language, camera motion and frame rate are reapplied; SFX,
-    /// ambience and screen shake are not. Each setter saves again.
+    /// Reapplies quality, the three volumes, language, camera motion and frame rate; screen shake
+    /// is read from the settings where it is used. Each setter saves again.
     /// </summary>
     private void ApplyAllSettings()
     {
         SetQualityLevel(settings.qualityLevel);
         SetVolumeMusic(settings.volumeMusic);
+        SetVolumeSFX(settings.volumeSFX);
+        SetVolumeAmbience(settings.volumeAmbience);
         SetLanguage(settings.language);
         SetCameraMotion(settings.cameraMotion);
         SetTargetFPS(settings.targetFPS);

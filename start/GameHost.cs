@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -57,6 +58,8 @@ namespace Start
                     return Look();
                 case "press":
                     return Press(arg);
+                case "set":
+                    return Set(arg);
                 case "interact":
                     return Trigger("interactAction");
                 case "click":
@@ -181,8 +184,17 @@ namespace Start
                     {
                         case Button button:
                             string label = Label(go);
-                            bool usable = button.IsInteractable() && Usable(go);
-                            sb.AppendLine($"[button] {go.name}{(label != null ? " \"" + label + "\"" : "")}{(usable ? "" : " (disabled)")}");
+                            sb.AppendLine($"[button] {go.name}{(label != null ? " \"" + label + "\"" : "")}{Disabled(button)}");
+                            break;
+                        case Slider slider:
+                            sb.AppendLine($"[slider] {go.name} {slider.value.ToString(CultureInfo.InvariantCulture)}{Disabled(slider)}");
+                            break;
+                        case Toggle toggle:
+                            sb.AppendLine($"[toggle] {go.name} {(toggle.isOn ? "on" : "off")}{Disabled(toggle)}");
+                            break;
+                        case TMP_Dropdown dropdown:
+                            string option = dropdown.value < dropdown.options.Count ? dropdown.options[dropdown.value].text : "";
+                            sb.AppendLine($"[dropdown] {go.name} \"{option}\"{Disabled(dropdown)}");
                             break;
                         case TMP_Text text when !string.IsNullOrWhiteSpace(Shown(text)) && go.GetComponentInParent<Button>() == null:
                             sb.AppendLine($"[text] {Shown(text).Replace("\n", " / ")}");
@@ -195,6 +207,8 @@ namespace Start
             }
             return sb.ToString();
         }
+
+        static string Disabled(Selectable control) => control.IsInteractable() && Usable(control.gameObject) ? "" : " (disabled)";
 
         public List<Button> Buttons(string name) => Visible()
             .SelectMany(go => go.GetComponents<Button>())
@@ -218,6 +232,37 @@ namespace Start
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
             go.GetComponent<EventTrigger>()?.OnSubmit(data);
             target.onClick.Invoke();
+            EngineHost.Step();
+            return "";
+        }
+
+        /// <summary>
+        /// Sets a visible slider to a number, a toggle on or off, a dropdown to an option's text or
+        /// index, through the control itself, so that its onValueChanged runs.
+        /// </summary>
+        string Set(string arg)
+        {
+            var parts = arg.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            string name = parts.Length > 0 ? parts[0] : "", value = parts.Length > 1 ? parts[1].Trim() : "";
+            var control = Visible().SelectMany(go => go.GetComponents<Selectable>())
+                .FirstOrDefault(c => c is Slider or Toggle or TMP_Dropdown && string.Equals(c.gameObject.name, name, StringComparison.OrdinalIgnoreCase));
+            if (control == null) return $"no control '{name}'\n";
+            if (Disabled(control) != "") return $"control '{name}' is not interactable\n";
+            switch (control)
+            {
+                case Slider slider when float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float number):
+                    slider.value = number;
+                    break;
+                case Toggle toggle when value == "on" || value == "off":
+                    toggle.isOn = value == "on";
+                    break;
+                case TMP_Dropdown dropdown when dropdown.options.FindIndex(o => string.Equals(o.text, value, StringComparison.OrdinalIgnoreCase)) is var index && (index >= 0 || int.TryParse(value, out index)):
+                    dropdown.value = index;
+                    break;
+                default:
+                    return $"no value '{value}' for '{name}'\n";
+            }
+            EventSystem.current.SetSelectedGameObject(control.gameObject);
             EngineHost.Step();
             return "";
         }

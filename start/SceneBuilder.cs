@@ -59,8 +59,9 @@ namespace Start
             { "TutorialManager.tutorialNotesPowerUpsShop", 1 }, { "TutorialManager.tutorialNotesFirstPowerUpsPhase", 1 }, { "TutorialManager.tutorialNotesModShop", 1 },
         };
 
-        // The managers whose Awake and Start the others rely on come first in the scene.
-        static readonly Type[] First = { typeof(Main), typeof(GameManager), typeof(SaveGameManager), typeof(SettingsManager), typeof(BalancingManager), typeof(LocalizationManager) };
+        // The managers whose Awake and Start the others rely on come first in the scene (the audio
+        // buses exist before the settings set their volumes).
+        static readonly Type[] First = { typeof(Main), typeof(GameManager), typeof(SaveGameManager), typeof(AudioManager), typeof(SettingsManager), typeof(BalancingManager), typeof(LocalizationManager) };
 
         // Blank objects that the scene fills with children the code looks for.
         static readonly Dictionary<string, (Type type, int count)> Children = new Dictionary<string, (Type, int)>

@@ -1,9 +1,7 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using TMPro;
+using FMODUnity;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -80,11 +78,6 @@ namespace Tests
             return game.Run("press buttonComponent " + n, "wait 0.5");
         }
 
-        /// <summary>
-        /// A control of the settings screen, as the scene holds it.
-        /// </summary>
-        static T Control<T>(string field) => (T)typeof(SettingsMenuUGUI).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Main.SettingsManager.settingsMenuUGUI);
-
         [Fact]
         public void MenuPausesAndClosesScreensAndNewGameAsksFirst()
         {
@@ -115,15 +108,9 @@ namespace Tests
         public void SettingsControlsAreKeptAfterRestartAndResetRestoresThem()
         {
             var game = Started();
-            game.Run("press m_SettingsButton", "wait 1");
-            Control<TMP_Dropdown>("qualityDropdown").value = 2;
-            Control<Slider>("sliderVolumeMusic").value = 0.2f;
-            Control<Slider>("sliderVolumeSFX").value = 0.3f;
-            Control<Slider>("sliderVolumeAmbience").value = 0.4f;
-            Control<Slider>("sliderScreenshake").value = 0.5f;
-            Control<Toggle>("toggleCameraMotion").isOn = false;
-            Control<Toggle>("toggleShowTutorialsAgain").isOn = true;
-            Assert.Contains("[text] Low", game.Run("look"));
+            game.Run("press m_SettingsButton", "wait 1", "set qualityDropdown Low", "set sliderVolumeMusic 0.2", "set sliderVolumeSFX 0.3",
+                "set sliderVolumeAmbience 0.4", "set sliderScreenshake 0.5", "set toggleCameraMotion off", "set toggleShowTutorialsAgain on");
+            Assert.Contains("[dropdown] qualityDropdown \"Low\"", game.Run("look"));
             game.Run("cancel", "wait 1");
             game.Dispose();
 
@@ -131,14 +118,18 @@ namespace Tests
             var settings = Main.SettingsManager.Settings;
             Assert.Equal((2, 0.2f, 0.3f, 0.4f, 0.5f, false, true), (settings.qualityLevel, settings.volumeMusic, settings.volumeSFX, settings.volumeAmbience, settings.screenshakeIntensity, settings.cameraMotion, settings.showTutorialsAgain));
             Assert.Contains("\"qualityLevel\":2", File.ReadAllText(Path.Combine(game.SaveFolder, "settings.settings")));
+            RuntimeManager.GetBus("bus:/SFX").getVolume(out float sfx);
+            Assert.Equal(0.3f, sfx);
             again.Run("press m_SettingsButton", "wait 1");
-            Assert.Contains("[text] Low", again.Run("look"));
-            Assert.Equal(0.2f, Control<Slider>("sliderVolumeMusic").value);
+            var look = again.Run("look");
+            Assert.Contains("[dropdown] qualityDropdown \"Low\"", look);
+            Assert.Contains("[slider] sliderVolumeMusic 0.2", look);
+            Assert.Contains("[toggle] toggleCameraMotion off", look);
 
             again.Run("press buttonResetSettings", "wait 1");
             settings = Main.SettingsManager.Settings;
             Assert.Equal((0, 0.7f, 0.7f, 0.7f, 1f, true, false), (settings.qualityLevel, settings.volumeMusic, settings.volumeSFX, settings.volumeAmbience, settings.screenshakeIntensity, settings.cameraMotion, settings.showTutorialsAgain));
-            Assert.Contains("[text] High", again.Run("look"));
+            Assert.Contains("[dropdown] qualityDropdown \"High\"", again.Run("look"));
         }
 
         [Fact]
@@ -171,11 +162,8 @@ namespace Tests
         public void ChosenLanguageTurnsTheTextsAndIsKeptAfterRestart()
         {
             var game = Started();
-            game.Run("press m_SettingsButton", "wait 1");
-            var languages = Control<TMP_Dropdown>("languageDropdown");
-            languages.value = languages.options.FindIndex(o => o.text == "Deutsch");
-            var look = game.Run("look");
-            Assert.Contains("[text] Deutsch", look);
+            var look = game.Run("press m_SettingsButton", "wait 1", "set languageDropdown Deutsch", "look");
+            Assert.Contains("[dropdown] languageDropdown \"Deutsch\"", look);
             Assert.Contains("[text] Hoch", look);
             game.Run("cancel", "wait 1");
             game.Dispose();
@@ -221,9 +209,7 @@ namespace Tests
             ToEquipment(again);
             Assert.Equal(GameState.EquipmentSelect, again.State);
             Assert.DoesNotContain("Pick up to three symbols.", again.Run("look"));
-            again.Run("menu", "wait 1", "press m_SettingsButton", "wait 1");
-            Control<Toggle>("toggleShowTutorialsAgain").isOn = true;
-            again.Run("cancel", "wait 1");
+            again.Run("menu", "wait 1", "press m_SettingsButton", "wait 1", "set toggleShowTutorialsAgain on", "cancel", "wait 1");
             ToEquipment(again, confirm: true);
             Assert.Contains("Pick up to three symbols.", again.Run("look"));
         }
