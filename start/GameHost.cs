@@ -19,6 +19,8 @@ namespace Start
     {
         public const float FrameTime = 1f / 60f;
         public SceneBuilder Scene { get; } = new SceneBuilder();
+        // The object that the pointer is over, which it leaves when it moves onto another.
+        GameObject pointed;
         public bool Quit => EngineHost.QuitRequested;
 
         public static string FindDataPath()
@@ -57,7 +59,9 @@ namespace Start
                 case "look":
                     return Look();
                 case "press":
-                    return Press(arg);
+                    return Press(arg, true);
+                case "select":
+                    return Press(arg, false);
                 case "set":
                     return Set(arg);
                 case "interact":
@@ -141,7 +145,7 @@ namespace Start
         static IEnumerable<GameObject> Walk(Transform t)
         {
             // A renderer draws nothing of an object scaled to zero.
-            if (!t.gameObject.activeSelf || t.localScale == Vector3.zero) yield break;
+            if (!t.gameObject.activeSelf || t.localScale.x == 0f || t.localScale.y == 0f || t.localScale.z == 0f) yield break;
             var group = t.GetComponent<CanvasGroup>();
             if (group != null && group.alpha <= 0f) yield break;
             yield return t.gameObject;
@@ -202,6 +206,10 @@ namespace Start
                         case Image image:
                             sb.AppendLine($"[image] {(image.sprite != null ? image.sprite.name : go.name)}");
                             break;
+                        // A wheel's window shows the face of its drum that is turned to the camera.
+                        case SpriteRenderer sprite when sprite.enabled && sprite.sprite != null && Vector3.Dot(go.transform.forward, Camera.main.transform.forward) > 0.75f:
+                            sb.AppendLine($"[image] {sprite.sprite.name}");
+                            break;
                     }
                 }
             }
@@ -215,7 +223,10 @@ namespace Start
             .Where(b => string.Equals(b.gameObject.name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(Label(b.gameObject), name, StringComparison.OrdinalIgnoreCase))
             .ToList();
 
-        string Press(string arg)
+        /// <summary>
+        /// Moves the pointer and the focus onto the Nth button named NAME and, for a press, clicks it.
+        /// </summary>
+        string Press(string arg, bool click)
         {
             var parts = arg.Split(' ');
             int n = 1;
@@ -228,10 +239,19 @@ namespace Start
             if (!target.IsInteractable() || !Usable(target.gameObject)) return $"button '{name}' is not interactable\n";
             var go = target.gameObject;
             var data = new PointerEventData(EventSystem.current);
+            if (pointed != go)
+            {
+                if (pointed != null) ExecuteEvents.Execute(pointed, data, ExecuteEvents.pointerExitHandler);
+                ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
+                pointed = go;
+            }
             EventSystem.current.SetSelectedGameObject(go);
-            ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
-            go.GetComponent<EventTrigger>()?.OnSubmit(data);
-            target.onClick.Invoke();
+            if (click)
+            {
+                ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
+                go.GetComponent<EventTrigger>()?.OnSubmit(data);
+                target.onClick.Invoke();
+            }
             EngineHost.Step();
             return "";
         }

@@ -5,7 +5,7 @@ namespace Start
 {
     /// <summary>
     /// `dotnet run --project start`: loads the scene, runs its frames and reads one command a line
-    /// from standard input (wait S, look, press NAME [N], set NAME VALUE, interact, click, menu, submit, cancel,
+    /// from standard input (wait S, look, press NAME [N], select NAME [N], set NAME VALUE, interact, click, menu, submit, cancel,
     /// keys TEXT, quit) until the input ends or the game quits.
     /// </summary>
     public static class Program

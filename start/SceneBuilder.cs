@@ -34,6 +34,7 @@ namespace Start
             { typeof(SlotSymbolInventoryIcon), new[] { typeof(Button) } },
             { typeof(StartStopButton), new[] { typeof(Button), typeof(EventTrigger) } },
             { typeof(SelectablePlaceholder), new[] { typeof(Selectable) } },
+            { typeof(UnlockSpinner), new[] { typeof(Button) } },
         };
 
         // The handlers the scene wires in the inspector: the component's Button onClick to a method.
@@ -46,6 +47,20 @@ namespace Start
             { typeof(EquipmentSelectionButton), "Click" },
             { typeof(ModifierManager), "RefundAllModifiers" },
             { typeof(SlotSymbolInventoryIcon), "RemoveSymbolFromInventory" },
+            { typeof(TutorialNote), "CloseNote" },
+        };
+
+        // The handlers that the scene's EventTrigger on the same button calls when it gains and
+        // loses focus (a modifier's module clears the focus itself, so it lets go when the pointer
+        // leaves it).
+        static readonly Dictionary<Type, (EventTriggerType id, string method)[]> TriggerHandlers = new Dictionary<Type, (EventTriggerType, string)[]>
+        {
+            { typeof(EquipmentSelectionButton), new[] { (EventTriggerType.Select, "Select") } },
+            { typeof(LevelSelectButton), new[] { (EventTriggerType.Select, "Select") } },
+            { typeof(ModDongle), new[] { (EventTriggerType.Select, "SelectDongle"), (EventTriggerType.PointerExit, "Deselect") } },
+            { typeof(PowerUpButton), new[] { (EventTriggerType.Select, "SelectButton"), (EventTriggerType.Deselect, "Deselect") } },
+            { typeof(SlotSymbolInventoryIcon), new[] { (EventTriggerType.Select, "Select") } },
+            { typeof(UnlockSpinner), new[] { (EventTriggerType.Select, "PrintDescription") } },
         };
 
         // Array lengths that the scene gives; other arrays and lists of components stay empty.
@@ -63,11 +78,14 @@ namespace Start
         // buses exist before the settings set their volumes).
         static readonly Type[] First = { typeof(Main), typeof(GameManager), typeof(SaveGameManager), typeof(AudioManager), typeof(SettingsManager), typeof(BalancingManager), typeof(LocalizationManager) };
 
+        // Arrays whose objects stand around a drum, each turned this many degrees about X from the
+        // last (a wheel's displays: the Nth faces the camera when the wheel stands at -N steps).
+        static readonly Dictionary<string, float> AroundX = new Dictionary<string, float> { { "SpinnerWheel.slotSymbolDisplays", 45f } };
+
         // Blank objects that the scene fills with children the code looks for.
         static readonly Dictionary<string, (Type type, int count)> Children = new Dictionary<string, (Type, int)>
         {
             { "LightBulbManager.lightBulbsParent", (typeof(SpriteRenderer), 4) },
-            { "TutorialNote.animationParent", (typeof(Button), 1) },
         };
 
         // Where the scene nests one field's object under another's, and which start hidden.
@@ -81,6 +99,11 @@ namespace Start
             { "UIManager.safetyDialogueMessage", "safetyDialogue" },
             { "EquipmentSelectionManager.selectionButtonLayoutGroup", "weaponSelectionScreenParent" },
             { "UpgradeShopOption.cardPrice", "priceParent" },
+            { "SpinnerWheel.slotSymbolDisplays", "wheelTransform" },
+            { "StoryBeatManager.storyTextDisplay", "displayParent" },
+            { "StoryBeatManager.illustrationDisplay", "displayParent" },
+            { "VersionDisplay.versionText", "StartMenuUGUI.rootTransform" },
+            { "VersionDisplay.versionTextSettings", "SettingsMenuUGUI.rootTransform" },
         };
         // Components that the scene puts on the object of another field ("": the script's own object).
         static readonly Dictionary<string, string> SameObject = new Dictionary<string, string>
@@ -90,6 +113,7 @@ namespace Start
             { "StartStopButton.eventTrigger", "" },
             { "StartStopButton.canvasGroup", "" },
             { "UIMenuButton.buttonComponent", "" },
+            { "ContinueButtonManager.canvasGroup", "buttonComponent" },
             { "EndlessModeManager.endlessModeButtonStartMenu", "StartMenuUGUI.m_EndlessModeButton" },
             { "EndlessModeManager.endlessModeButtonPauseMenu", "PauseScreenUGui.m_EndlessModeButton" },
         };
@@ -104,8 +128,8 @@ namespace Start
         };
         // Fields that the scene leaves empty (a toggle in no group).
         static readonly HashSet<string> Empty = new HashSet<string> { "Toggle.m_Group" };
-        // GameObject fields whose object the scene gives a component (a lock icon's image).
-        static readonly Dictionary<string, Type> Carrying = new Dictionary<string, Type> { { "ProgressIcon.lockIcon", typeof(Image) } };
+        // Fields whose object the scene gives a component (a lock icon's image, a note's button).
+        static readonly Dictionary<string, Type> Carrying = new Dictionary<string, Type> { { "ProgressIcon.lockIcon", typeof(Image) }, { "TutorialNote.animationParent", typeof(Button) } };
 
         readonly Dictionary<Type, Component> singletons = new Dictionary<Type, Component>();
         readonly HashSet<Component> wired = new HashSet<Component>();
@@ -120,7 +144,7 @@ namespace Start
             if (t.IsAbstract || !typeof(MonoBehaviour).IsAssignableFrom(t) || t.Assembly != GameAssembly) return false;
             return t == typeof(Main) || t.Name.EndsWith("Manager") || typeof(UIScreenUGUI).IsAssignableFrom(t)
                 || t == typeof(StartStopButton) || t == typeof(PlayerInventory) || t == typeof(PlayerSpawnPosition)
-                || t == typeof(InGameConsole);
+                || t == typeof(InGameConsole) || t == typeof(VersionDisplay);
         }
 
         public void Build(string dataPath)
@@ -209,7 +233,10 @@ namespace Start
                 var parent = owner;
                 if (Parents.TryGetValue(key, out var parentField))
                 {
-                    var holder = type.GetField(parentField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component);
+                    var holderField = type.GetField(parentField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    var holder = parentField.Contains('.') ? OtherField(parentField) : holderField.GetValue(component);
+                    // A parent declared after its child is made first.
+                    if (holder as Object == null) holderField.SetValue(component, holder = Fill(holderField, holderField.FieldType, null, owner, type, depth));
                     parent = holder is GameObject g ? g.transform : ((Component)holder).transform;
                 }
                 var current = field.GetValue(component);
@@ -225,14 +252,24 @@ namespace Start
                 if (Inactive.Contains(key)) (value is GameObject go ? go : ((Component)value).gameObject).SetActive(false);
                 if (TypedTexts.TryGetValue(key, out var typed)) { ((TMPro.TMP_Text)value).text = typed; ((Component)value).gameObject.AddComponent<Febucci.UI.TypewriterByCharacter>(); }
             }
-            if (ClickHandlers.TryGetValue(type, out var method))
+            if (!ClickHandlers.TryGetValue(type, out var method) & !TriggerHandlers.TryGetValue(type, out var entries)) return;
+            var button = SerializedFields(type).Where(f => f.FieldType == typeof(Button)).Select(f => f.GetValue(component) as Button).FirstOrDefault(b => b != null)
+                ?? component.GetComponentInChildren<Button>(true);
+            if (method != null) button.onClick.AddListener(() => Handler(component, method));
+            if (entries != null)
             {
-                var button = SerializedFields(type).Where(f => f.FieldType == typeof(Button)).Select(f => f.GetValue(component) as Button).FirstOrDefault(b => b != null)
-                    ?? component.GetComponent<Button>();
-                var handler = type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
-                button.onClick.AddListener(() => handler.Invoke(component, null));
+                var trigger = button.GetComponent<EventTrigger>() ?? button.gameObject.AddComponent<EventTrigger>();
+                foreach (var (id, name) in entries)
+                {
+                    var entry = new EventTrigger.Entry { eventID = id };
+                    entry.callback.AddListener(_ => Handler(component, name));
+                    trigger.triggers.Add(entry);
+                }
             }
         }
+
+        static void Handler(Component component, string method) =>
+            component.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(component, null);
 
         // "Type.field": that field of another script of the scene, which is wired first.
         Component OtherField(string path)
@@ -267,6 +304,8 @@ namespace Start
                 int length = typeof(Component).IsAssignableFrom(element) || element == typeof(GameObject) ? ArrayLengths.GetValueOrDefault(key) : 0;
                 array = Array.CreateInstance(element, length);
                 for (int i = 0; i < length; i++) array.SetValue(FillObject(field.Name + i, element, owner, depth), i);
+                if (AroundX.TryGetValue(key, out var step))
+                    for (int i = 0; i < length; i++) ((Component)array.GetValue(i)).transform.localRotation = Quaternion.Euler(i * step, 0, 0);
                 return array;
             }
             if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))
@@ -298,6 +337,7 @@ namespace Start
                 if (type.IsAbstract) type = type.Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract).OrderBy(t => t.Name).FirstOrDefault();
                 if (type == null || depth > 4) return null;
                 var component = Blank(name, owner, type).GetComponent(type);
+                if (key != null && Carrying.TryGetValue(key, out var carried)) AddWithCompanions(component.gameObject, carried);
                 if (key != null && Children.TryGetValue(key, out var child))
                     for (int i = 0; i < child.count; i++) Blank(name + i, component.transform, child.type);
                 Wire(component, depth + 1);

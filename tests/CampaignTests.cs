@@ -18,14 +18,14 @@ namespace Tests
         }
 
         /// <summary>
-        /// Presses the Nth button named buttonComponent that sits under a component of type T
-        /// matching the condition (the level map's gates, the equipment choice, the continue button).
+        /// Presses (or only selects) the Nth button named buttonComponent that sits under a component
+        /// of type T matching the condition (the level map's gates, the equipment choice, the continue button).
         /// </summary>
-        internal static string Press<T>(Harness game, Func<T, bool> which = null)
+        internal static string Press<T>(Harness game, Func<T, bool> which = null, string command = "press")
         {
             var buttons = game.Host.Buttons("buttonComponent");
             int n = buttons.FindIndex(b => b.GetComponentInParent<T>() is T t && (which == null || which(t))) + 1;
-            return game.Run("press buttonComponent " + n);
+            return game.Run(command + " buttonComponent " + n);
         }
 
         static string Continue(Harness game) => Press<ContinueButtonManager>(game);
@@ -147,6 +147,10 @@ namespace Tests
             Assert.Equal(GameState.EquipmentSelect, game.State);
             var offered = Main.EquipmentSelectionManager.GetComponentsInChildren<EquipmentSelectionButton>().Select(b => b.equipment.slotSymbol.name);
             Assert.Equal(new[] { "Sword", "Heart", "Coin", "Shield" }, offered);
+            var look = game.Run("look");
+            Assert.All(offered, name => Assert.Contains("[image] Symbol" + name, look));
+            Press<EquipmentSelectionButton>(game, b => b.equipment.slotSymbol.name == "Heart", "select");
+            Assert.Contains("Restores 10 health.", game.Run("wait 1", "look"));
 
             Continue(game);
             Assert.Contains("Choose your equipment first.", game.Run("wait 0.5", "look"));
@@ -191,6 +195,8 @@ namespace Tests
                 Assert.Equal(new[] { false, false, false }.Take(stopped).Concat(new[] { true, true }).Take(3), wheels.Select(w => w.IsSpinning));
             }
             Assert.Equal(new[] { "Coin", "Sword", "Shield" }, wheels.Select(w => w.SelectedSymbol.name));
+            var shown = game.Run("look").Split('\n').Where(l => l.StartsWith("[image] Symbol")).Take(3);
+            Assert.Equal(new[] { "[image] SymbolCoin", "[image] SymbolSword", "[image] SymbolShield" }, shown);
             game.Run("wait 4");
             Assert.Equal(20f, Main.EncounterManager.CurrentEncounter.CurrentHealth);
             Assert.Equal(2, Main.PlayerInventory.TotalCoins);

@@ -170,7 +170,7 @@ namespace Tests
 
             using var again = Started(game.SaveFolder);
             again.Run("press m_ModifierShopButton", "wait 1");
-            Assert.Contains("Willkommen im Mod-Laden!", again.Run("look"));
+            Assert.Contains("physischer Schaden pro Stufe", again.Run("look"));
         }
 
         [Fact]
@@ -203,12 +203,17 @@ namespace Tests
             Equip(game);
             Assert.Contains("Spin, then stop the wheels", game.Run("wait 5", "look"));
             Assert.Contains("tutorial-equipment-selection", File.ReadAllText(progress));
+            game.Run("press animationParent", "wait 1");
+            Assert.DoesNotContain("Spin, then stop the wheels", game.Run("look"));
+            Assert.Contains("tutorial-first-spin", File.ReadAllText(progress));
             game.Dispose();
 
             using var again = Started(game.SaveFolder);
             ToEquipment(again);
             Assert.Equal(GameState.EquipmentSelect, again.State);
             Assert.DoesNotContain("Pick up to three symbols.", again.Run("look"));
+            Equip(again);
+            Assert.DoesNotContain("Spin, then stop the wheels", again.Run("wait 5", "look"));
             again.Run("menu", "wait 1", "press m_SettingsButton", "wait 1", "set toggleShowTutorialsAgain on", "cancel", "wait 1");
             ToEquipment(again, confirm: true);
             Assert.Contains("Pick up to three symbols.", again.Run("look"));

@@ -120,7 +120,7 @@ namespace Tests
             game.Run("wait 1", "press buttonComponent 1", "wait 2");
             Assert.Equal(GameState.LevelSelect, game.State); // the level is done: the shop's continue leads back to the map
             game.Run("menu", "wait 1", "press m_ModifierShopButton", "wait 1");
-            Assert.Contains("Welcome to the mod shop!", game.Run("look"));
+            Assert.Contains("physical damage per level", game.Run("look"));
             game.Run("press buttonComponent 4", "wait 1");
             Assert.Equal(10 - 5, Main.PlayerInventory.Chips);
             Assert.True(steam.isBlackMarketUnlocked);

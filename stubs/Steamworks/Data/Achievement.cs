@@ -14,7 +14,8 @@ namespace Steamworks.Data
         public bool Trigger(bool apply = true)
         {
             if (Identifier == null) return false;
-            SteamUserStats.UnlockedAchievements.Add(Identifier);
+            // Steam's overlay announces a newly unlocked achievement; here one line on standard output.
+            if (SteamUserStats.UnlockedAchievements.Add(Identifier)) SteamUserStats.Overlay.WriteLine("Achievement unlocked: " + Identifier);
             return true;
         }
 
