@@ -201,6 +201,19 @@ namespace Tests
         }
 
         [Fact]
+        public void DefeatEncounterCheatKeyWorksOnlyWithCheatsOn()
+        {
+            using var game = FirstSpin(1, "Sword");
+            game.Run("keys K", "wait 1");
+            Assert.Equal(GameState.Spinning, game.State);
+            Assert.Equal(30f, Main.EncounterManager.CurrentEncounter.CurrentHealth);
+            Assert.Contains("[K] defeat encounter", game.Run("keys CHEAT", "wait 0.5", "look"));
+            game.Run("keys K", "wait 1");
+            Assert.Equal(GameState.EncounterDefeat, game.State);
+            Assert.Equal(1, Main.EncounterManager.EncountersDefeatedThisRun);
+        }
+
+        [Fact]
         public void SkillCheckTakesInteractAndScalesTheValueAndRespinRespins()
         {
             using var game = Resume(3, "fireball whirl clover");
