@@ -69,7 +69,8 @@ namespace Start
             { "TutorialNote.animationParent", (typeof(Button), 1) },
         };
 
-        // Where the scene nests one field's object under another's, and which start hidden.
+        // Where the scene nests one field's object under another's ("Type.field": another script's),
+        // and which start hidden.
         static readonly Dictionary<string, string> Parents = new Dictionary<string, string>
         {
             { "InGameConsole.consoleOutputText", "consoleObject" },
@@ -80,6 +81,15 @@ namespace Start
             { "UIManager.safetyDialogueMessage", "safetyDialogue" },
             { "EquipmentSelectionManager.selectionButtonLayoutGroup", "weaponSelectionScreenParent" },
             { "UpgradeShopOption.cardPrice", "priceParent" },
+            { "PowerUpsManager.powerUpsCanvasGroup", "powerUpBarTransform" },
+            { "PowerUpsManager.powerUpsParentGroup", "powerUpsCanvasGroup" },
+            // The mod shop's panel sits in the mod shop screen, its contents under the panel's CanvasGroup.
+            { "ModifierManager.shopDisplay", "ModMenuUGUI.rootTransform" },
+            { "ModifierManager.modCoinDisplay", "shopDisplay" },
+            { "ModifierManager.modCoinCostDisplay", "shopDisplay" },
+            { "ModifierManager.descriptionDisplay", "shopDisplay" },
+            { "ModifierManager.dongleGrid", "shopDisplay" },
+            { "ModifierManager.refundButton", "shopDisplay" },
         };
         // Components that the scene puts on the object of another field ("": the script's own object).
         static readonly Dictionary<string, string> SameObject = new Dictionary<string, string>
@@ -89,6 +99,7 @@ namespace Start
             { "StartStopButton.eventTrigger", "" },
             { "StartStopButton.canvasGroup", "" },
             { "UIMenuButton.buttonComponent", "" },
+            { "ModifierManager.modShopCanvasGroup", "shopDisplay" },
             { "EndlessModeManager.endlessModeButtonStartMenu", "StartMenuUGUI.m_EndlessModeButton" },
             { "EndlessModeManager.endlessModeButtonPauseMenu", "PauseScreenUGui.m_EndlessModeButton" },
         };
@@ -208,7 +219,7 @@ namespace Start
                 var parent = owner;
                 if (Parents.TryGetValue(key, out var parentField))
                 {
-                    var holder = type.GetField(parentField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component);
+                    var holder = parentField.Contains('.') ? OtherField(parentField) : type.GetField(parentField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component);
                     parent = holder is GameObject g ? g.transform : ((Component)holder).transform;
                 }
                 var current = field.GetValue(component);

@@ -251,6 +251,16 @@ namespace Tests
         }
 
         [Fact]
+        public void PowerUpPressedOutsideItsPhaseDoesNothing()
+        {
+            string coins = "[" + string.Join(",", Enumerable.Repeat("{\"x\":0,\"y\":0,\"z\":0}", 5)) + "]";
+            using var game = Resume(1, "coin", session: "\"powerUpsInInventoryGUIDs\":[\"powerup-barrier\"],\"powerUpLevels\":[1],\"coinsPositions\":" + coins + ",\"coinRotations\":" + coins + ",");
+            Assert.Equal(GameState.Spinning, game.State);
+            Assert.Contains("is not interactable", game.Run("press powerUpButtonPrefab(Clone)", "wait 0.5", "press powerUpButtonPrefab(Clone)"));
+            Assert.Equal((5, 0f), (Main.PlayerInventory.TotalCoins, Main.HealthManager.CurrentShield));
+        }
+
+        [Fact]
         public void ThreeBonusSymbolsCarryTheBonusOverAndHeartsHeal()
         {
             using var game = Resume(7, "clover heart");
