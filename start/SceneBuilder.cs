@@ -53,6 +53,8 @@ namespace Start
         {
             { "SpinnerWheelManager.wheels", 5 },
             { "SpinnerWheel.slotSymbolDisplays", 8 },
+            // Three dice, each with its presentation and starting position, and the chips beside them.
+            { "DiceManager.dice", 3 }, { "DiceManager.dicePresentationPositions", 3 }, { "DiceManager.diceStartingPositions", 3 }, { "DiceManager.chips", 3 },
             // A note in each group of the tutorial.
             { "TutorialManager.tutorialNotesEquipmentSelection", 1 }, { "TutorialManager.tutorialNotesFirstSpin", 1 }, { "TutorialManager.tutorialNotesSecondSpin", 1 },
             { "TutorialManager.tutorialNotesThirdSpin", 1 }, { "TutorialManager.tutorialNotesUpgradeShop", 1 }, { "TutorialManager.tutorialNotesSymbolInventory", 1 },

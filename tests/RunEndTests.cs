@@ -64,6 +64,16 @@ namespace Tests
             Assert.Contains("Upgrade shop", game.Run("look"));
         }
 
+        [Fact]
+        public void ThreeEqualDiceFacesPayThreeCoinsAFace()
+        {
+            using var game = Resume(Fight(), seed: 45);
+            for (int i = 0; i < 8 && !game.Run("look").Contains("[text] Triple 6!"); i++) game.Run("press StartStopButton", "wait 1");
+            Assert.Equal(0, Coins);
+            game.Run("wait 2");
+            Assert.Equal(18, Coins);
+        }
+
         static JsonElement SaveFile(Harness game, string folder, string pattern) =>
             JsonDocument.Parse(File.ReadAllText(Directory.GetFiles(Path.Combine(game.SaveFolder, folder), pattern).Single())).RootElement;
 
