@@ -61,8 +61,11 @@ namespace Start
             { "TutorialManager.tutorialNotesPowerUpsShop", 1 }, { "TutorialManager.tutorialNotesFirstPowerUpsPhase", 1 }, { "TutorialManager.tutorialNotesModShop", 1 },
         };
 
-        // The managers whose Awake and Start the others rely on come first in the scene.
-        static readonly Type[] First = { typeof(Main), typeof(GameManager), typeof(SaveGameManager), typeof(SettingsManager), typeof(BalancingManager), typeof(LocalizationManager) };
+        // The managers whose Awake and Start the others rely on come first in the scene, and those
+        // whose state-change handlers must run before others' (UpgradeShopManager builds the shop's
+        // offers before SaveGameManager saves them, EndlessModeManager reads the encounter index
+        // before EncounterManager advances it).
+        static readonly Type[] First = { typeof(Main), typeof(GameManager), typeof(UpgradeShopManager), typeof(SaveGameManager), typeof(SettingsManager), typeof(BalancingManager), typeof(LocalizationManager), typeof(EndlessModeManager) };
 
         // Blank objects that the scene fills with children the code looks for.
         static readonly Dictionary<string, (Type type, int count)> Children = new Dictionary<string, (Type, int)>

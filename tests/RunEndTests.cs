@@ -153,6 +153,29 @@ namespace Tests
             Assert.NotEqual(GameState.LevelSelect, game.State);
         }
 
+        /// <summary>
+        /// Starts the game again on what the last one saved, and resumes the run.
+        /// </summary>
+        static Harness Restart(Harness game)
+        {
+            game.Dispose();
+            var again = new Harness(2, game.SaveFolder);
+            again.Run("wait 8", "interact", "wait 3", "press m_ContinueButton", "wait 1");
+            return again;
+        }
+
+        [Fact]
+        public void ShopOffersAreSavedOnEnteringAndComeBackAfterARestart()
+        {
+            var game = Resume(Fight(), coins: 5, seed: 2);
+            SpinUntil(game, GameState.UpgradeShop);
+            var offers = Main.UpgradeShopManager.OptionsSlotSymbols.Select(o => o.SlotSymbol.UniqueID).ToList();
+            Assert.Equal(offers, SaveFile(game, "Save", "saveFile0.save").GetProperty("savedGameSession").GetProperty("optionsSlotSymbolsGUIDs").EnumerateArray().Select(g => g.GetString()));
+            using var again = Restart(game);
+            Assert.Equal(GameState.UpgradeShop, again.State);
+            Assert.Equal(offers, Main.UpgradeShopManager.OptionsSlotSymbols.Select(o => o.SlotSymbol.UniqueID));
+        }
+
         [Fact]
         public void BeatingTheFinalBossWinsTheGameAndEndsTheRun()
         {
@@ -200,6 +223,7 @@ namespace Tests
             game.Run("press buttonComponent 1", "wait 6");
             Assert.Equal(GameState.Spinning, game.State);
             Assert.Equal("ArenaBrute", Main.EncounterManager.CurrentEncounter.name.Replace("(Clone)", ""));
+            Assert.Contains("[text] 01", game.Run("look").Split('\n')); // the first arena fight's counter
             SpinUntil(game, GameState.EncounterAttack);
             game.Run("wait 1");
             int damage = Main.EndlessModeManager.CurrentDamageCached;
