@@ -422,6 +422,7 @@ public class EncounterManager : MonoBehaviour
         {
             if (debugPrints) Debug.Log($"Level {Main.LevelManager.currentLevel.displayNameLocalized.GetLocalizedString()} complete!");
             Main.LevelManager.currentLevel.UnlockCorrespondingAchievement();
+            if (!Main.IsEndlessMode) Main.LevelManager.UnlockNextLevel();
         }
     }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Owns the LevelSelect state of a campaign run: shows the level map with one button a level,
-/// unlocks the next level after a finished one, and enters the level the player picks. Also ends
+/// focuses the next level after a finished one, and enters the level the player picks. Also ends
 /// the run when the final boss is beaten.
 /// </summary>
 public class LevelSelectionManager : MonoBehaviour
@@ -76,14 +76,13 @@ public class LevelSelectionManager : MonoBehaviour
         levels[0].unlocked = true;
 
         // A new game clears the current level, so a configured level here means the player comes
-        // back from it. Its last encounter is beaten, so the next level opens and gets the focus.
+        // back from it. Its last encounter is beaten, which opened the next level, so that gets the focus.
         int currentIndex = 0;
         if (levels.Contains(Main.LevelManager.currentLevel))
         {
             currentIndex = Main.LevelManager.CurrentLevelIndex;
             if (!Main.EncounterManager.EncountersLeftInLevel)
             {
-                Main.LevelManager.UnlockNextLevel();
                 currentIndex = Mathf.Min(currentIndex + 1, levels.Count - 1);
             }
         }

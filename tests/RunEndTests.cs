@@ -177,6 +177,20 @@ namespace Tests
         }
 
         [Fact]
+        public void RestartOnTheMapAfterAFinishedLevelResumesAtItsShopNotAFight()
+        {
+            var game = Resume(Fight(encounterGlobal: 1, queue: new int[0]), coins: 5, seed: 2);
+            SpinUntil(game, GameState.UpgradeShop);
+            game.Run("wait 1", "press buttonComponent 1", "wait 2");
+            Assert.Equal(GameState.LevelSelect, game.State);
+            using var again = Restart(game);
+            Assert.Equal(GameState.UpgradeShop, again.State);
+            Assert.True(Main.BalancingConfig.Levels[1].unlocked);
+            again.Run("press buttonComponent 1", "wait 2");
+            Assert.Equal(GameState.LevelSelect, again.State);
+        }
+
+        [Fact]
         public void BeatingTheFinalBossWinsTheGameAndEndsTheRun()
         {
             using var game = Resume(Fight(encounterGlobal: 3, queue: new int[0], maxHealth: 400, level: 1), coins: 5, seed: 2);
