@@ -68,15 +68,20 @@ namespace Start
         {
             { "SpinnerWheelManager.wheels", 5 },
             { "SpinnerWheel.slotSymbolDisplays", 8 },
+            // Three dice, each with its presentation and starting position, and the chips beside them.
+            { "DiceManager.dice", 3 }, { "DiceManager.dicePresentationPositions", 3 }, { "DiceManager.diceStartingPositions", 3 }, { "DiceManager.chips", 3 },
             // A note in each group of the tutorial.
             { "TutorialManager.tutorialNotesEquipmentSelection", 1 }, { "TutorialManager.tutorialNotesFirstSpin", 1 }, { "TutorialManager.tutorialNotesSecondSpin", 1 },
             { "TutorialManager.tutorialNotesThirdSpin", 1 }, { "TutorialManager.tutorialNotesUpgradeShop", 1 }, { "TutorialManager.tutorialNotesSymbolInventory", 1 },
             { "TutorialManager.tutorialNotesPowerUpsShop", 1 }, { "TutorialManager.tutorialNotesFirstPowerUpsPhase", 1 }, { "TutorialManager.tutorialNotesModShop", 1 },
         };
 
-        // The managers whose Awake and Start the others rely on come first in the scene (the audio
-        // buses exist before the settings set their volumes).
-        static readonly Type[] First = { typeof(Main), typeof(GameManager), typeof(SaveGameManager), typeof(AudioManager), typeof(SettingsManager), typeof(BalancingManager), typeof(LocalizationManager) };
+        // The managers whose Awake and Start the others rely on come first in the scene, and those
+        // whose state-change handlers must run before others' (UpgradeShopManager builds the shop's
+        // offers before SaveGameManager saves them, the audio buses exist before the settings set
+        // their volumes, EndlessModeManager reads the encounter index before EncounterManager
+        // advances it).
+        static readonly Type[] First = { typeof(Main), typeof(GameManager), typeof(UpgradeShopManager), typeof(SaveGameManager), typeof(AudioManager), typeof(SettingsManager), typeof(BalancingManager), typeof(LocalizationManager), typeof(EndlessModeManager) };
 
         // Arrays whose objects stand around a drum, each turned this many degrees about X from the
         // last (a wheel's displays: the Nth faces the camera when the wheel stands at -N steps).
@@ -88,7 +93,8 @@ namespace Start
             { "LightBulbManager.lightBulbsParent", (typeof(SpriteRenderer), 4) },
         };
 
-        // Where the scene nests one field's object under another's, and which start hidden.
+        // Where the scene nests one field's object under another's ("Type.field": another script's),
+        // and which start hidden.
         static readonly Dictionary<string, string> Parents = new Dictionary<string, string>
         {
             { "InGameConsole.consoleOutputText", "consoleObject" },
@@ -104,6 +110,15 @@ namespace Start
             { "StoryBeatManager.illustrationDisplay", "displayParent" },
             { "VersionDisplay.versionText", "StartMenuUGUI.rootTransform" },
             { "VersionDisplay.versionTextSettings", "SettingsMenuUGUI.rootTransform" },
+            { "PowerUpsManager.powerUpsCanvasGroup", "powerUpBarTransform" },
+            { "PowerUpsManager.powerUpsParentGroup", "powerUpsCanvasGroup" },
+            // The mod shop's panel sits in the mod shop screen, its contents under the panel's CanvasGroup.
+            { "ModifierManager.shopDisplay", "ModMenuUGUI.rootTransform" },
+            { "ModifierManager.modCoinDisplay", "shopDisplay" },
+            { "ModifierManager.modCoinCostDisplay", "shopDisplay" },
+            { "ModifierManager.descriptionDisplay", "shopDisplay" },
+            { "ModifierManager.dongleGrid", "shopDisplay" },
+            { "ModifierManager.refundButton", "shopDisplay" },
         };
         // Components that the scene puts on the object of another field ("": the script's own object).
         static readonly Dictionary<string, string> SameObject = new Dictionary<string, string>
@@ -114,6 +129,7 @@ namespace Start
             { "StartStopButton.canvasGroup", "" },
             { "UIMenuButton.buttonComponent", "" },
             { "ContinueButtonManager.canvasGroup", "buttonComponent" },
+            { "ModifierManager.modShopCanvasGroup", "shopDisplay" },
             { "EndlessModeManager.endlessModeButtonStartMenu", "StartMenuUGUI.m_EndlessModeButton" },
             { "EndlessModeManager.endlessModeButtonPauseMenu", "PauseScreenUGui.m_EndlessModeButton" },
         };

@@ -64,6 +64,16 @@ namespace Tests
             Assert.Contains("Upgrade shop", game.Run("look"));
         }
 
+        [Fact]
+        public void ThreeEqualDiceFacesPayThreeCoinsAFace()
+        {
+            using var game = Resume(Fight(), seed: 45);
+            for (int i = 0; i < 8 && !game.Run("look").Contains("[text] Triple 6!"); i++) game.Run("press StartStopButton", "wait 1");
+            Assert.Equal(0, Coins);
+            game.Run("wait 2");
+            Assert.Equal(18, Coins);
+        }
+
         static JsonElement SaveFile(Harness game, string folder, string pattern) =>
             JsonDocument.Parse(File.ReadAllText(Directory.GetFiles(Path.Combine(game.SaveFolder, folder), pattern).Single())).RootElement;
 
@@ -143,6 +153,43 @@ namespace Tests
             Assert.NotEqual(GameState.LevelSelect, game.State);
         }
 
+        /// <summary>
+        /// Starts the game again on what the last one saved, and resumes the run.
+        /// </summary>
+        static Harness Restart(Harness game)
+        {
+            game.Dispose();
+            var again = new Harness(2, game.SaveFolder);
+            again.Run("wait 8", "interact", "wait 3", "press m_ContinueButton", "wait 1");
+            return again;
+        }
+
+        [Fact]
+        public void ShopOffersAreSavedOnEnteringAndComeBackAfterARestart()
+        {
+            var game = Resume(Fight(), coins: 5, seed: 2);
+            SpinUntil(game, GameState.UpgradeShop);
+            var offers = Main.UpgradeShopManager.OptionsSlotSymbols.Select(o => o.SlotSymbol.UniqueID).ToList();
+            Assert.Equal(offers, SaveFile(game, "Save", "saveFile0.save").GetProperty("savedGameSession").GetProperty("optionsSlotSymbolsGUIDs").EnumerateArray().Select(g => g.GetString()));
+            using var again = Restart(game);
+            Assert.Equal(GameState.UpgradeShop, again.State);
+            Assert.Equal(offers, Main.UpgradeShopManager.OptionsSlotSymbols.Select(o => o.SlotSymbol.UniqueID));
+        }
+
+        [Fact]
+        public void RestartOnTheMapAfterAFinishedLevelResumesAtItsShopNotAFight()
+        {
+            var game = Resume(Fight(encounterGlobal: 1, queue: new int[0]), coins: 5, seed: 2);
+            SpinUntil(game, GameState.UpgradeShop);
+            game.Run("wait 1", "press buttonComponent 1", "wait 2");
+            Assert.Equal(GameState.LevelSelect, game.State);
+            using var again = Restart(game);
+            Assert.Equal(GameState.UpgradeShop, again.State);
+            Assert.True(Main.BalancingConfig.Levels[1].unlocked);
+            again.Run("press buttonComponent 1", "wait 2");
+            Assert.Equal(GameState.LevelSelect, again.State);
+        }
+
         [Fact]
         public void BeatingTheFinalBossWinsTheGameAndEndsTheRun()
         {
@@ -190,6 +237,7 @@ namespace Tests
             game.Run("press buttonComponent 1", "wait 6");
             Assert.Equal(GameState.Spinning, game.State);
             Assert.Equal("ArenaBrute", Main.EncounterManager.CurrentEncounter.name.Replace("(Clone)", ""));
+            Assert.Contains("[text] 01", game.Run("look").Split('\n')); // the first arena fight's counter
             SpinUntil(game, GameState.EncounterAttack);
             game.Run("wait 1");
             int damage = Main.EndlessModeManager.CurrentDamageCached;
