@@ -7,8 +7,6 @@ namespace Steamworks
     public static class SteamUserStats
     {
         internal static readonly HashSet<string> UnlockedAchievements = new HashSet<string>();
-        // The process's standard output, which the game's console does not take over.
-        internal static readonly System.IO.TextWriter Overlay = new System.IO.StreamWriter(System.Console.OpenStandardOutput()) { AutoFlush = true };
 
         static SteamUserStats()
         {

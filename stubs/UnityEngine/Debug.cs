@@ -16,7 +16,7 @@ namespace UnityEngine
     public static class Debug
     {
         // The process's standard output, whatever Console.Out is pointed at later.
-        private static readonly System.IO.TextWriter s_Output = new System.IO.StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true };
+        internal static readonly System.IO.TextWriter s_Output = new System.IO.StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true };
 
         public static void Log(object message) => Write(message, LogType.Log);
         public static void Log(object message, Object context) => Write(message, LogType.Log);

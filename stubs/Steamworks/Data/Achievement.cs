@@ -15,7 +15,7 @@ namespace Steamworks.Data
         {
             if (Identifier == null) return false;
             // Steam's overlay announces a newly unlocked achievement; here one line on standard output.
-            if (SteamUserStats.UnlockedAchievements.Add(Identifier)) SteamUserStats.Overlay.WriteLine("Achievement unlocked: " + Identifier);
+            if (SteamUserStats.UnlockedAchievements.Add(Identifier)) UnityEngine.Debug.s_Output.WriteLine("Achievement unlocked: " + Identifier);
             return true;
         }
 
