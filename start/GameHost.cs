@@ -179,6 +179,7 @@ namespace Start
         public string Look()
         {
             var sb = new StringBuilder();
+            var cameraForward = Camera.main.transform.forward;
             foreach (var go in Visible())
             {
                 foreach (var c in go.GetComponents<Component>())
@@ -207,7 +208,7 @@ namespace Start
                             sb.AppendLine($"[image] {(image.sprite != null ? image.sprite.name : go.name)}");
                             break;
                         // A wheel's window shows the face of its drum that is turned to the camera.
-                        case SpriteRenderer sprite when sprite.enabled && sprite.sprite != null && Vector3.Dot(go.transform.forward, Camera.main.transform.forward) > 0.75f:
+                        case SpriteRenderer sprite when sprite.enabled && sprite.sprite != null && Vector3.Dot(go.transform.forward, cameraForward) > 0.75f:
                             sb.AppendLine($"[image] {sprite.sprite.name}");
                             break;
                     }
@@ -216,7 +217,9 @@ namespace Start
             return sb.ToString();
         }
 
-        static string Disabled(Selectable control) => control.IsInteractable() && Usable(control.gameObject) ? "" : " (disabled)";
+        static bool Interactable(Selectable control) => control.IsInteractable() && Usable(control.gameObject);
+
+        static string Disabled(Selectable control) => Interactable(control) ? "" : " (disabled)";
 
         public List<Button> Buttons(string name) => Visible()
             .SelectMany(go => go.GetComponents<Button>())
@@ -236,7 +239,7 @@ namespace Start
             var buttons = Buttons(name);
             if (buttons.Count < n) return $"no button '{name}' #{n}\n";
             var target = buttons[n - 1];
-            if (!target.IsInteractable() || !Usable(target.gameObject)) return $"button '{name}' is not interactable\n";
+            if (!Interactable(target)) return $"button '{name}' is not interactable\n";
             var go = target.gameObject;
             var data = new PointerEventData(EventSystem.current);
             if (pointed != go)
@@ -267,7 +270,7 @@ namespace Start
             var control = Visible().SelectMany(go => go.GetComponents<Selectable>())
                 .FirstOrDefault(c => c is Slider or Toggle or TMP_Dropdown && string.Equals(c.gameObject.name, name, StringComparison.OrdinalIgnoreCase));
             if (control == null) return $"no control '{name}'\n";
-            if (Disabled(control) != "") return $"control '{name}' is not interactable\n";
+            if (!Interactable(control)) return $"control '{name}' is not interactable\n";
             switch (control)
             {
                 case Slider slider when float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float number):
