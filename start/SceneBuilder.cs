@@ -119,6 +119,19 @@ namespace Start
             { "ModifierManager.descriptionDisplay", "shopDisplay" },
             { "ModifierManager.dongleGrid", "shopDisplay" },
             { "ModifierManager.refundButton", "shopDisplay" },
+            // Each settings control under its tab's content, which the tab toggles show one at a time.
+            { "SettingsMenuUGUI.languageDropdown", "tabContentGame" }, { "SettingsMenuUGUI.toggleShowTutorialsAgain", "tabContentGame" },
+            { "SettingsMenuUGUI.buttonResetSettings", "tabContentGame" }, { "SettingsMenuUGUI.buttonDeleteProgress", "tabContentGame" },
+            { "SettingsMenuUGUI.qualityDropdown", "tabContentVideo" }, { "SettingsMenuUGUI.toggleCameraMotion", "tabContentVideo" },
+            { "SettingsMenuUGUI.sliderScreenshake", "tabContentVideo" }, { "SettingsMenuUGUI.sliderVolumeMusic", "tabContentAudio" },
+            { "SettingsMenuUGUI.sliderVolumeSFX", "tabContentAudio" }, { "SettingsMenuUGUI.sliderVolumeAmbience", "tabContentAudio" },
+            { "SettingsMenuUGUI.buttonOpenLogLocation", "tabContentDebug" },
+            // Buttons that the code shows and hides through their parent.
+            { "SkillCheckManager.skillCheckButtonComponent", "skillCheckButtonParent" },
+            { "SpinnerWheel.nudgeButtonUp", "nudgeModeCanvasGroup" }, { "SpinnerWheel.nudgeButtonDown", "nudgeModeCanvasGroup" },
+            { "SpinnerWheel.currentNudgesDisplay", "nudgeModeCanvasGroup" },
+            { "SpinnerWheelManager.slotsInventoryLayoutGroup", "slotsInventoryParent" },
+            { "ContinueButtonManager.buttonComponent", "animationParent" },
         };
         // Components that the scene puts on the object of another field ("": the script's own object).
         static readonly Dictionary<string, string> SameObject = new Dictionary<string, string>
@@ -130,6 +143,7 @@ namespace Start
             { "UIMenuButton.buttonComponent", "" },
             { "ContinueButtonManager.canvasGroup", "buttonComponent" },
             { "ModifierManager.modShopCanvasGroup", "shopDisplay" },
+            { "SpinnerWheelManager.slotsInventoryCanvasGroup", "slotsInventoryParent" },
             { "EndlessModeManager.endlessModeButtonStartMenu", "StartMenuUGUI.m_EndlessModeButton" },
             { "EndlessModeManager.endlessModeButtonPauseMenu", "PauseScreenUGui.m_EndlessModeButton" },
         };

@@ -108,9 +108,14 @@ namespace Tests
         public void SettingsControlsAreKeptAfterRestartAndResetRestoresThem()
         {
             var game = Started();
-            game.Run("press m_SettingsButton", "wait 1", "set qualityDropdown Low", "set sliderVolumeMusic 0.2", "set sliderVolumeSFX 0.3",
-                "set sliderVolumeAmbience 0.4", "set sliderScreenshake 0.5", "set toggleCameraMotion off", "set toggleShowTutorialsAgain on");
-            Assert.Contains("[dropdown] qualityDropdown \"Low\"", game.Run("look"));
+            game.Run("press m_SettingsButton", "wait 1");
+            Assert.Contains("no control 'sliderVolumeMusic'", game.Run("set sliderVolumeMusic 0.2")); // the Audio tab is hidden
+            game.Run("set toggleShowTutorialsAgain on", "set tabButtonVideo on", "set qualityDropdown Low", "set sliderScreenshake 0.5", "set toggleCameraMotion off",
+                "set tabButtonAudio on", "set sliderVolumeMusic 0.2", "set sliderVolumeSFX 0.3", "set sliderVolumeAmbience 0.4");
+            var shown = game.Run("look");
+            Assert.Contains("[slider] sliderVolumeMusic 0.2", shown);
+            Assert.DoesNotContain("qualityDropdown", shown);
+            Assert.DoesNotContain("toggleShowTutorialsAgain", shown);
             game.Run("cancel", "wait 1");
             game.Dispose();
 
@@ -121,12 +126,13 @@ namespace Tests
             RuntimeManager.GetBus("bus:/SFX").getVolume(out float sfx);
             Assert.Equal(0.3f, sfx);
             again.Run("press m_SettingsButton", "wait 1");
-            var look = again.Run("look");
+            Assert.Contains("[toggle] toggleShowTutorialsAgain on", again.Run("look"));
+            var look = again.Run("set tabButtonVideo on", "look");
             Assert.Contains("[dropdown] qualityDropdown \"Low\"", look);
-            Assert.Contains("[slider] sliderVolumeMusic 0.2", look);
             Assert.Contains("[toggle] toggleCameraMotion off", look);
+            Assert.Contains("[slider] sliderVolumeMusic 0.2", again.Run("set tabButtonAudio on", "look"));
 
-            again.Run("press buttonResetSettings", "wait 1");
+            again.Run("set tabButtonGame on", "press buttonResetSettings", "wait 1", "set tabButtonVideo on");
             settings = Main.SettingsManager.Settings;
             Assert.Equal((0, 0.7f, 0.7f, 0.7f, 1f, true, false), (settings.qualityLevel, settings.volumeMusic, settings.volumeSFX, settings.volumeAmbience, settings.screenshakeIntensity, settings.cameraMotion, settings.showTutorialsAgain));
             Assert.Contains("[dropdown] qualityDropdown \"High\"", again.Run("look"));
@@ -164,7 +170,7 @@ namespace Tests
             var game = Started();
             var look = game.Run("press m_SettingsButton", "wait 1", "set languageDropdown Deutsch", "look");
             Assert.Contains("[dropdown] languageDropdown \"Deutsch\"", look);
-            Assert.Contains("[text] Hoch", look);
+            Assert.Contains("[text] Hoch", game.Run("set tabButtonVideo on", "look"));
             game.Run("cancel", "wait 1");
             game.Dispose();
 

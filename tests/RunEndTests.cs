@@ -276,7 +276,7 @@ namespace Tests
             Assert.NotEqual(before, Main.UpgradeShopManager.OptionsSlotSymbols.Select(o => o.SlotSymbol).ToList());
             Assert.Contains("button 'optionPrefab(Clone)' is not interactable", game.Run("press optionPrefab(Clone) 5"));
 
-            game.Run("press optionPrefab(Clone) 4", "wait 1", "press slotSymbolInventoryIconPrefab(Clone) 1", "wait 1");
+            game.Run("press optionPrefab(Clone) 4", "wait 1", "submit", "wait 1"); // the remove card focuses the first symbol
             Assert.Equal(2, Coins); // 3 paid, half the sword's price refunded
             Assert.Equal(4, symbols.Count);
             Assert.DoesNotContain(symbols, s => s.UniqueID == "symbol-sword");
