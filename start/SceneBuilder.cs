@@ -302,7 +302,7 @@ namespace Start
             component.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(component, null);
 
         // "Type.field": that field of another script of the scene, which is wired first.
-        Component OtherField(string path)
+        public Component OtherField(string path)
         {
             var parts = path.Split('.');
             var owner = singletons[GameAssembly.GetType(parts[0])];
