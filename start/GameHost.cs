@@ -23,6 +23,11 @@ namespace Start
         GameObject pointed;
         public bool Quit => EngineHost.QuitRequested;
 
+        // Windows' file explorer is the stand-in stubs/explorer.exe, built beside the start; the
+        // game starts it by its bare name, which Process.Start looks for on PATH.
+        static GameHost() => Environment.SetEnvironmentVariable("PATH",
+            AppContext.BaseDirectory + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+
         public static string FindDataPath()
         {
             string env = Environment.GetEnvironmentVariable("GAME_DATA_PATH");

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Start;
 using UnityEngine;
@@ -33,6 +34,25 @@ namespace Tests
         {
             string output = "";
             foreach (var command in commands) output = Host.Run(command);
+            return output;
+        }
+
+        /// <summary>
+        /// Runs the built start in its own process, as the player does, in a fresh persistent-data
+        /// folder, from the folder that holds the data, with the commands on its standard input;
+        /// returns all that it and the programs it starts printed.
+        /// </summary>
+        public static string Play(out string saveFolder, params string[] commands)
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Start.dll"))
+                { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = Path.GetDirectoryName(Application.dataPath) };
+            saveFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            start.Environment["PERSISTENT_DATA_PATH"] = saveFolder;
+            using var process = Process.Start(start);
+            process.StandardInput.Write(string.Join("\n", commands) + "\n");
+            process.StandardInput.Close();
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
             return output;
         }
 

@@ -165,6 +165,15 @@ namespace Tests
         }
 
         [Fact]
+        public void OpenLogLocationShowsThePlayerLogOfThisRunInItsFolder()
+        {
+            string shown = Harness.Play(out string folder, "wait 8", "interact", "wait 3", "press m_SettingsButton", "wait 1",
+                "set tabButtonDebug on", "press buttonOpenLogLocation", "wait 0.5");
+            Assert.Contains("Explorer: " + folder + "\nSelected: Player.log\n", shown);
+            Assert.Contains("Settings Saved to " + Path.Combine(folder, "settings.settings"), File.ReadAllText(Path.Combine(folder, "Player.log")));
+        }
+
+        [Fact]
         public void ChosenLanguageTurnsTheTextsAndIsKeptAfterRestart()
         {
             var game = Started();

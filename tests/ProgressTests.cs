@@ -87,9 +87,12 @@ namespace Tests
 
             game.Run("keys CONSOLE", "wait 0.5");
             Assert.Contains("Cheats enabled, you little sneak.", game.Run("look"));
-            game.Run("keys STATS", "wait 0.5");
-            Assert.Contains("explorer.exe", game.Run("look"));
-            Assert.Equal(GameState.NoGameSession, game.State);
+
+            // The new game writes the run's analysis; STATS opens its folder in Windows' file explorer.
+            string stats = Harness.Play(out string folder, "wait 8", "interact", "wait 3", "press m_NewGameButton", "wait 3", "keys STATS", "wait 0.5");
+            Assert.Contains("Explorer: " + Path.Combine(folder, "Analysis"), stats);
+            string analysis = Directory.GetFiles(Path.Combine(folder, "Analysis"), "runAnalysis_*.json").Single();
+            Assert.Contains("  " + Path.GetFileName(analysis), stats);
         }
 
         [Fact]

@@ -22,7 +22,8 @@ namespace UnityEngine
         public static string version => "1.0";
         public static string companyName => "DefaultCompany";
         public static string productName => "Game";
-        public static string consoleLogPath => "";
+        // The player log, as Unity's Linux player keeps it: Player.log in the persistent data folder.
+        public static string consoleLogPath => Path.Combine(persistentDataPath, "Player.log");
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
 

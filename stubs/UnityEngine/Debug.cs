@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug and LogType: logs go to standard output and Application.logMessageReceived (Unity engine, UnityEngine.CoreModule).
+// Stand-in for UnityEngine.Debug and LogType: logs go to standard output, the player log and Application.logMessageReceived (Unity engine, UnityEngine.CoreModule).
 using System;
 using System.Diagnostics;
 
@@ -17,6 +17,8 @@ namespace UnityEngine
     {
         // The process's standard output, whatever Console.Out is pointed at later.
         internal static readonly System.IO.TextWriter s_Output = new System.IO.StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true };
+        // The player log at Application.consoleLogPath, started afresh at each launch (EngineHost.Reset).
+        private static System.IO.StreamWriter s_PlayerLog;
 
         public static void Log(object message) => Write(message, LogType.Log);
         public static void Log(object message, Object context) => Write(message, LogType.Log);
@@ -33,6 +35,12 @@ namespace UnityEngine
             Emit(condition, exception?.StackTrace ?? "", LogType.Exception);
         }
 
+        internal static void StartPlayerLog()
+        {
+            s_PlayerLog?.Dispose();
+            s_PlayerLog = new System.IO.StreamWriter(Application.consoleLogPath, false) { AutoFlush = true };
+        }
+
         private static void Write(object message, LogType type)
         {
             string condition = message?.ToString() ?? "Null";
@@ -43,6 +51,7 @@ namespace UnityEngine
         private static void Emit(string condition, string stackTrace, LogType type)
         {
             s_Output.WriteLine(condition);
+            s_PlayerLog?.WriteLine(condition);
             Application.RaiseLog(condition, stackTrace, type);
         }
     }

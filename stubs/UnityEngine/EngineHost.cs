@@ -55,6 +55,7 @@ namespace UnityEngine
             Coroutine.Clear();
             Time.Clear();
             QuitRequested = false;
+            Debug.StartPlayerLog();
             Raise(Resetting);
         }
 
