@@ -65,7 +65,7 @@ namespace Tests
         /// </summary>
         static Harness Resume(int seed, string symbols, string save = "", float maxHealth = 100, string session = "")
         {
-            string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            string folder = Harness.NewSaveFolder();
             Directory.CreateDirectory(Path.Combine(folder, "Save"));
             var ids = symbols.Split(' ');
             File.WriteAllText(Path.Combine(folder, "Save", "saveFile0.save"), "{\"saveGameVersion\":1.1,\"unlockLevelsIndices\":[0]," + save + "\"savedGameSession\":{"
@@ -95,7 +95,7 @@ namespace Tests
         [Fact]
         public void NewGameResetsTheRunAndSavesAFreshSession()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            string folder = Harness.NewSaveFolder();
             Directory.CreateDirectory(Path.Combine(folder, "Save"));
             string coins = string.Join(",", Enumerable.Repeat("{\"x\":0,\"y\":0,\"z\":0}", 5));
             File.WriteAllText(Path.Combine(folder, "Save", "saveFile0.save"), "{\"saveGameVersion\":1.1,\"unlockLevelsIndices\":[0],\"savedGameSession\":{"

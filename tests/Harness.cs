@@ -20,7 +20,7 @@ namespace Tests
         public Harness(int seed = 1, string saveFolder = null, [System.Runtime.CompilerServices.CallerFilePath] string source = "")
         {
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetDirectoryName(source), "..", "data"));
-            SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            SaveFolder = saveFolder ?? NewSaveFolder();
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveFolder);
             UnityEngine.Random.InitState(seed);
             Host = new GameHost().Start();
@@ -38,6 +38,11 @@ namespace Tests
         }
 
         /// <summary>
+        /// A fresh persistent-data folder, not made yet.
+        /// </summary>
+        public static string NewSaveFolder() => Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+        /// <summary>
         /// Runs the built start in its own process, as the player does, in a fresh persistent-data
         /// folder, from the folder that holds the data, with the commands on its standard input;
         /// returns all that it and the programs it starts printed.
@@ -46,7 +51,7 @@ namespace Tests
         {
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Start.dll"))
                 { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = Path.GetDirectoryName(Application.dataPath) };
-            saveFolder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            saveFolder = NewSaveFolder();
             start.Environment["PERSISTENT_DATA_PATH"] = saveFolder;
             using var process = Process.Start(start);
             process.StandardInput.Write(string.Join("\n", commands) + "\n");

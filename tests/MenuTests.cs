@@ -62,7 +62,7 @@ namespace Tests
         /// </summary>
         static string SavedChips(int chips)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"));
+            string folder = Harness.NewSaveFolder();
             Directory.CreateDirectory(Path.Combine(folder, "Save"));
             File.WriteAllText(Path.Combine(folder, "Save", "saveFile0.save"), "{\"saveGameVersion\":1.1,\"totalGems\":" + chips + "}");
             return folder;

@@ -14,7 +14,7 @@ namespace Tests
         /// </summary>
         static string Saved(string json)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            string folder = Harness.NewSaveFolder();
             Directory.CreateDirectory(Path.Combine(folder, "Save"));
             File.WriteAllText(Path.Combine(folder, "Save", "saveFile0.save"), json);
             return folder;

@@ -14,7 +14,7 @@ namespace Tests
         /// </summary>
         static Harness Resume(object session, bool canBuyPowerUps = false, int coins = 0, int seed = 1)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            string folder = Harness.NewSaveFolder();
             Directory.CreateDirectory(Path.Combine(folder, "Save"));
             Directory.CreateDirectory(Path.Combine(folder, "Progress"));
             var zero = new { x = 0, y = 0, z = 0 };
@@ -221,7 +221,7 @@ namespace Tests
         [Fact]
         public void EndlessOnceUnlockedRunsTheArenaFromEquipmentAndTheStartShopAndScoresItsDamage()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            string folder = Harness.NewSaveFolder();
             Directory.CreateDirectory(Path.Combine(folder, "Save"));
             File.WriteAllText(Path.Combine(folder, "Save", "saveFile0.save"), "{\"saveGameVersion\":1.1,\"arenaModeUnlocked\":1,\"unlockLevelsIndices\":[0]}");
             using var game = new Harness(2, folder);
