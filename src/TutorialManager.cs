@@ -215,7 +215,7 @@ public class TutorialManager : MonoBehaviour
 
     void HandleExecutingSlotsExit()
     {
-        if (!tutorialNotesFirstSpinDone)
+        if (!tutorialNotesFirstSpinDone || !tutorialNotesSecondSpinDone || !tutorialNotesThirdSpinDone)
         {
             // Any one of these conditions counts as the round being over, so all three spin note
             // groups are closed together. The threshold of 5 attacks is a fixed value here.
@@ -233,9 +233,9 @@ public class TutorialManager : MonoBehaviour
 
     private void HandleEncounterDefeatEnter()
     {
-        // This is gated on the first-spin flag only. Once the first-spin group is done, the second
-        // and third groups are not closed from here.
-        if (!tutorialNotesFirstSpinDone)
+        // Runs until all three spin groups are done, so the second and third groups, shown on later
+        // turns, still close after the first-spin group has.
+        if (!tutorialNotesFirstSpinDone || !tutorialNotesSecondSpinDone || !tutorialNotesThirdSpinDone)
         {
             CloseTutorialNotesFirstSpin();
             CloseTutorialNotesSecondSpin();

@@ -63,7 +63,7 @@ namespace Tests
         /// <summary>
         /// Starts the game on a save whose run is in progress at the Bandit Chief, and resumes it.
         /// </summary>
-        static Harness Resume(int seed, string symbols, string save = "", float maxHealth = 100, string session = "")
+        internal static Harness Resume(int seed, string symbols, string save = "", float maxHealth = 100, string session = "")
         {
             string folder = Harness.NewSaveFolder();
             Directory.CreateDirectory(Path.Combine(folder, "Save"));
@@ -79,7 +79,7 @@ namespace Tests
         /// <summary>
         /// Stops the three wheels and lets the turn play out.
         /// </summary>
-        static void Spin(Harness game) => game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 10");
+        internal static void Spin(Harness game) => game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 10");
 
         [Fact]
         public void InputDuringTheSplashFinishesItsText()

@@ -223,7 +223,7 @@ namespace Tests
             Assert.Contains("tutorial-first-spin", File.ReadAllText(progress));
             game.Dispose();
 
-            using var again = Started(game.SaveFolder);
+            var again = Started(game.SaveFolder);
             ToEquipment(again);
             Assert.Equal(GameState.EquipmentSelect, again.State);
             Assert.DoesNotContain("Pick up to three symbols.", again.Run("look"));
@@ -232,6 +232,18 @@ namespace Tests
             again.Run("menu", "wait 1", "press m_SettingsButton", "wait 1", "set toggleShowTutorialsAgain on", "cancel", "wait 1");
             ToEquipment(again, confirm: true);
             Assert.Contains("Pick up to three symbols.", again.Run("look"));
+            again.Dispose();
+
+            // The first encounter falls in the first spin, the next in the third: the second and third spins' notes close with it.
+            using var swords = CampaignTests.Resume(1, string.Join(" ", Enumerable.Repeat("sword", 8)));
+            CampaignTests.Spin(swords);
+            Press<ContinueButtonManager>(swords);
+            swords.Run("wait 5");
+            CampaignTests.Spin(swords);
+            Assert.Contains("hit critically", swords.Run("look"));
+            CampaignTests.Spin(swords);
+            Assert.Equal(GameState.UpgradeShop, swords.State);
+            Assert.DoesNotContain("hit critically", swords.Run("look"));
         }
     
         [Fact]
