@@ -99,10 +99,9 @@ public class InputManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Handlers are detached here and not in OnDisable, so a disable and re-enable attaches them a
-    /// second time and each press then fires twice.
+    /// Handlers are detached on every disable, so a re-enable attaches them only once again.
     /// </summary>
-    private void OnDestroy()
+    private void OnDisable()
     {
         if (interactAction != null)
         {
