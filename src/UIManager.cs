@@ -161,7 +161,7 @@ public class UIManager : MonoBehaviour
         if (current != currentSelection)
         {
             currentSelection = current;
-            Debug.Log(currentSelection, EventSystem.current.currentSelectedGameObject);
+            Debug.Log(currentSelection, EventSystem.current?.currentSelectedGameObject);
         }
     }
 
@@ -435,8 +435,8 @@ public class UIManager : MonoBehaviour
 
         safetyDialogueMessage.text = message;
 
-        // Throws if nothing is selected when the dialogue opens.
-        selectedBeforeSafetyDialogue = EventSystem.current.currentSelectedGameObject.GetComponent<Selectable>();
+        // Nothing selected when the dialogue opens leaves nothing to restore when it closes.
+        selectedBeforeSafetyDialogue = EventSystem.current.currentSelectedGameObject?.GetComponent<Selectable>();
         safetyDialogueCancelButton.Select();
 
         // Old listeners are removed so a reused dialogue never runs an earlier confirmAction.
