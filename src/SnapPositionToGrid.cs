@@ -34,9 +34,9 @@ public class SnapPositionToGrid : MonoBehaviour
     void Update()
     {
         Vector3 pos = transformToFollow.position;
-        // Shift by gridOffset, round, then shift back, so grid points sit at the offset. With step
+        // Shift by -gridOffset, round, then shift back, so grid points sit at the offset. With step
         // 0.5 and offset 0, x 1.3 snaps to 1.5.
-        pos += gridOffset;
+        pos -= gridOffset;
         // A zero or negative step leaves that axis unsnapped and avoids dividing by zero.
         if(gridStepSize.x > 0)
         {
@@ -50,7 +50,9 @@ public class SnapPositionToGrid : MonoBehaviour
         {
             pos.z = Mathf.Round(pos.z / gridStepSize.z) * gridStepSize.z;
         }
-        pos -= gridOffset;
+        pos += gridOffset;
+        // The object keeps its initial offset from the snapped target on the axes that keep it.
+        pos += initialOffset;
         // Constant axes override the snapped values.
         pos = new Vector3(
             constantPositionX ? constPosX : pos.x,
