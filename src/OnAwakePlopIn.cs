@@ -36,6 +36,6 @@ public class OnAwakePlopIn : MonoBehaviour
         // The drop begins moveDelay seconds in, overlapping the scale; the defaults give a 0.8
         // second sequence.
         mySequence.Append(animationTarget.DOScale(1, scaleInDuration).SetEase(scaleEase)).
-            Insert(moveDelay, animationTarget.DOLocalMoveY(initialY, moveDuration).SetEase(moveEase));
+            Insert(moveDelay, animationTarget.DOMoveY(initialY, moveDuration).SetEase(moveEase));
     }
 }
