@@ -48,7 +48,8 @@ public class FollowRectTransformSize : MonoBehaviour
 
     /// <summary>
     /// Runs every frame, in edit mode too because of ExecuteAlways. Axes that are not followed keep
-    /// their current sizeDelta, and sizeOffset is added only to followed axes.
+    /// their current sizeDelta, and sizeOffset is added only to followed axes. sizeDelta is the size
+    /// beyond the span between the anchors (rect size less sizeDelta), so that span is taken off.
     /// </summary>
     private void UpdateSize()
     {
@@ -61,14 +62,14 @@ public class FollowRectTransformSize : MonoBehaviour
         if (followWidth)
         {
             float sourceWidth = GetTargetSize(0, widthMode);
-            newSize.x = sourceWidth + sizeOffset.x; // Plus user offset
+            newSize.x = sourceWidth + sizeOffset.x - (_rectTransform.rect.width - _rectTransform.sizeDelta.x); // Plus user offset, less the anchors' span
         }
 
         // Height
         if (followHeight)
         {
             float sourceHeight = GetTargetSize(1, heightMode);
-            newSize.y = sourceHeight + sizeOffset.y; // Plus user offset
+            newSize.y = sourceHeight + sizeOffset.y - (_rectTransform.rect.height - _rectTransform.sizeDelta.y); // Plus user offset, less the anchors' span
         }
 
         // Finally, set our rect size
