@@ -12,16 +12,14 @@ public class DecreaseEmissionOverTime : MonoBehaviour {
     private void Start() {
       // Needs a ParticleSystem on the same GameObject.
       particleSys = GetComponent<ParticleSystem>();
-      ParticleSystem.EmissionModule emissionModule = particleSys.emission;
-      emissionModule.rateOverTime = 0;
     }
 
     private void Update() {
       // EmissionModule is a struct handle, so writes through this local copy still reach the
       // particle system.
       ParticleSystem.EmissionModule emissionModule = particleSys.emission;
-      // Reads only the constant part of the rate curve.
-      emissionModule.rateOverTime = emissionModule.rateOverTime.constant - Time.deltaTime * decreasePerSec;
+      // Reads only the constant part of the rate curve, and stops at zero.
+      emissionModule.rateOverTime = Mathf.Max(0f, emissionModule.rateOverTime.constant - Time.deltaTime * decreasePerSec);
     }
 
     #endregion
