@@ -434,7 +434,7 @@ public class SaveGameManager : MonoBehaviour
 			var loadedSettings = JsonUtility.FromJson<Settings>(settingsContent);
 
 			#region Debug log area
-			if (debugPrints)
+			if (debugPrints && loadedSettings != null)
 			{
 				Debug.Log($"Resolution = {loadedSettings.resolution.width} x {loadedSettings.resolution.height}");
 			}
