@@ -35,12 +35,11 @@ public class AnimationTimer : MonoBehaviour
 
     private void CalculateTime01(float deltaTime)
     {
-        // offset01 is added once per frame, not multiplied by delta, so its effect depends on
-        // frame rate.
-        tempTime01 += deltaTime * varianceSpeed01 + offset01;
+        // offset01 is a fixed phase offset, added where the curve is sampled.
+        tempTime01 += deltaTime * varianceSpeed01;
         // The curve is sampled with a wrapping phase, so it should cover 0..1. Example: a curve
         // value of 0.5 with a range of (1,3) gives speed 2.
-        float variance = Mathf.Lerp(speedRange01.x, speedRange01.y, speedVarianceCurve01.Evaluate(tempTime01 % 1));
+        float variance = Mathf.Lerp(speedRange01.x, speedRange01.y, speedVarianceCurve01.Evaluate((tempTime01 + offset01) % 1));
         
         // Accumulating speed times delta, instead of multiplying total time by speed, keeps the
         // shader time continuous as the speed varies.
@@ -50,8 +49,8 @@ public class AnimationTimer : MonoBehaviour
     
     private void CalculateTime02(float deltaTime)
     {
-        tempTime02 += deltaTime * varianceSpeed02 + offset02;
-        float variance = Mathf.Lerp(speedRange02.x, speedRange02.y, speedVarianceCurve02.Evaluate(tempTime02 % 1));
+        tempTime02 += deltaTime * varianceSpeed02;
+        float variance = Mathf.Lerp(speedRange02.x, speedRange02.y, speedVarianceCurve02.Evaluate((tempTime02 + offset02) % 1));
         
         animationTime02 += deltaTime * variance;
         Shader.SetGlobalFloat("_AnimationTime02", animationTime02);

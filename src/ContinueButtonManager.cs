@@ -170,7 +170,7 @@ public class ContinueButtonManager : MonoBehaviour {
   /// sequence uses scaled time.
   /// </summary>
   public void BlinkButton(int blinks, float blinkDuration) {
-    DOTween.Kill(colorBlink);
+    colorBlink?.Kill();
     colorBlink = DOTween.Sequence();
     for (int i = 0; i < blinks; i++) {
       colorBlink.Append(buttonIcon.DOColor(blinkColor, blinkDuration / 2).SetEase(Ease.InSine));

@@ -30,9 +30,6 @@ public class FadeVertexColor : MonoBehaviour
         // objects sharing the mesh.
         mesh = meshFilter.mesh;
         originalColors = mesh.colors;
-        // Only the length of originalColors is used; when the mesh has no colours it is empty, so
-        // this writes nothing and the white array below sets the size.
-        UpdateColors(0); //Make sure we're starting from start color
 
         if (originalColors == null || originalColors.Length == 0)
         {
@@ -43,6 +40,9 @@ public class FadeVertexColor : MonoBehaviour
             }
             mesh.colors = originalColors;
         }
+        // Only the length of originalColors is used, so a mesh without colours gets the white
+        // array's size above first.
+        UpdateColors(0); //Make sure we're starting from start color
 
         DOTween.To(() => 0f, UpdateColors, 1f, fadeTime).SetEase(easeFunction).OnComplete(() =>
         {

@@ -23,6 +23,8 @@ public class InGameConsole : MonoBehaviour
     // Store the console output
     private StringBuilder consoleOutput = new StringBuilder();
     private StringWriter stringWriter;
+    // The standard-output writer that every disable restores, opened once.
+    private static TextWriter standardOutput;
     bool paused;
 
     [Header("Log Colors")]
@@ -73,7 +75,7 @@ public class InGameConsole : MonoBehaviour
         Application.logMessageReceived -= HandleLog;
 
         // Reset the console output to default
-        Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+        Console.SetOut(standardOutput ??= new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
 
         // Dispose the StringWriter
         if (stringWriter != null)

@@ -30,7 +30,7 @@ public class NPCAnimator : MonoBehaviour
     {
         // The animator parameter gets the full 3D speed, including vertical motion.
         animatorComponent.SetFloat(parameterName, speedSourceRigidbody.linearVelocity.magnitude * speedMultiplier);
-        Vector3 moveDir = speedSourceRigidbody.linearVelocity.normalized;
+        Vector3 moveDir = speedSourceRigidbody.linearVelocity;
         // Facing ignores vertical motion, so falling or jumping does not tilt the model.
         moveDir.y = 0;
         // Below 0.1 horizontal speed the rotation is kept, avoiding jitter when nearly still.
@@ -38,7 +38,7 @@ public class NPCAnimator : MonoBehaviour
         {
             Quaternion targetSideRotation = Quaternion.LookRotation(moveDir.normalized);
             Quaternion sideRotationNew = Quaternion.RotateTowards(rotationObject.rotation, targetSideRotation, rotateSpeed * Time.deltaTime);
-            rotationObject.localRotation = sideRotationNew;
+            rotationObject.rotation = sideRotationNew;
         }
     }
 }

@@ -34,10 +34,7 @@ public class PerformanceTest : MonoBehaviour
         }
 
         stopwatch.Stop();
-        // Skips the hours and minutes of the hh:mm:ss.fffffff TimeSpan text, and the dot inserted
-        // after the seconds digits gives a value like 00.0012345 labelled ms.
-        string regularTime = stopwatch.Elapsed.ToString().Substring(10);
-        regularTime = regularTime.Insert(2, ".");
+        string regularTime = stopwatch.Elapsed.TotalMilliseconds.ToString();
         UnityEngine.Debug.Log("Regular array time: " + regularTime + " ms");
 
         // Measure time for second method (NativeArray)
@@ -50,8 +47,7 @@ public class PerformanceTest : MonoBehaviour
         }
 
         stopwatch.Stop();
-        string nativeTime = stopwatch.Elapsed.ToString().Substring(10);
-        nativeTime = nativeTime.Insert(2, ".");
+        string nativeTime = stopwatch.Elapsed.TotalMilliseconds.ToString();
         UnityEngine.Debug.Log("NativeArray time: " + nativeTime + " ms");
 
         // Clean up NativeArray

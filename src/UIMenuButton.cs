@@ -9,9 +9,9 @@ using Febucci.UI;
 
 /// <summary>
 /// Feedback for one menu entry: highlight sound and small shake on select, click sound and larger
-/// shake on submit, and an optional typed tooltip while selected.
+/// shake on submit or pointer down, and an optional typed tooltip while selected.
 /// </summary>
-public class UIMenuButton : MonoBehaviour, ISelectHandler, ISubmitHandler, IDeselectHandler
+public class UIMenuButton : MonoBehaviour, ISelectHandler, ISubmitHandler, IDeselectHandler, IPointerDownHandler
 {
     [SerializeField] private TextMeshProUGUI buttonLabel;
     [SerializeField] private Image selectionLine;
@@ -52,10 +52,6 @@ public class UIMenuButton : MonoBehaviour, ISelectHandler, ISubmitHandler, IDese
         buttonComponent.onClick.AddListener(() => onClickActions?.Invoke());
     }
 
-    /// <summary>
-    /// Nothing in this class's interface list declares IPointerDownHandler, so this only runs if
-    /// something calls it directly.
-    /// </summary>
     public void OnPointerDown(PointerEventData eventData)
     {
         Main.AudioManager.PlayEvent(Main.AudioManager.uiClickA, this);

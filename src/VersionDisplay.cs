@@ -10,9 +10,9 @@ public class VersionDisplay : MonoBehaviour {
 
     #region Unity Lifecycle Methods
     private void Awake() {
-      // Both fields must be assigned. A missing versionText skips both, and only it is checked.
-      if (versionText == null) {
-        Debug.LogError("Please assign the versionText field in the inspector!");
+      // Both fields must be assigned; a missing one skips both.
+      if (versionText == null || versionTextSettings == null) {
+        Debug.LogError("Please assign the versionText and versionTextSettings fields in the inspector!");
         return;
       }
 
