@@ -12,6 +12,9 @@ public class DecreaseEmissionOverTime : MonoBehaviour {
     private void Start() {
       // Needs a ParticleSystem on the same GameObject.
       particleSys = GetComponent<ParticleSystem>();
+      // Starts from the configured rate, taken as its constant part as Update reads it.
+      ParticleSystem.EmissionModule emissionModule = particleSys.emission;
+      emissionModule.rateOverTime = emissionModule.rateOverTime.constant;
     }
 
     private void Update() {
