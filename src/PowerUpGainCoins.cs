@@ -35,9 +35,9 @@ public class PowerUpGainCoins : PowerUp
         }
         else
         {
-            // Integer Random.Range excludes the max, so 0 to 10 yields at most 9 before scaling,
-            // while the description shows 10.
-            coinsToSpawn = Mathf.CeilToInt(UnityEngine.Random.Range(minMaxCoinAmount.x, minMaxCoinAmount.y) * CurrentLevelMultiplier);    
+            // Integer Random.Range excludes its max, so the max is passed one higher: 0 to 10
+            // yields up to 10 before scaling, as the description shows.
+            coinsToSpawn = Mathf.CeilToInt(UnityEngine.Random.Range(minMaxCoinAmount.x, minMaxCoinAmount.y + 1) * CurrentLevelMultiplier);    
         }
         
         Main.UIFeedbackManager.SpawnCoins(coinsToSpawn, critical);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -267,6 +268,21 @@ namespace Tests
             Assert.Equal(GameState.UsePowerUps, game.State);
             Continue(game);
             Assert.Equal(GameState.EncounterAttack, game.State);
+        }
+
+        [Fact]
+        public void GainCoinsPowerUpPaysFromItsMinimumUpToItsMaximum()
+        {
+            using var game = Resume(1, "coin", session: "\"powerUpsInInventoryGUIDs\":[\"powerup-lucky-find\"],\"powerUpLevels\":[1],");
+            game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 4");
+            var gains = new List<int>();
+            for (int i = 0; i < 12; i++)
+            {
+                int coins = Main.PlayerInventory.TotalCoins;
+                game.Run("press powerUpButtonPrefab(Clone)", "wait 0.5");
+                gains.Add(Main.PlayerInventory.TotalCoins - coins + 1); // a use costs 1
+            }
+            Assert.Equal((1, 6), (gains.Min(), gains.Where(g => g != 10).Max())); // 1 to 6 coins, or the critical 10
         }
 
         [Fact]
