@@ -221,7 +221,8 @@ public class EndlessModeManager : MonoBehaviour
 
     void ResetDamageDisplay()
     {
-        tickTween?.Kill();
+        // Completing the tween runs its OnComplete, which stops the tick-up and flame loops.
+        tickTween?.Kill(true);
         currentDamageDisplayed = 0;
         currentDamageCached = 0;
         damageForSaveGame = 0;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using FMODUnity;
 using Xunit;
 
 namespace Tests
@@ -244,6 +245,15 @@ namespace Tests
             Assert.True(damage > 0);
             Assert.Equal(damage, Main.ScoreManager.CurrentScore);
             Assert.Contains("[text] " + damage.ToString().PadLeft(6, '0'), game.Run("look"));
+
+            // A new game started while the counter still ticks up after a hit stops its looping sounds.
+            SpinUntil(game, GameState.UpgradeShop);
+            game.Run("press buttonComponent 1", "wait 6");
+            for (int i = 0; i < 100 && Main.EndlessModeManager.CurrentDamageCached == damage; i++) game.Run("press StartStopButton", "wait 0.1");
+            game.Run("menu", "wait 0.5", "press m_NewGameButton", "press safetyDialogueConfirmButton", "wait 1");
+            RuntimeManager.StudioSystem.getEventByID(Main.AudioManager.arenaDamageCounterTickUp.Guid, out var tickUp);
+            tickUp.getInstanceList(out var playing);
+            Assert.Empty(playing);
         }
 
         [Fact]
