@@ -218,19 +218,25 @@ public class AttackManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Multiplies the strength already gathered and raises the multiplier for later damage; a 2x
-    /// then a 1.5x leaves the multiplier at 2.5 by addition, not 3.
+    /// Multiplies the strength already gathered and, when applyToDamageAfterThis is set, raises the
+    /// multiplier for later damage; a 2x then a 1.5x leaves the multiplier at 2.5 by addition, not 3.
     /// </summary>
     public void AddMultiplier(float multiplierPhyiscal = 1, float multiplierMagical = 1, bool applyToDamageAfterThis = false)
     {
         PunchScaleDisplay();
         currentStrengthPhysical *= multiplierPhyiscal;
         currentStrengthMagical *= multiplierMagical;
-        currentMultiplierPhysical += multiplierPhyiscal - 1;
-        currentMultiplierMagical += multiplierMagical - 1;
+        if (applyToDamageAfterThis)
+        {
+            currentMultiplierPhysical += multiplierPhyiscal - 1;
+            currentMultiplierMagical += multiplierMagical - 1;
+        }
 
         BlinkText(attackDisplayPhysical, ref physicalTextBlinkSequence);
         BlinkText(attackDisplayMagical, ref magicalTextBlinkSequence);
+
+        attackDisplayPhysical.SetText(Mathf.FloorToInt(currentStrengthPhysical).ToString());
+        attackDisplayMagical.SetText(Mathf.FloorToInt(currentStrengthMagical).ToString());
 
         if (useAttackPhase)
         {
