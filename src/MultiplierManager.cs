@@ -258,12 +258,12 @@ public class MultiplierManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The per-damage rate adds up, but the cap is replaced by the latest call's value.
+    /// The per-damage rate and the cap both add up.
     /// </summary>
     public void AddToCoinsPerDamageDealt(float value, int maxCoins)
     {
         coinsPerDamageDealt += value;
-        currentMaxCoinsFromDamage = maxCoins;
+        currentMaxCoinsFromDamage += maxCoins;
     }
 
     public void AddToAdditionalWheelsToUnlock(int value)

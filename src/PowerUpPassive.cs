@@ -229,14 +229,14 @@ public class PowerUpPassive : PowerUp
 			case Type.Bounty:
 			{
 				desc = Main.LocalizationManager.powerUpPassiveBounty.GetLocalizedString();
-				// Shows damage needed per coin: coinsPerDamage 0.1 gives ceil(10) = 10, times the
-				// level.
-				float coins = Mathf.Ceil(1f / coinsPerDamage) * Mathf.Max(1, CurrentLevel);
+				// Shows damage needed per coin at the rate OnLevelUp grants: coinsPerDamage 0.1 gives
+				// ceil(10) = 10, and each later level adds addCoinsPerLevel to the rate.
+				float coins = Mathf.Ceil(1f / (coinsPerDamage + addCoinsPerLevel * (Mathf.Max(1, CurrentLevel) - 1)));
 				desc = desc.Replace("{value}", $"<color=#{Main.UIManager.TextColorPrice}>{effectPrefix}{coins}</color>");
 				int max = maxCoins;
-				// The cap shown is maxCoins plus one increment per level, e.g. 1 + 1 * 2 = 3 at
-				// level 2.
-				max += incrMaxCoinsPerLevel * Mathf.Max(1, CurrentLevel);
+				// The cap shown is maxCoins plus one increment per level after the first, e.g.
+				// 1 + 1 * 1 = 2 at level 2.
+				max += incrMaxCoinsPerLevel * (Mathf.Max(1, CurrentLevel) - 1);
 
 				desc = desc.Replace("{max}", $"<color=#{Main.UIManager.TextColorPrice}>{max}</color>");
 				break;
