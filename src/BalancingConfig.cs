@@ -271,22 +271,20 @@ public class BalancingConfig : ScriptableObject
         {
             foreach (var modifier in modifiers)
             {
-                // The else-if chain changes at most one cost level per modifier per entry, the
-                // first match from level 1 upward; a second level holding the same value is left
-                // unchanged.
+                // Every cost level holding the value is changed, so two equal levels both move.
                 if (modifier.costLevel1 == translatorEntry.from)
                 {
                     modifier.costLevel1 = translatorEntry.to;
                 }
-                else if (modifier.costLevel2 == translatorEntry.from)
+                if (modifier.costLevel2 == translatorEntry.from)
                 {
                     modifier.costLevel2 = translatorEntry.to;
                 }
-                else if (modifier.costLevel3 == translatorEntry.from)
+                if (modifier.costLevel3 == translatorEntry.from)
                 {
                     modifier.costLevel3 = translatorEntry.to;
                 }
-                else if (modifier.costLevel4 == translatorEntry.from)
+                if (modifier.costLevel4 == translatorEntry.from)
                 {
                     modifier.costLevel4 = translatorEntry.to;
                 }

@@ -140,8 +140,9 @@ public class HealthManager : MonoBehaviour
 
     private void HandleEquipmentSelectExit()
     {
-        // Sets the value only and does not animate the bar or refresh the text.
+        // Sets the value and shows it at once on the bar and the text, without animating.
         currentHealth = maxHealth;
+        UpdateAllBarsImmediate();
     }
 
     public void StartDeathSequence()
@@ -265,8 +266,8 @@ public class HealthManager : MonoBehaviour
         if (!ignoreShields)
         {
             // The shield takes damage first, up to its current value. Example: shield 30 and
-            // damage 50 leave shield 0 and 20 for health.
-            float removal = Mathf.Min(currentShield, amount);
+            // damage 50 leave shield 0 and 20 for health. Negative damage takes nothing.
+            float removal = Mathf.Min(currentShield, Mathf.Max(0, amount));
             currentShield -= removal;
             amount        -= removal;
                 

@@ -47,6 +47,7 @@ public class SlotSymbolShield : SlotSymbol
             yield return Main.CoroutineManager.StartACoroutine(Main.SkillCheckManager.PerformSkillCheck(actualShieldGain, executingWheel, SkillCheckDuration, (x) => { skillCheckResult = x; },
                 SkillCheck, 2, (x) => { skillCheckCritical = x; }));
         }
+        actualShieldGain *= skillCheckResult;
         
         for (int i = 0; i < executions; i++)
         {
@@ -61,8 +62,6 @@ public class SlotSymbolShield : SlotSymbol
                 Main.AudioManager.PlayEvent(Main.AudioManager.healFailed, executingWheel, 0);
                 Main.UIFeedbackManager.PrintMessageToDisplay(Main.LocalizationManager.slotSymbolMaxShieldReached.GetLocalizedString());
             }
-            actualShieldGain *= skillCheckResult;
-            
             // Shake and shield gain happen on every execution.
             Main.UIFeedbackManager.ScreenShakeNew(Vector3.up * 0.8f, 1, false);
             // The shield multiplier is applied here only. The analysis report below records the

@@ -372,9 +372,9 @@ public class UnlockManager : MonoBehaviour
 
         if (result.Count < count)
         {
-            // count - result.Count is re-evaluated as result grows, so this loop can run fewer
-            // times than the gap it started with.
-            for (int i = 0; i < count - result.Count; i++)
+            // The gap is taken once, before result grows, so the loop tries to fill all of it.
+            int missing = count - result.Count;
+            for (int i = 0; i < missing; i++)
             {
                 foreach (SlotSymbol item in poolSlotSymbols)
                 {
