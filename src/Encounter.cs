@@ -964,16 +964,17 @@ public class Encounter : MonoBehaviour
         currentShield -= damageToShield;
 
         float healthDamage = physicalStrength - damageToShield;
+        float physicalOverflow = healthDamage;
 
         if (!suppressSound)
         {
             Timing.InvokeDelayed(() =>
             {
-                if (healthDamage <= 0 && magicalStrength <= 0)
+                if (physicalOverflow <= 0 && magicalStrength <= 0)
                 {
                     Main.AudioManager.PlayEvent(Main.AudioManager.attackPhysicalHitsShield, this);
                 }
-                else if (healthDamage > magicalStrength)
+                else if (physicalOverflow > magicalStrength)
                 {
                     Main.AudioManager.PlayEvent(Main.AudioManager.attackPhysicalHitsHealth, this);
                 }
@@ -984,9 +985,8 @@ public class Encounter : MonoBehaviour
             }, 0.1f);
         }
         
-        // This runs after the delayed sound closure has captured healthDamage. The closure
-        // compares pure physical overflow against magic, and that comparison relies on
-        // healthDamage not yet including magicalStrength here.
+        // The delayed sound closure reads physicalOverflow, a copy taken before magic is added
+        // here, so it compares pure physical overflow against magic.
         healthDamage += magicalStrength;
         // Damage is capped at the remaining health, so the reported damage never exceeds what was
         // actually removed. For example, 30 damage against 12 health removes 12.

@@ -157,8 +157,7 @@ public class PowerUpAttack : PowerUp
                 phys = Main.LocalizationManager.slotSymbolAttackPhysSkillcheck.GetLocalizedString();
             }
 
-            // Physical value uses the magical colour here as written.
-            phys = phys.Replace("{value}", "<color=#" + Main.UIManager.TextColorDamageMagical + ">" + ActualDamagePhysical + "</color>");
+            phys = phys.Replace("{value}", "<color=#" + Main.UIManager.TextColorDamagePhysical + ">" + ActualDamagePhysical + "</color>");
         }
 
         if (ActualDamageMagical > 0)

@@ -278,9 +278,7 @@ public class SlotSymbolAttack : SlotSymbol
                 part1 = Main.LocalizationManager.slotSymbolAttackPhysSkillcheck.GetLocalizedString();
             }
 
-            // The physical value is coloured with the magical damage colour, just as in the
-            // magical part below.
-            part1 = part1.Replace("{value}", "<color=#" + Main.UIManager.TextColorDamageMagical + ">" + CurrentStrengthPhysical.ToString() + "</color>");
+            part1 = part1.Replace("{value}", "<color=#" + Main.UIManager.TextColorDamagePhysical + ">" + CurrentStrengthPhysical.ToString() + "</color>");
         }
 
         if (CurrentStrengthMagical > 0)

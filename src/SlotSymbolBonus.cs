@@ -148,8 +148,8 @@ public class SlotSymbolBonus : SlotSymbol
                 break;
         }
 
-        // The unscaled base bonus is shown here, not CurrentBonus.
-        desc = desc.Replace("{value}", "<color=#" + Main.UIManager.TextColorHighlight + "> +" + (bonus * 100).ToString() + "%</color>");
+        // The level-scaled bonus is shown, as the symbol adds it.
+        desc = desc.Replace("{value}", "<color=#" + Main.UIManager.TextColorHighlight + "> +" + (CurrentBonus * 100).ToString() + "%</color>");
 
         return desc;
     }

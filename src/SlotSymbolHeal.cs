@@ -100,8 +100,8 @@ public class SlotSymbolHeal : SlotSymbol
             messageToPrint = Main.LocalizationManager.slotSymbolHealthMaxAlready.GetLocalizedString();
         }
         
-        // A 3-match replaces whichever message was chosen above.
-        if (symbolCount == 3)
+        // A 3-match that raised the max health replaces whichever message was chosen above.
+        if (symbolCount == 3 && canIncreaseMaxHealth)
         {
             messageToPrint = Main.LocalizationManager.slotSymbolHealthMaxIncreasedMessage.GetLocalizedString();
         }

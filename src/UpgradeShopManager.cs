@@ -274,6 +274,12 @@ public class UpgradeShopManager : MonoBehaviour
 
     private void DestroyOptions()
     {
+        if (rerollCoroutine != null)
+        {
+            StopCoroutine(rerollCoroutine);
+            rerollCoroutine = null;
+        }
+
         List<UpgradeShopOption> copy = new List<UpgradeShopOption>();
         copy.AddRange(optionsSlotSymbols);
         copy.AddRange(optionsPowerUps);
@@ -654,7 +660,7 @@ public class UpgradeShopManager : MonoBehaviour
     {
         if (!powerUpGroupVisible)
         {
-            DOTween.Kill(layoutGroupPowerUpOptions);
+            DOTween.Kill(layoutGroupPowerUpOptions.transform);
 
             layoutGroupPowerUpOptions.transform.DOMove(powerUpGroupPosVisible, 0.3f).SetEase(Ease.OutBack);
             layoutGroupPowerUpOptions.transform.DOScaleY(1, 0.3f).SetEase(Ease.OutBack);
@@ -666,7 +672,7 @@ public class UpgradeShopManager : MonoBehaviour
     {
         if (powerUpGroupVisible)
         {
-            DOTween.Kill(layoutGroupPowerUpOptions);
+            DOTween.Kill(layoutGroupPowerUpOptions.transform);
 
             layoutGroupPowerUpOptions.transform.DOMove(powerUpGroupPosHidden, 0.3f).SetEase(Ease.InBack);
             layoutGroupPowerUpOptions.transform.DOScaleY(0, 0.3f).SetEase(Ease.InBack);
@@ -928,6 +934,7 @@ public class UpgradeShopManager : MonoBehaviour
         canvasGroup.interactable = true;
         canvasGroup.blocksRaycasts = true;
         slotRemovalModeActive = false;
+        powerUpRemovalModeActive = false;
     }
 
     private void SelectFirstSymbolOption()
