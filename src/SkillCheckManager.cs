@@ -291,9 +291,10 @@ public class SkillCheckManager : MonoBehaviour
 
     /// <summary>
     /// Only the coroutine started by PerformSkillCheck is tracked here. Helpers started inside it
-    /// (crosshair motion, pentagram) stop on their own once triggerInterruption is set. The looping
-    /// sounds are stopped explicitly because the coroutine may be cut off before it reaches its own
-    /// StopLoopingSound.
+    /// (crosshair motion, pentagram) stop on their own once triggerInterruption is set, so it is set
+    /// here along with clearing the in-progress flag that the cut-off coroutine would have cleared.
+    /// The looping sounds are stopped explicitly because the coroutine may be cut off before it
+    /// reaches its own StopLoopingSound.
     /// </summary>
     private void HandleUpgradeShopEnter()
     {
@@ -303,6 +304,8 @@ public class SkillCheckManager : MonoBehaviour
 
         if (skillCheckCoroutine != null)
             StopCoroutine(skillCheckCoroutine);
+        skillCheckInProgress = false;
+        triggerInterruption = true;
 
         Main.AudioManager.StopLoopingSound(fillLoopA, this);
         Main.AudioManager.StopLoopingSound(fillLoopB, this);
@@ -381,9 +384,11 @@ public class SkillCheckManager : MonoBehaviour
         var sequence = DOTween.Sequence();
         for (int i = 0; i < blinkCount; i++)
         {
+            // Counted now: the callbacks run after the loop, when i has reached blinkCount.
+            var marks = new string('!', i + 1);
             sequence.Append(skillCheckAFillBackground.DOColor(blinkColor, .1f).SetEase(Ease.InSine))
                 .Join(skillCheckADisplayBackground.DOColor(blinkColor, .1f).SetEase(Ease.InSine))
-                .JoinCallback(() => skillCheckAResultDisplay.SetText(new string('!', i + 1)))
+                .JoinCallback(() => skillCheckAResultDisplay.SetText(marks))
                 .JoinCallback(() => Main.AudioManager.PlayEvent(Main.AudioManager.skillCheckBlink, this))
                 .Append(skillCheckAFillBackground.DOColor(tempbackgroundColor, .1f).SetEase(Ease.OutSine))
                 .Join(skillCheckADisplayBackground.DOColor(tempDisplayColor, .1f).SetEase(Ease.OutSine));
@@ -413,7 +418,8 @@ public class SkillCheckManager : MonoBehaviour
             if (cheatSkillChecks)
                 randomizedDuration = cheatSkillCheckADuration;
 
-            while (timer <= randomizedDuration)
+            // Input that arrives as the pass runs out is still judged by this pass.
+            while (timer <= randomizedDuration || triggerInterruption)
             {
                 // Input is checked before this frame's progress is computed, so the value judged
                 // is the one last drawn on screen.
@@ -534,8 +540,9 @@ public class SkillCheckManager : MonoBehaviour
         var sequence = DOTween.Sequence();
         for (int i = 0; i < blinkCount; i++)
         {
+            var marks = new string('!', i + 1);
             sequence.Join(skillCheckBDisplayBackground.DOColor(blinkColor, .1f).SetEase(Ease.InSine))
-                .JoinCallback(() => skillCheckBResultDisplay.SetText(new string('!', i + 1)))
+                .JoinCallback(() => skillCheckBResultDisplay.SetText(marks))
                 .JoinCallback(() => Main.AudioManager.PlayEvent(Main.AudioManager.skillCheckBlink, this))
                 .Join(skillCheckBDisplayBackground.DOColor(tempDisplayColor, .1f).SetEase(Ease.OutSine));
         }
@@ -559,6 +566,10 @@ public class SkillCheckManager : MonoBehaviour
             if (triggerInterruption)
             {
                 Main.AudioManager.PlayEvent(Main.AudioManager.skillCheckStop, this);
+                // Input during the intro ends the check on its first pass, before the lines below
+                // have set any result, so the result is taken from this frame's accuracy.
+                result = accuracy;
+                unmodifiedResult = result;
                 
                 if (accuracy >= CriticalSuccessThresholdB )
                 {
@@ -708,8 +719,9 @@ public class SkillCheckManager : MonoBehaviour
         var sequence = DOTween.Sequence();
         for (int i = 0; i < blinkCount; i++)
         {
+            var marks = new string('!', i + 1);
             sequence.Join(skillCheckCDisplayBackground.DOColor(blinkColor, .1f).SetEase(Ease.InSine))
-                .JoinCallback(() => skillCheckCResultDisplay.SetText(new string('!', i + 1)))
+                .JoinCallback(() => skillCheckCResultDisplay.SetText(marks))
                 .JoinCallback(() => Main.AudioManager.PlayEvent(Main.AudioManager.skillCheckBlink, this))
                 .Join(skillCheckCDisplayBackground.DOColor(tempDisplayColor, .1f).SetEase(Ease.OutSine));
         }
@@ -731,6 +743,8 @@ public class SkillCheckManager : MonoBehaviour
             if (triggerInterruption)
             {
                 Main.AudioManager.PlayEvent(Main.AudioManager.skillCheckStop, this);
+                result = accuracy;
+                unmodifiedResult = result;
                 
                 if (accuracy >= CriticalSuccessThresholdC)
                 {

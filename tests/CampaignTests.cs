@@ -237,6 +237,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AimingCheckTakesAPressInItsIntroAtTheCrosshairsAccuracyAndEndsWhenTheShopOpens()
+        {
+            using var game = Resume(1, "gold-pouch");
+            game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.85");
+            Assert.True(Main.SkillCheckManager.SkillCheckInProgress); // the check is up, in its half-second intro
+            game.Run("interact");
+            Assert.Contains("54% accuracy", game.Run("wait 0.55", "look"));
+            game.Run("wait 0.2");
+            Assert.Equal(2, Main.PlayerInventory.TotalCoins); // 54% of the pouch's 3 coins, not all 3
+            game.Run("wait 1");
+            Assert.True(Main.SkillCheckManager.SkillCheckInProgress); // the next wheel's check
+            game.Run("keys CHEAT", "keys K", "wait 4");
+            Assert.Equal(GameState.UpgradeShop, game.State);
+            Assert.False(Main.SkillCheckManager.SkillCheckInProgress);
+        }
+
+        [Fact]
         public void EncounterAttackKillsThenTheReviveIsUsedThenTheRunEnds()
         {
             using var game = Resume(1, "coin", "\"reviveLevel\":1,", maxHealth: 3);
