@@ -64,9 +64,11 @@ public class LightBulbManager : MonoBehaviour
 
     private void HandleResetGameEnter()
     {
-        // This stops sweeps that are already running. Rounds still queued through
-        // Timing.InvokeDelayed start afterwards, and tweens already started finish on their own.
+        // This stops sweeps that are already running, and the loop that a stopped sweep can no
+        // longer stop. Rounds still queued through Timing.InvokeDelayed start afterwards, and
+        // tweens already started finish on their own.
         StopAllCoroutines();
+        Main.AudioManager.StopLoopingSound(loopSound, this);
     }
 
     public void RunMarqueeLightsCircle(
@@ -199,6 +201,7 @@ public class LightBulbManager : MonoBehaviour
     )
     {
         PlaySound(useOneShotSounds);
+        EventInstance roundLoopSound = loopSound;
 
         if (reverseDirection)
         {
@@ -221,10 +224,9 @@ public class LightBulbManager : MonoBehaviour
             }
         }
 
-        // With a looping sound, this stops whatever loop is current. An overlapping round that
-        // started later may already have replaced it, so the earlier round finishing can cut that
-        // newer sound short.
-        StopSound(useOneShotSounds);
+        // With a looping sound, this stops the loop only while it is still this round's own. An
+        // overlapping round that started later replaced it and stops its own when it finishes.
+        if (loopSound.Equals(roundLoopSound)) StopSound(useOneShotSounds);
     }
 
     private IEnumerator RunMarqueeLightsArcCoroutine(
@@ -236,6 +238,7 @@ public class LightBulbManager : MonoBehaviour
     )
     {
         PlaySound(useOneShotSounds);
+        EventInstance roundLoopSound = loopSound;
 
         // The arc spreads outward from the middle to both ends. For 10 bulbs: the pairs (4,5),
         // (3,6) and so on down to (0,9). The last pass hits (-1,10), which the index check skips.
@@ -270,7 +273,7 @@ public class LightBulbManager : MonoBehaviour
                 yield return new WaitForSecondsRealtime(interval);
         }
 
-        StopSound(useOneShotSounds);
+        if (loopSound.Equals(roundLoopSound)) StopSound(useOneShotSounds);
     }
 
     private void PlaySound(bool useOneShotSounds)
@@ -338,6 +341,7 @@ public class LightBulbManager : MonoBehaviour
                     .OnKill(() => { bulb.color = originalColor; })
             )
             .OnKill(() => { bulb.color = originalColor; })
+            .SetTarget(bulb)
             .SetUpdate(true);
     }
 }

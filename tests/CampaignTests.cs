@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using FMOD.Studio;
+using FMODUnity;
 using Xunit;
 
 namespace Tests
@@ -251,6 +253,25 @@ namespace Tests
             game.Run("keys CHEAT", "keys K", "wait 4");
             Assert.Equal(GameState.UpgradeShop, game.State);
             Assert.False(Main.SkillCheckManager.SkillCheckInProgress);
+        }
+
+        [Fact]
+        public void NewGameDuringTheLightsOfALuckyFindStopsTheirLoopingSound()
+        {
+            using var game = Resume(5, "coin", session: "\"powerUpsInInventoryGUIDs\":[\"powerup-lucky-find\"],\"powerUpLevels\":[1],");
+            game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 4");
+            game.Run("press powerUpButtonPrefab(Clone)", "wait 1.15"); // a critical find: the last of its five light sweeps runs
+            RuntimeManager.StudioSystem.getEventByID(Main.AudioManager.lightBulbBlinkLoop.Guid, out var lights);
+            Assert.NotEmpty(Loops(lights));
+            game.Run("menu", "press m_NewGameButton", "press safetyDialogueConfirmButton", "wait 3");
+            Assert.Equal(GameState.LevelSelect, game.State);
+            Assert.Empty(Loops(lights));
+        }
+
+        static EventInstance[] Loops(EventDescription sound)
+        {
+            sound.getInstanceList(out var playing);
+            return playing;
         }
 
         [Fact]
