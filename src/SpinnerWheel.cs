@@ -234,6 +234,9 @@ public class SpinnerWheel : MonoBehaviour
         if (Main.SpinnerWheelManager.debugPrints)
             Debug.Log($"Nudging wheel {wheelIndex} by {symbolSteps}");
         
+        // A nudge still moving is finished first, so this one starts from the slot that it was
+        // headed for.
+        angleTween?.Kill(true);
         // Each step moves the wheel 360 / displays degrees. A positive step count lowers the
         // angle. Example: with 8 displays, +1 from 90 gives 45.
         float newAngle = currentAngle - symbolSteps * 360f / slotSymbolDisplays.Length;
@@ -334,7 +337,7 @@ public class SpinnerWheel : MonoBehaviour
             Main.AudioManager.PlayEvent(Main.AudioManager.lidWheelOpen, this, delay);
             // Kill any running lid tween first, so opening and closing quickly do not fight each
             // other.
-            DOTween.Kill(wheelLid);
+            DOTween.Kill(wheelLid.transform);
             // SetUpdate(true) runs the tween on unscaled time, so it still plays when the game is
             // paused.
             wheelLid.transform.DOScaleY(0, 0.2f).SetEase(Ease.OutBack).SetUpdate(true).SetDelay(delay);
@@ -349,7 +352,7 @@ public class SpinnerWheel : MonoBehaviour
         if (!lidClosed && !IsCursed)
         {
             Main.AudioManager.PlayEvent(Main.AudioManager.lidWheelShut, this, delay);
-            DOTween.Kill(wheelLid);
+            DOTween.Kill(wheelLid.transform);
             wheelLid.transform.DOScaleY(1, 0.2f).SetEase(Ease.OutBack).SetUpdate(true).SetDelay(delay);;
             lidClosed = true;
         }

@@ -529,7 +529,7 @@ public class SpinnerWheelManager : MonoBehaviour
         Main.LidManager.OpenEncounterLid(null);
         slotsInventoryCanvasGroup.interactable = false;
         slotsInventoryCanvasGroup.blocksRaycasts = false;
-        slotsInventoryLayoutGroup.DOKill();
+        slotsInventoryParent.DOKill();
         slotsInventoryParent.DOMove(slotsInventoryPosHidden, 0.3f).SetEase(Ease.InBack, 1.3f);
         slotsInventoryParent.DOScaleY(0f, 0.3f).SetDelay(0.3f);
     }
@@ -566,8 +566,6 @@ public class SpinnerWheelManager : MonoBehaviour
             {
                 wheel.Unlock(false);
                 wheelsToUnlock--;
-                if (wheelsToUnlock <= 0)
-                    break;
             }
         }
     }
@@ -902,7 +900,15 @@ public class SpinnerWheelManager : MonoBehaviour
         if (filteredIndices.Count == 0)
         {
             Main.UIFeedbackManager.PrintMessageToDisplay(messageNothingToRespin.GetLocalizedString());
+            // Nothing spins, so the loop started above stops and the buttons come back as at the end.
+            Main.AudioManager.StopLoopingSound(spinLoop, this);
             onComplete?.Invoke();
+            if (Main.GameManager.CurrentGameState == GameState.UsePowerUps)
+            {
+                Main.ContinueButtonManager.EnableButtonInteractivity();
+                Main.PowerUpsManager.EnableButtonInteractivity();
+                Main.ContinueButtonManager.SelectButton();
+            }
             yield break;
         }
 
