@@ -89,11 +89,14 @@ public class UnlockSpinner : MonoBehaviour
 		// still visible.
 		Main.UnlockManager.RemoveSpinnerFromList(this);
 
-		DOTween.To(() => nameDisplay.maxVisibleCharacters, x => nameDisplay.maxVisibleCharacters = x, 0, 0.6f).SetEase(Ease.OutSine);
+		// The name fades over the 0.3 s shrink, so it is gone before the object is destroyed.
+		DOTween.To(() => nameDisplay.maxVisibleCharacters, x => nameDisplay.maxVisibleCharacters = x, 0, 0.3f).SetEase(Ease.OutSine);
 		Main.AudioManager.PlayEvent(Main.AudioManager.unlockSpinnerDisappear, this, 0f);
-		// Only hoverParent shrinks; the looping hover tweens keep running on it until Destroy.
+		// Only hoverParent shrinks; the looping hover tweens keep running on it until they are
+		// killed with their sequence before Destroy.
 		yield return this.hoverParent.DOScale(Vector3.zero, 0.3f).SetEase(Ease.InBack).WaitForCompletion();
 		
+		firstHalfSequence.Kill();
 		Destroy(this.gameObject);
 		// The object was destroyed one line earlier, so this wait and everything after it never
 		// runs.
