@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using FMOD.Studio;
+using FMODUnity;
 using Xunit;
 
 namespace Tests
@@ -235,6 +237,42 @@ namespace Tests
             Assert.InRange(damage, 1f, 11f);
             game.Run("wait 1");
             Assert.True(wheels[0].IsSpinning);
+        }
+
+        [Fact]
+        public void AimingCheckTakesAPressInItsIntroAtTheCrosshairsAccuracyAndEndsWhenTheShopOpens()
+        {
+            using var game = Resume(1, "gold-pouch");
+            game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.85");
+            Assert.True(Main.SkillCheckManager.SkillCheckInProgress); // the check is up, in its half-second intro
+            game.Run("interact");
+            Assert.Contains("54% accuracy", game.Run("wait 0.55", "look"));
+            game.Run("wait 0.2");
+            Assert.Equal(2, Main.PlayerInventory.TotalCoins); // 54% of the pouch's 3 coins, not all 3
+            game.Run("wait 1");
+            Assert.True(Main.SkillCheckManager.SkillCheckInProgress); // the next wheel's check
+            game.Run("keys CHEAT", "keys K", "wait 4");
+            Assert.Equal(GameState.UpgradeShop, game.State);
+            Assert.False(Main.SkillCheckManager.SkillCheckInProgress);
+        }
+
+        [Fact]
+        public void NewGameDuringTheLightsOfALuckyFindStopsTheirLoopingSound()
+        {
+            using var game = Resume(5, "coin", session: "\"powerUpsInInventoryGUIDs\":[\"powerup-lucky-find\"],\"powerUpLevels\":[1],");
+            game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 4");
+            game.Run("press powerUpButtonPrefab(Clone)", "wait 1.15"); // a critical find: the last of its five light sweeps runs
+            RuntimeManager.StudioSystem.getEventByID(Main.AudioManager.lightBulbBlinkLoop.Guid, out var lights);
+            Assert.NotEmpty(Loops(lights));
+            game.Run("menu", "press m_NewGameButton", "press safetyDialogueConfirmButton", "wait 3");
+            Assert.Equal(GameState.LevelSelect, game.State);
+            Assert.Empty(Loops(lights));
+        }
+
+        static EventInstance[] Loops(EventDescription sound)
+        {
+            sound.getInstanceList(out var playing);
+            return playing;
         }
 
         [Fact]
