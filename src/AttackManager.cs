@@ -275,7 +275,7 @@ public class AttackManager : MonoBehaviour
     {
         // Kills the previous blink first, so its OnKill restores the base color before the new
         // blinks start.
-        DOTween.Kill(backgroundBlinkSequence);
+        backgroundBlinkSequence?.Kill();
         backgroundBlinkSequence = DOTween.Sequence();
 
         for (int i = 0; i < blinks; i++)
@@ -294,7 +294,7 @@ public class AttackManager : MonoBehaviour
 
     private void BlinkText(TextMeshProUGUI textElement, ref Sequence textBlinkSequence)
     {
-        DOTween.Kill(textBlinkSequence);
+        textBlinkSequence?.Kill();
         textBlinkSequence = DOTween.Sequence();
 
         // Fade to white

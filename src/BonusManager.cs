@@ -326,7 +326,7 @@ public class BonusManager : MonoBehaviour
 
     private void BlinkDisplayBackground(int blinks, float blinkDuration)
     {
-        DOTween.Kill(backgroundBlinkSequence);
+        backgroundBlinkSequence?.Kill();
         backgroundBlinkSequence = DOTween.Sequence();
         for (int i = 0; i < blinks; i++)
         {
@@ -347,7 +347,7 @@ public class BonusManager : MonoBehaviour
     /// </summary>
     private void BlinkText(TextMeshProUGUI textElement, ref Sequence textBlinkSequence)
     {
-        DOTween.Kill(textBlinkSequence);
+        textBlinkSequence?.Kill();
         textBlinkSequence = DOTween.Sequence();
         textBlinkSequence.Append(textElement.DOColor(Color.white, 0.05f).SetEase(Ease.OutSine));
         textBlinkSequence.Append(textElement.DOColor(CurrentTextColor, 0.1f).SetEase(Ease.InSine));

@@ -566,6 +566,9 @@ public class SpinnerWheelManager : MonoBehaviour
             {
                 wheel.Unlock(false);
                 wheelsToUnlock--;
+                // The loop goes on after the last unlock, so every later wheel is still locked.
+                if (wheelsToUnlock <= 0)
+                    continue;
             }
         }
     }
