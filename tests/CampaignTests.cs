@@ -225,7 +225,7 @@ namespace Tests
         [Fact]
         public void SkillCheckTakesInteractAndScalesTheValueAndRespinRespins()
         {
-            using var game = Resume(3, "fireball whirl clover");
+            var game = Resume(3, "fireball whirl clover");
             game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 1.6");
             var wheels = Main.SpinnerWheelManager.Wheels;
             Assert.Equal(new[] { "Fireball", "Whirl", "Whirl" }, wheels.Take(3).Select(w => w.SelectedSymbol.name));
@@ -237,42 +237,21 @@ namespace Tests
             Assert.InRange(damage, 1f, 11f);
             game.Run("wait 1");
             Assert.True(wheels[0].IsSpinning);
-        }
+            game.Dispose();
 
-        [Fact]
-        public void AimingCheckTakesAPressInItsIntroAtTheCrosshairsAccuracyAndEndsWhenTheShopOpens()
-        {
-            using var game = Resume(1, "gold-pouch");
-            game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.85");
+            // The aiming check: a press in its intro counts at the crosshairs' accuracy, and the shop ends a running check.
+            using var pouch = Resume(1, "gold-pouch");
+            pouch.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.85");
             Assert.True(Main.SkillCheckManager.SkillCheckInProgress); // the check is up, in its half-second intro
-            game.Run("interact");
-            Assert.Contains("54% accuracy", game.Run("wait 0.55", "look"));
-            game.Run("wait 0.2");
+            pouch.Run("interact");
+            Assert.Contains("54% accuracy", pouch.Run("wait 0.55", "look"));
+            pouch.Run("wait 0.2");
             Assert.Equal(2, Main.PlayerInventory.TotalCoins); // 54% of the pouch's 3 coins, not all 3
-            game.Run("wait 1");
+            pouch.Run("wait 1");
             Assert.True(Main.SkillCheckManager.SkillCheckInProgress); // the next wheel's check
-            game.Run("keys CHEAT", "keys K", "wait 4");
-            Assert.Equal(GameState.UpgradeShop, game.State);
+            pouch.Run("keys CHEAT", "keys K", "wait 4");
+            Assert.Equal(GameState.UpgradeShop, pouch.State);
             Assert.False(Main.SkillCheckManager.SkillCheckInProgress);
-        }
-
-        [Fact]
-        public void NewGameDuringTheLightsOfALuckyFindStopsTheirLoopingSound()
-        {
-            using var game = Resume(5, "coin", session: "\"powerUpsInInventoryGUIDs\":[\"powerup-lucky-find\"],\"powerUpLevels\":[1],");
-            game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 4");
-            game.Run("press powerUpButtonPrefab(Clone)", "wait 1.15"); // a critical find: the last of its five light sweeps runs
-            RuntimeManager.StudioSystem.getEventByID(Main.AudioManager.lightBulbBlinkLoop.Guid, out var lights);
-            Assert.NotEmpty(Loops(lights));
-            game.Run("menu", "press m_NewGameButton", "press safetyDialogueConfirmButton", "wait 3");
-            Assert.Equal(GameState.LevelSelect, game.State);
-            Assert.Empty(Loops(lights));
-        }
-
-        static EventInstance[] Loops(EventDescription sound)
-        {
-            sound.getInstanceList(out var playing);
-            return playing;
         }
 
         [Fact]
@@ -292,7 +271,7 @@ namespace Tests
         [Fact]
         public void PowerUpSpendsCoinsAndWorksUntilTheCoinsRunOutAndContinueEndsThePhase()
         {
-            using var game = Resume(1, "coin", session: "\"currentMaxShield\":50,\"powerUpsInInventoryGUIDs\":[\"powerup-barrier\"],\"powerUpLevels\":[1],");
+            var game = Resume(1, "coin", session: "\"currentMaxShield\":50,\"powerUpsInInventoryGUIDs\":[\"powerup-barrier\"],\"powerUpLevels\":[1],");
             game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 4");
             Assert.Equal(GameState.UsePowerUps, game.State);
             Assert.Equal(10, Main.PlayerInventory.TotalCoins);
@@ -306,21 +285,35 @@ namespace Tests
             Assert.Equal(GameState.UsePowerUps, game.State);
             Continue(game);
             Assert.Equal(GameState.EncounterAttack, game.State);
-        }
+            game.Dispose();
 
-        [Fact]
-        public void GainCoinsPowerUpPaysFromItsMinimumUpToItsMaximum()
-        {
-            using var game = Resume(1, "coin", session: "\"powerUpsInInventoryGUIDs\":[\"powerup-lucky-find\"],\"powerUpLevels\":[1],");
-            game.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 4");
+            // Lucky Find pays from its minimum up to its maximum; a new game during its lights stops their looping sound.
+            var find = Resume(1, "coin", session: "\"powerUpsInInventoryGUIDs\":[\"powerup-lucky-find\"],\"powerUpLevels\":[1],");
+            find.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 4");
             var gains = new List<int>();
             for (int i = 0; i < 12; i++)
             {
                 int coins = Main.PlayerInventory.TotalCoins;
-                game.Run("press powerUpButtonPrefab(Clone)", "wait 0.5");
+                find.Run("press powerUpButtonPrefab(Clone)", "wait 0.5");
                 gains.Add(Main.PlayerInventory.TotalCoins - coins + 1); // a use costs 1
             }
             Assert.Equal((1, 6), (gains.Min(), gains.Where(g => g != 10).Max())); // 1 to 6 coins, or the critical 10
+            find.Dispose();
+
+            using var lights = Resume(5, "coin", session: "\"powerUpsInInventoryGUIDs\":[\"powerup-lucky-find\"],\"powerUpLevels\":[1],");
+            lights.Run("press StartStopButton", "wait 0.3", "press StartStopButton", "wait 0.3", "press StartStopButton", "wait 4");
+            lights.Run("press powerUpButtonPrefab(Clone)", "wait 1.15"); // a critical find: the last of its five light sweeps runs
+            RuntimeManager.StudioSystem.getEventByID(Main.AudioManager.lightBulbBlinkLoop.Guid, out var blink);
+            Assert.NotEmpty(Loops(blink));
+            lights.Run("menu", "press m_NewGameButton", "press safetyDialogueConfirmButton", "wait 3");
+            Assert.Equal(GameState.LevelSelect, lights.State);
+            Assert.Empty(Loops(blink));
+        }
+
+        static EventInstance[] Loops(EventDescription sound)
+        {
+            sound.getInstanceList(out var playing);
+            return playing;
         }
 
         [Fact]
