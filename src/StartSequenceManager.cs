@@ -139,8 +139,8 @@ public class StartSequenceManager : MonoBehaviour
 
         // ForceMeshUpdate above is needed so characterCount is filled before the loop reads it.
         int totalCharacters = textSlots.textInfo.characterCount;
-        TypewriterByCharacter typeWriter1 = textSlots.GetComponent<TypewriterByCharacter>();
-        typeWriter1?.StartShowingText();
+        TypewriterByCharacter typeWriterSlots = textSlots.GetComponent<TypewriterByCharacter>();
+        typeWriterSlots?.StartShowingText();
         for (int i = 0; i < totalCharacters; i++)
         {
             // Emitters step 0.7 units right per character to trail the typewriter, e.g. 5 letters
@@ -158,14 +158,14 @@ public class StartSequenceManager : MonoBehaviour
 
         yield return StartCoroutine(SkippablePause(0.4f, onSkipped: () =>
         {
-            typeWriter1?.SkipTypewriter();
+            typeWriterSlots?.SkipTypewriter();
         }));
 
         // "And"
         textAnd.gameObject.SetActive(true);
         textAnd.ForceMeshUpdate();
-        TypewriterByCharacter typeWriter4 = textAnd.GetComponent<TypewriterByCharacter>();
-        typeWriter4?.StartShowingText();
+        TypewriterByCharacter typeWriterAnd = textAnd.GetComponent<TypewriterByCharacter>();
+        typeWriterAnd?.StartShowingText();
         particlesAndSparks.Play();
         particlesAndSmoke.Play();
         particlesAndSparks.Emit(4);
@@ -188,8 +188,8 @@ public class StartSequenceManager : MonoBehaviour
         smokeMain.startSizeMultiplier = 1f;
 
         totalCharacters = textDaggers.textInfo.characterCount;
-        TypewriterByCharacter typeWriter2 = textDaggers.GetComponent<TypewriterByCharacter>();
-        typeWriter2?.StartShowingText();
+        TypewriterByCharacter typeWriterDaggers = textDaggers.GetComponent<TypewriterByCharacter>();
+        typeWriterDaggers?.StartShowingText();
         for (int i = 0; i < totalCharacters; i++)
         {
             particlesDaggersSparks.transform.position += Vector3.right * 0.7f;
@@ -203,7 +203,7 @@ public class StartSequenceManager : MonoBehaviour
 
         yield return StartCoroutine(SkippablePause(0.1f, onSkipped: () =>
         {
-            typeWriter2?.SkipTypewriter();
+            typeWriterDaggers?.SkipTypewriter();
         }));
 
         // "Subtitle"
@@ -212,15 +212,15 @@ public class StartSequenceManager : MonoBehaviour
         yield return StartCoroutine(SkippablePause(0.3f));
 
         textSubtitle.gameObject.SetActive(true);
-        TypewriterByCharacter typeWriter3 = textSubtitle.GetComponent<TypewriterByCharacter>();
-        typeWriter3?.StartShowingText();
+        TypewriterByCharacter typeWriterSubtitle = textSubtitle.GetComponent<TypewriterByCharacter>();
+        typeWriterSubtitle?.StartShowingText();
 
         // Set when the subtitle pause is skipped, so the end sting is not played over a skip.
         bool skipEndSound = false;
         yield return StartCoroutine(SkippablePause(1.2f, onSkipped: () =>
         {
             skipEndSound = true;
-            typeWriter3?.SkipTypewriter();
+            typeWriterSubtitle?.SkipTypewriter();
         }));
 
         if(!skipEndSound)
@@ -231,12 +231,12 @@ public class StartSequenceManager : MonoBehaviour
         // Fade out all text.
         Main.AudioManager.PlayNextSong();
         Main.AudioManager.PlayEvent(Main.AudioManager.splashScreenPart04, this);
-        typeWriter1?.StartDisappearingText();
-        typeWriter2?.StartDisappearingText();
+        typeWriterSlots?.StartDisappearingText();
+        typeWriterDaggers?.StartDisappearingText();
         // The subtitle may still be typing if not skipped, so it is completed before disappearing.
-        typeWriter3?.SkipTypewriter();
-        typeWriter3?.StartDisappearingText();
-        typeWriter4?.StartDisappearingText();
+        typeWriterSubtitle?.SkipTypewriter();
+        typeWriterSubtitle?.StartDisappearingText();
+        typeWriterAnd?.StartDisappearingText();
 
         yield return StartCoroutine(SkippablePause(1.6f));
     }
