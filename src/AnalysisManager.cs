@@ -435,7 +435,7 @@ public class RunAnalysis
         report.unlockedAtEncounter += $"{(report.unlockedAtEncounter.Length > 0 ? ", " : "")}{encountersDefeated}";
     }
     
-    public void RegisterSlotSymbolReport(SlotSymbol slotSymbol, float damagePhys, float damangeMag, int coins, float heal, float shield, bool criticalHit)
+    public void RegisterSlotSymbolReport(SlotSymbol slotSymbol, float damagePhys, float damageMag, int coins, float heal, float shield, bool criticalHit)
     {
         SlotSymbolReport report = slotSymbolReports.Find(r => r.name == slotSymbol.DisplayName);
         if (report == null)
@@ -444,7 +444,7 @@ public class RunAnalysis
             slotSymbolReports.Add(report);
         }
         report.totalDamagePhysical += damagePhys;
-        report.totalDamageMagical += damangeMag;
+        report.totalDamageMagical += damageMag;
         report.totalCoins += coins;
         report.totalHeal += heal;
         report.totalShield += shield;
@@ -456,11 +456,11 @@ public class RunAnalysis
         if (turnReports.Count > 0)
         {
             turnReports[turnReports.Count - 1].physDealt += damagePhys;
-            turnReports[turnReports.Count - 1].magDealt += damangeMag;
+            turnReports[turnReports.Count - 1].magDealt += damageMag;
         }
     }
 
-    public void RegisterPowerUpReport(PowerUp powerUp, float damagePhys, float damangeMag, int coins, float heal, float shield)
+    public void RegisterPowerUpReport(PowerUp powerUp, float damagePhys, float damageMag, int coins, float heal, float shield)
     {
         PowerUpReport report = powerUpReports.Find(r => r.name == powerUp.displayName);
         if (report == null)
@@ -469,7 +469,7 @@ public class RunAnalysis
             powerUpReports.Add(report);
         }
         report.totalDamagePhysical += damagePhys;
-        report.totalDamageMagical += damangeMag;
+        report.totalDamageMagical += damageMag;
         report.totalCoins += coins;
         report.totalShield += shield;
         report.totalHeal += heal;
