@@ -51,16 +51,16 @@ public class EquipmentSelectionManager : MonoBehaviour
 
             if (slotSymbol.IsEquipment)
             {
-                EquipmentSelectionButton tempButton = Instantiate(equipmentButtonPrefab, selectionButtonLayoutGroup.transform);
-                tempButton.equipment = new Equipment();
-                tempButton.equipment.DisplayName = slotSymbol.displayNameLocalized.GetLocalizedString();
-                tempButton.equipment.type = Equipment.Type.SlotSymbol;
-                tempButton.equipment.slotSymbol = slotSymbol;
+                EquipmentSelectionButton equipmentButton = Instantiate(equipmentButtonPrefab, selectionButtonLayoutGroup.transform);
+                equipmentButton.equipment = new Equipment();
+                equipmentButton.equipment.DisplayName = slotSymbol.displayNameLocalized.GetLocalizedString();
+                equipmentButton.equipment.type = Equipment.Type.SlotSymbol;
+                equipmentButton.equipment.slotSymbol = slotSymbol;
 
                 // Only the first button created gets focus so a controller has somewhere to start.
-                if (!firstButtonSelected && tempButton && tempButton.buttonComponent)
+                if (!firstButtonSelected && equipmentButton && equipmentButton.buttonComponent)
                 {
-                    tempButton.buttonComponent.Select();
+                    equipmentButton.buttonComponent.Select();
                     firstButtonSelected = true;
                 }
             }
