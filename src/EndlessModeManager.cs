@@ -269,7 +269,7 @@ public class EndlessModeManager : MonoBehaviour
         arenaModeUnlocked = true;
         SetButtonInteractivity();
         // The unlock is saved right away so it survives a restart.
-        Main.SaveGameManager.SaveGame(0, false);
+        Main.SaveGameManager.SaveGame(SaveSlot.AUTO, false);
     }
 
     public void SetButtonInteractivity()

@@ -90,6 +90,6 @@ public class ScoreManager : MonoBehaviour
         currentHighscore = currentScore > currentHighscore ? currentScore : currentHighscore;
 
         // Saves after every check, even when the highscore did not change.
-        Main.SaveGameManager.SaveGame(0, false);
+        Main.SaveGameManager.SaveGame(SaveSlot.AUTO, false);
     }
 }

@@ -46,7 +46,7 @@ public class StartSequenceManager : MonoBehaviour
     {
         // Slot 0 is loaded first; a non-null CurrentGameSession afterwards is what marks a
         // resumable run.
-        SaveData loadedSaveData = Main.SaveGameManager.LoadGame(0);
+        SaveData loadedSaveData = Main.SaveGameManager.LoadGame(SaveSlot.AUTO);
         bool hasLoadedGameSession = false;
         if (Main.SaveGameManager.CurrentGameSession != null)
         {
