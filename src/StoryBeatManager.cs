@@ -88,8 +88,7 @@ public class StoryBeatManager : MonoBehaviour
 
     IEnumerator StoryBeatToNextLevel(Level nextLevel)
     {
-        StoryBeat storyBeat = nextLevel.storyBeat;
-        yield return StartCoroutine(ExecuteStoryBeat(storyBeat));
+        yield return StartCoroutine(ExecuteStoryBeat(nextLevel.storyBeat));
 
         yield return new WaitForSeconds(0.2f);
 
@@ -137,8 +136,7 @@ public class StoryBeatManager : MonoBehaviour
 
             // Thirty letters per second; TypeText may use up one queued click to finish the line
             // early.
-            Coroutine typer = StartCoroutine(TypeText(storyTextDisplay, storyLine.GetLocalizedString(), 30));
-            yield return typer;
+            yield return StartCoroutine(TypeText(storyTextDisplay, storyLine.GetLocalizedString(), 30));
 
             // Waits for a separate click to advance, so finishing the typing and moving on take
             // two clicks.
