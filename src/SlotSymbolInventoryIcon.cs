@@ -18,7 +18,7 @@ public class SlotSymbolInventoryIcon : MonoBehaviour
         buttonComponent = GetComponent<Button>();
     }
     
-    public void Inintialize(SlotSymbol _slotSymbol)
+    public void Initialize(SlotSymbol _slotSymbol)
     {
         slotSymbol = _slotSymbol;
         icon.sprite = slotSymbol.Sprite;

@@ -482,7 +482,7 @@ public class SpinnerWheelManager : MonoBehaviour
         newSymbol.LevelUp();
 
         SlotSymbolInventoryIcon newIconInstance = Instantiate(slotSymbolInventoryIconPrefab, slotsInventoryLayoutGroup.transform);
-        newIconInstance.Inintialize(newSymbol);
+        newIconInstance.Initialize(newSymbol);
         Vector3 scale = newIconInstance.transform.localScale;
         newIconInstance.transform.localScale = Vector3.zero;
         newIconInstance.transform.DOScale(scale, 0.3f).SetEase(Ease.OutBack, 2f);
