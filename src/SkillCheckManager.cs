@@ -45,15 +45,15 @@ public class SkillCheckManager : MonoBehaviour
     {
         get
         {
-            float temp = skillCheckACriticalSuccessThreshold - Main.ModifierManager.Luck.SkillCheckCritReduction;
+            float threshold = skillCheckACriticalSuccessThreshold - Main.ModifierManager.Luck.SkillCheckCritReduction;
             
             if(Main.MultiplierManager.CurrentCriticalRespinEnabled)
-                temp = Mathf.Lerp(temp, 1, .1f);
+                threshold = Mathf.Lerp(threshold, 1, .1f);
 
             if (cheatSkillChecks)
-                temp = cheatSkillCheckCritThreshold;
+                threshold = cheatSkillCheckCritThreshold;
             
-            return temp;
+            return threshold;
         }
     }
 
@@ -82,15 +82,15 @@ public class SkillCheckManager : MonoBehaviour
     {
         get
         {
-            float temp = skillCheckBCriticalSuccessThreshold - Main.ModifierManager.Luck.SkillCheckCritReduction;
+            float threshold = skillCheckBCriticalSuccessThreshold - Main.ModifierManager.Luck.SkillCheckCritReduction;
             
             if(Main.MultiplierManager.CurrentCriticalRespinEnabled)
-                temp = Mathf.Lerp(temp, 1, .1f);
+                threshold = Mathf.Lerp(threshold, 1, .1f);
 
             if (cheatSkillChecks)
-                temp = cheatSkillCheckCritThreshold;
+                threshold = cheatSkillCheckCritThreshold;
             
-            return temp;
+            return threshold;
         }
     }
 
@@ -123,15 +123,15 @@ public class SkillCheckManager : MonoBehaviour
     {
         get 
         {
-            float temp = skillCheckCCriticalSuccessThreshold - Main.ModifierManager.Luck.SkillCheckCritReduction;
+            float threshold = skillCheckCCriticalSuccessThreshold - Main.ModifierManager.Luck.SkillCheckCritReduction;
             
             if(Main.MultiplierManager.CurrentCriticalRespinEnabled)
-                temp = Mathf.Lerp(temp, 1, .1f);
+                threshold = Mathf.Lerp(threshold, 1, .1f);
 
             if (cheatSkillChecks)
-                temp = cheatSkillCheckCritThreshold;
+                threshold = cheatSkillCheckCritThreshold;
             
-            return temp;
+            return threshold;
         }
     }
 
@@ -375,8 +375,8 @@ public class SkillCheckManager : MonoBehaviour
         skillCheckAFill.size = new Vector2(skillCheckAFill.size.x, 0);
         skillCheckAResultDisplay.SetText("");
 
-        var tempbackgroundColor = skillCheckAFillBackground.color;
-        var tempDisplayColor = skillCheckADisplayBackground.color;
+        var originalBackgroundColor = skillCheckAFillBackground.color;
+        var originalDisplayColor = skillCheckADisplayBackground.color;
         var blinkCount = 1;
         
         // Blink cue: backgrounds flash to blinkColor and back, "!" is shown and a sound plays, in
@@ -390,8 +390,8 @@ public class SkillCheckManager : MonoBehaviour
                 .Join(skillCheckADisplayBackground.DOColor(blinkColor, .1f).SetEase(Ease.InSine))
                 .JoinCallback(() => skillCheckAResultDisplay.SetText(marks))
                 .JoinCallback(() => Main.AudioManager.PlayEvent(Main.AudioManager.skillCheckBlink, this))
-                .Append(skillCheckAFillBackground.DOColor(tempbackgroundColor, .1f).SetEase(Ease.OutSine))
-                .Join(skillCheckADisplayBackground.DOColor(tempDisplayColor, .1f).SetEase(Ease.OutSine));
+                .Append(skillCheckAFillBackground.DOColor(originalBackgroundColor, .1f).SetEase(Ease.OutSine))
+                .Join(skillCheckADisplayBackground.DOColor(originalDisplayColor, .1f).SetEase(Ease.OutSine));
         }
         
         Main.StartStopButton.BlinkButton(blinkCount,.1f);
@@ -535,7 +535,7 @@ public class SkillCheckManager : MonoBehaviour
         skillCheckButtonComponent.Select();
         
         skillCheckBResultDisplay.SetText("");
-        var tempDisplayColor = skillCheckBDisplayBackground.color;
+        var originalDisplayColor = skillCheckBDisplayBackground.color;
         var blinkCount = 1;
         var sequence = DOTween.Sequence();
         for (int i = 0; i < blinkCount; i++)
@@ -544,7 +544,7 @@ public class SkillCheckManager : MonoBehaviour
             sequence.Join(skillCheckBDisplayBackground.DOColor(blinkColor, .1f).SetEase(Ease.InSine))
                 .JoinCallback(() => skillCheckBResultDisplay.SetText(marks))
                 .JoinCallback(() => Main.AudioManager.PlayEvent(Main.AudioManager.skillCheckBlink, this))
-                .Join(skillCheckBDisplayBackground.DOColor(tempDisplayColor, .1f).SetEase(Ease.OutSine));
+                .Join(skillCheckBDisplayBackground.DOColor(originalDisplayColor, .1f).SetEase(Ease.OutSine));
         }
         Main.StartStopButton.BlinkButton(blinkCount,.1f);
         
@@ -671,17 +671,17 @@ public class SkillCheckManager : MonoBehaviour
                 DOTween.To(()=> t2, value=> t2 = value, 1f, Random.Range(currentHitFrequency * .5f, currentHitFrequency * 1.5f)).SetEase(Ease.Linear);
             }
 
-            float temp = 0f;
+            float easedPull = 0f;
             
             if(cheatSkillChecks)
-                temp = cheatSkillCheckAEaseCurve.Evaluate(t2);
+                easedPull = cheatSkillCheckAEaseCurve.Evaluate(t2);
             else
-                temp = skillCheckBEaseCurve.Evaluate(t2);
+                easedPull = skillCheckBEaseCurve.Evaluate(t2);
             
             // Lerps from the crosshair toward the point mirrored past the target. At an eased
             // value of 0.5 it sits exactly on the target, and at 1 it overshoots by the same
             // distance. The ease curve therefore decides when a perfect hit is possible.
-            skillCheckBCrossHairsSecondParent.position = Vector3.Lerp(skillCheckBCrossHairs.position, skillCheckBCrossHairs.position + (skillCheckBTargetPos.position - skillCheckBCrossHairs.position) * 2f , temp);
+            skillCheckBCrossHairsSecondParent.position = Vector3.Lerp(skillCheckBCrossHairs.position, skillCheckBCrossHairs.position + (skillCheckBTargetPos.position - skillCheckBCrossHairs.position) * 2f , easedPull);
             
             yield return null;
         }
@@ -714,7 +714,7 @@ public class SkillCheckManager : MonoBehaviour
         
         skillCheckCResultDisplay.SetText("");
 
-        var tempDisplayColor = skillCheckCDisplayBackground.color;
+        var originalDisplayColor = skillCheckCDisplayBackground.color;
         var blinkCount = 1;
         var sequence = DOTween.Sequence();
         for (int i = 0; i < blinkCount; i++)
@@ -723,7 +723,7 @@ public class SkillCheckManager : MonoBehaviour
             sequence.Join(skillCheckCDisplayBackground.DOColor(blinkColor, .1f).SetEase(Ease.InSine))
                 .JoinCallback(() => skillCheckCResultDisplay.SetText(marks))
                 .JoinCallback(() => Main.AudioManager.PlayEvent(Main.AudioManager.skillCheckBlink, this))
-                .Join(skillCheckCDisplayBackground.DOColor(tempDisplayColor, .1f).SetEase(Ease.OutSine));
+                .Join(skillCheckCDisplayBackground.DOColor(originalDisplayColor, .1f).SetEase(Ease.OutSine));
         }
         Main.StartStopButton.BlinkButton(blinkCount,.1f);
         
@@ -1090,8 +1090,8 @@ public class SkillCheckManager : MonoBehaviour
         canvasGroup.blocksRaycasts = true;
         
         skillCheckButtonParent.DOKill();
-        var temp = new Vector3(position.x, buttonPosVisible.y, buttonPosVisible.z);
-        skillCheckButtonParent.DOMove(temp, .2f).SetEase(Ease.OutBack);
+        var targetPosition = new Vector3(position.x, buttonPosVisible.y, buttonPosVisible.z);
+        skillCheckButtonParent.DOMove(targetPosition, .2f).SetEase(Ease.OutBack);
     }
     
     /// <summary>
@@ -1101,8 +1101,8 @@ public class SkillCheckManager : MonoBehaviour
     public void HideButton(float delay = 0f)
     {
         skillCheckButtonParent.DOKill();
-        var temp = new Vector3(skillCheckButtonParent.position.x, buttonPosHidden.y, buttonPosHidden.z);
-        skillCheckButtonParent.DOMove(temp, .2f).SetEase(Ease.OutBack).SetDelay(delay).OnComplete(() =>
+        var targetPosition = new Vector3(skillCheckButtonParent.position.x, buttonPosHidden.y, buttonPosHidden.z);
+        skillCheckButtonParent.DOMove(targetPosition, .2f).SetEase(Ease.OutBack).SetDelay(delay).OnComplete(() =>
         {
             skillCheckButtonParent.gameObject.SetActive(false);
             canvasGroup.interactable = false;
