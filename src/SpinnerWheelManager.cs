@@ -352,15 +352,15 @@ public class SpinnerWheelManager : MonoBehaviour
 
                         if (actualWheelsStopped == 0 && overwriteOutcome.Count == 0 && Main.EncounterManager.CurrentEncounterIndex > 1) // don't trigger on first turn and first wheel
                         {
-                            float r_luck = Random.value;
-                            float roll = (float)System.Math.Round(r_luck, 4);
+                            float luckRoll = Random.value;
+                            float roll = (float)System.Math.Round(luckRoll, 4);
                             float chanceForLuck = Main.ModifierManager.Luck.ChanceCriticalPerLevel * Main.ModifierManager.Luck.CurrentLevel;
                             chanceForLuck += Main.BalancingConfig.baseLuckValue;//Relict
 
                             if (debugPrints)
                                 Debug.Log($"Luck roll: {roll} vs {chanceForLuck} @ lvl {Main.ModifierManager.Luck.CurrentLevel}");
                             
-                            if (chanceForLuck >= r_luck)
+                            if (chanceForLuck >= luckRoll)
                             {
                                 if (debugPrints) Debug.Log("LUCKY! Overwriting outcome with " + symbol.DisplayName);
                                 Main.UIFeedbackManager.SpawnImagePopupWorldSpace(
