@@ -309,8 +309,7 @@ public class LightBulbManager : MonoBehaviour
         // Out-of-range indices are ignored. The arc relies on this for its final even-count step.
         if (index < 0 || index >= lightBulbs.Length) return;
 
-        SpriteRenderer bulb = lightBulbs[index];
-        FlashBulb(bulb, blinkUpDuration, blinkDownDuration, originalBulbColor, 0f, brightness);
+        FlashBulb(lightBulbs[index], blinkUpDuration, blinkDownDuration, originalBulbColor, 0f, brightness);
     }
 
     private void FlashBulb(SpriteRenderer bulb, float blinkUpDuration, float blinkDownDuration, Color originalColor,

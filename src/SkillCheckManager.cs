@@ -864,8 +864,7 @@ public class SkillCheckManager : MonoBehaviour
             {
                 // Maps accuracy 0..1 to a clip threshold of 1..0.01: fully hidden at 0, almost
                 // fully drawn at 1.
-                var temp = Mathf.Lerp(1, 0.01f, skillCheckCAccuracy);
-                skillCheckCPentagramMaterial.SetFloat("_AlphaClipThreshold", temp);
+                skillCheckCPentagramMaterial.SetFloat("_AlphaClipThreshold", Mathf.Lerp(1, 0.01f, skillCheckCAccuracy));
             });
 
         while (!triggerInterruption)

@@ -533,9 +533,7 @@ public class SpinnerWheel : MonoBehaviour
             if (Mathf.Approximately(toAngle, currentAngle))
                 toAngle = SnapAngle(currentAngle);
 
-            float fromAngle = currentAngle;
-
-            angleTween = DOVirtual.Float(fromAngle, toAngle, stopDuration, value =>
+            angleTween = DOVirtual.Float(currentAngle, toAngle, stopDuration, value =>
                 {
                     currentAngle = value;
                     currentAngle = NormalizeAngle(currentAngle);

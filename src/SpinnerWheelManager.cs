@@ -138,8 +138,7 @@ public class SpinnerWheelManager : MonoBehaviour
         for (int i = 0; i < gameSession.slotSymbolsInInventoryGUIDs.Count; i++)
         {
             string symbolGuid = gameSession.slotSymbolsInInventoryGUIDs[i];
-            var allSymbols = Main.BalancingConfig.AllSlotSymbols;
-            foreach (var symbol in allSymbols)
+            foreach (var symbol in Main.BalancingConfig.AllSlotSymbols)
             {
                 if (symbol.UniqueID == symbolGuid)
                 {
