@@ -138,8 +138,7 @@ public class SpinnerWheelManager : MonoBehaviour
         for (int i = 0; i < gameSession.slotSymbolsInInventoryGUIDs.Count; i++)
         {
             string symbolGuid = gameSession.slotSymbolsInInventoryGUIDs[i];
-            var allSymbols = Main.BalancingConfig.AllSlotSymbols;
-            foreach (var symbol in allSymbols)
+            foreach (var symbol in Main.BalancingConfig.AllSlotSymbols)
             {
                 if (symbol.UniqueID == symbolGuid)
                 {
@@ -352,15 +351,15 @@ public class SpinnerWheelManager : MonoBehaviour
 
                         if (actualWheelsStopped == 0 && overwriteOutcome.Count == 0 && Main.EncounterManager.CurrentEncounterIndex > 1) // don't trigger on first turn and first wheel
                         {
-                            float r_luck = Random.value;
-                            float roll = (float)System.Math.Round(r_luck, 4);
+                            float luckRoll = Random.value;
+                            float roll = (float)System.Math.Round(luckRoll, 4);
                             float chanceForLuck = Main.ModifierManager.Luck.ChanceCriticalPerLevel * Main.ModifierManager.Luck.CurrentLevel;
                             chanceForLuck += Main.BalancingConfig.baseLuckValue;//Relict
 
                             if (debugPrints)
                                 Debug.Log($"Luck roll: {roll} vs {chanceForLuck} @ lvl {Main.ModifierManager.Luck.CurrentLevel}");
                             
-                            if (chanceForLuck >= r_luck)
+                            if (chanceForLuck >= luckRoll)
                             {
                                 if (debugPrints) Debug.Log("LUCKY! Overwriting outcome with " + symbol.DisplayName);
                                 Main.UIFeedbackManager.SpawnImagePopupWorldSpace(
@@ -482,7 +481,7 @@ public class SpinnerWheelManager : MonoBehaviour
         newSymbol.LevelUp();
 
         SlotSymbolInventoryIcon newIconInstance = Instantiate(slotSymbolInventoryIconPrefab, slotsInventoryLayoutGroup.transform);
-        newIconInstance.Inintialize(newSymbol);
+        newIconInstance.Initialize(newSymbol);
         Vector3 scale = newIconInstance.transform.localScale;
         newIconInstance.transform.localScale = Vector3.zero;
         newIconInstance.transform.DOScale(scale, 0.3f).SetEase(Ease.OutBack, 2f);
