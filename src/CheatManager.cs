@@ -105,7 +105,7 @@ public class CheatManager : MonoBehaviour
         this.cheatCodes = cheatCodes.OrderBy(c => c.keyCode).ToArray();
         
         // Dynamically add slot symbols
-        SetupUpSlotSymbolCheats();
+        SetupSlotSymbolCheats();
         
         // Dynamically add power-ups
         SetupPowerUpAddingCheats();
@@ -142,24 +142,24 @@ public class CheatManager : MonoBehaviour
         {
             // These checks run before the advancing code below, so a correct key is not reset here
             // and is then counted once further down.
-            bool cheatRealized = currentEnablerIndex < enableCheatCodesList.Length
+            bool enablerKeyPressed = currentEnablerIndex < enableCheatCodesList.Length
                 && Input.GetKeyDown(enableCheatCodesList[currentEnablerIndex]);
             
-            bool statsShown = currentStatsIndex < showStatsList.Length
+            bool statsKeyPressed = currentStatsIndex < showStatsList.Length
                 && Input.GetKeyDown(showStatsList[currentStatsIndex]);
             
-            bool consoleShown = currentConsoleIndex < showConsoleList.Length
+            bool consoleKeyPressed = currentConsoleIndex < showConsoleList.Length
                 && Input.GetKeyDown(showConsoleList[currentConsoleIndex]);
             
-            if (!cheatRealized)
+            if (!enablerKeyPressed)
             {
                 currentEnablerIndex = 0;
             }
-            if (!statsShown)
+            if (!statsKeyPressed)
             {
                 currentStatsIndex = 0;
             }
-            if (!consoleShown)
+            if (!consoleKeyPressed)
             {
                 currentConsoleIndex = 0;
             }
@@ -332,12 +332,12 @@ public class CheatManager : MonoBehaviour
     /// Appends a clear entry on S+0 and one force-outcome cheat per slot symbol, nine per held key:
     /// indices 0-8 use S, 9-17 D, 18-26 F and 27 onward A. Example: index 10 gives D+2.
     /// </summary>
-    private void SetupUpSlotSymbolCheats()
+    private void SetupSlotSymbolCheats()
     {
         AddTitleToLabels("___ FORCE SYMBOL OUTCOME ___");
         
         // Add a first one for clearing
-        var clearOverideOutcome = new CheatCode()
+        var clearOverrideOutcome = new CheatCode()
         {
             name = "clear override queue",
             keyCode = KeyCode.Alpha0,
@@ -345,13 +345,13 @@ public class CheatManager : MonoBehaviour
             keyToHold = KeyCode.S,
             action = new UnityEvent()
         };
-        clearOverideOutcome.action.AddListener(() =>
+        clearOverrideOutcome.action.AddListener(() =>
         {
             Main.SpinnerWheelManager.ClearOverrideOutcome();
         });
         // hooray for stupid C#
         Array.Resize(ref cheatCodes, cheatCodes.Length + 1);
-        cheatCodes[cheatCodes.Length - 1] = clearOverideOutcome;
+        cheatCodes[cheatCodes.Length - 1] = clearOverrideOutcome;
         
         List<SlotSymbol> slotSymbols = new List<SlotSymbol>(Main.BalancingConfig.AllSlotSymbols);
         // Equipment symbols come first, then by unlock level, so the key assigned to a symbol
@@ -518,23 +518,23 @@ public class CheatManager : MonoBehaviour
         for (int i = 0; i < spaceBefore; i++)
         {
             // Add an empty cheat code label as gap 
-            var emptyStar = new CheatCode()
+            var gapEntry = new CheatCode()
             {
                 name = " "
             };
             // hooray for stupid C#
             Array.Resize(ref cheatCodes, cheatCodes.Length + 1);
-            cheatCodes[cheatCodes.Length - 1] = emptyStar;   
+            cheatCodes[cheatCodes.Length - 1] = gapEntry;   
         }
         
         // Add title
-        var tf = new CheatCode()
+        var titleEntry = new CheatCode()
         {
             name = title
         };
         // hooray for stupid C#
         Array.Resize(ref cheatCodes, cheatCodes.Length + 1);
-        cheatCodes[cheatCodes.Length - 1] = tf;
+        cheatCodes[cheatCodes.Length - 1] = titleEntry;
     }
 
     public void ToggleCheatSounds()
