@@ -128,7 +128,7 @@ public class CheatManager : MonoBehaviour
             // "Alpha1" becomes "[1]"; entries with no key get no bracket at all.
             string key = (cheat.keyCode != KeyCode.None) ? "[" + cheat.keyCode.ToString().Replace("Alpha", "") + "]" : "";
             string text = (cheat.holdKey ? $"[{cheat.keyToHold}] + " : "") + key + " " + cheat.name;
-            newDebugLabel.text = text.ToString().Replace("Keypad", "Num ");
+            newDebugLabel.text = text.Replace("Keypad", "Num ");
         }
         
         labelsParent.SetActive(false);
