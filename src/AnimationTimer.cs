@@ -5,8 +5,8 @@ public class AnimationTimer : MonoBehaviour
     private float animationTime01 = 0f;
     private float animationTime02 = 0f;
     
-    private float tempTime01 = 0f;
-    private float tempTime02 = 0f;
+    private float varianceTime01 = 0f;
+    private float varianceTime02 = 0f;
     
     public float offset01;
     public float varianceSpeed01;
@@ -36,23 +36,23 @@ public class AnimationTimer : MonoBehaviour
     private void CalculateTime01(float deltaTime)
     {
         // offset01 is a fixed phase offset, added where the curve is sampled.
-        tempTime01 += deltaTime * varianceSpeed01;
+        varianceTime01 += deltaTime * varianceSpeed01;
         // The curve is sampled with a wrapping phase, so it should cover 0..1. Example: a curve
         // value of 0.5 with a range of (1,3) gives speed 2.
-        float variance = Mathf.Lerp(speedRange01.x, speedRange01.y, speedVarianceCurve01.Evaluate((tempTime01 + offset01) % 1));
+        float speed = Mathf.Lerp(speedRange01.x, speedRange01.y, speedVarianceCurve01.Evaluate((varianceTime01 + offset01) % 1));
         
         // Accumulating speed times delta, instead of multiplying total time by speed, keeps the
         // shader time continuous as the speed varies.
-        animationTime01 += deltaTime * variance;
+        animationTime01 += deltaTime * speed;
         Shader.SetGlobalFloat("_AnimationTime01", animationTime01);
     }
     
     private void CalculateTime02(float deltaTime)
     {
-        tempTime02 += deltaTime * varianceSpeed02;
-        float variance = Mathf.Lerp(speedRange02.x, speedRange02.y, speedVarianceCurve02.Evaluate((tempTime02 + offset02) % 1));
+        varianceTime02 += deltaTime * varianceSpeed02;
+        float speed = Mathf.Lerp(speedRange02.x, speedRange02.y, speedVarianceCurve02.Evaluate((varianceTime02 + offset02) % 1));
         
-        animationTime02 += deltaTime * variance;
+        animationTime02 += deltaTime * speed;
         Shader.SetGlobalFloat("_AnimationTime02", animationTime02);
     }
 }
