@@ -37,8 +37,8 @@ public class ScaleOutIfNotMoving : MonoBehaviour
     private bool targetIsMoving = true;
 
     private Vector3 originalScale;
-    private Vector3 refVelBrushScaling;
-    private Vector3 referenceTransformLastFramPos;
+    private Vector3 scaleVelocity;
+    private Vector3 referenceTransformLastFramePos;
 
     private void Start()
     {
@@ -58,27 +58,27 @@ public class ScaleOutIfNotMoving : MonoBehaviour
             case Mode.Transform:
                 // Speed from the position change since last frame; the first frame measures from
                 // the zero vector, so it can read as moving.
-                speed = (referenceTransform.position - referenceTransformLastFramPos).magnitude / Time.deltaTime;
+                speed = (referenceTransform.position - referenceTransformLastFramePos).magnitude / Time.deltaTime;
                 targetIsMoving = speed >= movementThreshold;
                 break;
         }
 
         if (targetIsMoving)
         {
-            transform.localScale = Vector3.SmoothDamp(transform.localScale, originalScale, ref refVelBrushScaling, smoothing);
+            transform.localScale = Vector3.SmoothDamp(transform.localScale, originalScale, ref scaleVelocity, smoothing);
         }
         else
         {
             // scaleOutAmount 1 shrinks to zero, 0.5 to half the original scale, 0 keeps it
             // unchanged.
-            transform.localScale = Vector3.SmoothDamp(transform.localScale, Vector3.Lerp(originalScale, Vector3.zero, scaleOutAmount), ref refVelBrushScaling, smoothing);
+            transform.localScale = Vector3.SmoothDamp(transform.localScale, Vector3.Lerp(originalScale, Vector3.zero, scaleOutAmount), ref scaleVelocity, smoothing);
         }
 
         // Store the position after the speed check so the next frame measures a full frame's
         // movement.
         if (mode == Mode.Transform && referenceTransform)
         {
-            referenceTransformLastFramPos = referenceTransform.position;
+            referenceTransformLastFramePos = referenceTransform.position;
         }
     }
 }
