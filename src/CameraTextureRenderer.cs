@@ -62,9 +62,9 @@ public class CameraTextureRenderer : MonoBehaviour
 
         // Orthographic size is half the height, so the window side is 2 * cameraSize: size 3 gives
         // a 6 by 6 square.
-        float orthoSize = 2 * cameraSize;
+        float height = 2 * cameraSize;
 
-        float width = orthoSize;
+        float width = height;
 
         // The bars are 100 units thick so they cover a wide margin around the window. Each is
         // offset by half its thickness so its inner edge touches the window.
@@ -74,22 +74,22 @@ public class CameraTextureRenderer : MonoBehaviour
 
         // Top side
         Gizmos.DrawCube(
-            new Vector3(camPos.x, camPos.y + orthoSize / 2 + thickness / 2, 0),
+            new Vector3(camPos.x, camPos.y + height / 2 + thickness / 2, 0),
             new Vector3(width + thickness, thickness, 1));
 
         // Bottom side
         Gizmos.DrawCube(
-            new Vector3(camPos.x, camPos.y - orthoSize / 2 - thickness / 2, 0),
+            new Vector3(camPos.x, camPos.y - height / 2 - thickness / 2, 0),
             new Vector3(width + thickness, thickness, 1));
 
         // Left side
         Gizmos.DrawCube(
             new Vector3(camPos.x - width / 2 - thickness / 2, camPos.y, 0),
-            new Vector3(thickness, orthoSize + thickness, 1));
+            new Vector3(thickness, height + thickness, 1));
 
         // Right side
         Gizmos.DrawCube(
             new Vector3(camPos.x + width / 2 + thickness / 2, camPos.y, 0),
-            new Vector3(thickness, orthoSize + thickness, 1));
+            new Vector3(thickness, height + thickness, 1));
     }
 }
