@@ -518,7 +518,7 @@ public class Encounter : MonoBehaviour
 
         Main.EncounterManager.BlinkAttackDisplayTexts(2, 0.3f, true);
                 
-        var actualPhyiscalStrength = CurrentAttackStrengthPhysical;
+        var actualPhysicalStrength = CurrentAttackStrengthPhysical;
         var actualMagicalStrength = CurrentAttackStrengthMagical;
         int actualPhysicalAttacks = physicalAttacks;
         int actualMagicalAttacks = magicalAttacks;
@@ -550,18 +550,18 @@ public class Encounter : MonoBehaviour
                     case SpecialAction.Type.Attack:
                         Main.UIFeedbackManager.PrintMessageToDisplay(Main.LocalizationManager.miscEncounterAttacking.GetLocalizedString(), 70f, 0.5f);
 
-                        actualPhyiscalStrength = executeSpecialAction.physicalStrength;
+                        actualPhysicalStrength = executeSpecialAction.physicalStrength;
                         actualMagicalStrength = executeSpecialAction.magicalStrength;
                         // Special attack strengths are authored absolute values. They do not get
                         // per-attack growth, and the endless multipliers are applied only here.
                         if (Main.IsEndlessMode)
                         {
-                            actualPhyiscalStrength *= endlessMultiplierPhysical;
+                            actualPhysicalStrength *= endlessMultiplierPhysical;
                             actualMagicalStrength *= endlessMultiplierMagical;
                         }
                         // A special attack with zero strength for one type performs no hits of
                         // that type, whatever count is set.
-                        actualPhysicalAttacks = actualPhyiscalStrength > 0 ? executeSpecialAction.physicalAttacks : 0;
+                        actualPhysicalAttacks = actualPhysicalStrength > 0 ? executeSpecialAction.physicalAttacks : 0;
                         actualMagicalAttacks = actualMagicalStrength > 0 ? executeSpecialAction.magicalAttacks : 0;
                         break;
                     case SpecialAction.Type.Shield:
@@ -649,11 +649,11 @@ public class Encounter : MonoBehaviour
         {
             // Strength is floored to a whole number before hits. A strength below 1 becomes 0 and
             // that attack type is skipped.
-            actualPhyiscalStrength = Mathf.FloorToInt(actualPhyiscalStrength);
+            actualPhysicalStrength = Mathf.FloorToInt(actualPhysicalStrength);
             actualMagicalStrength = Mathf.FloorToInt(actualMagicalStrength);
 
             // Execute physical attacks.
-            if (actualPhyiscalStrength > 0 && actualPhysicalAttacks > 0)
+            if (actualPhysicalStrength > 0 && actualPhysicalAttacks > 0)
             {
                 for (int attackIndex = 0; attackIndex < actualPhysicalAttacks; attackIndex++)
                 {
@@ -699,7 +699,7 @@ public class Encounter : MonoBehaviour
                             var go = UnityEngine.Object.Instantiate(attackFXPrefabPhysical, attackFXPos + (Vector3.back * 0.2f) , Quaternion.Euler(0, 0, angle));
                             // The effect scales from 0.5 at strength 10 or less up to 1 at
                             // strength 70 or more.
-                            go.transform.localScale = Vector3.one * Mathf.Lerp(0.5f, 1f, Mathf.Clamp01(Mathf.InverseLerp(10, 70, actualPhyiscalStrength)));
+                            go.transform.localScale = Vector3.one * Mathf.Lerp(0.5f, 1f, Mathf.Clamp01(Mathf.InverseLerp(10, 70, actualPhysicalStrength)));
                         }
 
                         Main.AudioManager.PlayEvent(Main.AudioManager.enemyAttackPhysicalHitsHealth, this);
@@ -713,19 +713,19 @@ public class Encounter : MonoBehaviour
                         float randomOffset = 0.3f;
                         Main.UIFeedbackManager.SpawnTextPopupWorldSpace(Main.PlayerHealthValuePosition + new Vector3(
                             UnityEngine.Random.Range(-randomOffset, randomOffset), UnityEngine.Random.Range(-randomOffset, randomOffset), 0),
-                            ((-Mathf.FloorToInt(actualPhyiscalStrength * 10))/10).ToString(), 0.75f, 100, UnityEngine.Random.Range(0.5f, 1f));
+                            ((-Mathf.FloorToInt(actualPhysicalStrength * 10))/10).ToString(), 0.75f, 100, UnityEngine.Random.Range(0.5f, 1f));
                         Main.UIFeedbackManager.EmitDirtParticles(20, attackFXPos + Vector3.forward * -0.3f);
                         Main.UIFeedbackManager.ScreenShakeNew(new Vector3(1.5f, 0f, 0f), 1.3f, false);
                         Main.UIFeedbackManager.UIScreenShake(1f, 5f, 1f, 0f, 0.3f);
 
                         yield return new WaitForSeconds(0.1f * AttackSpeedModifier);
 
-                        Main.HealthManager.AttackPlayerPhysical(actualPhyiscalStrength);
+                        Main.HealthManager.AttackPlayerPhysical(actualPhysicalStrength);
                         Main.UIFeedbackManager.WiggleVegetation(1, 3);
                         Main.UIFeedbackManager.WiggleMedal();
                         Main.UIFeedbackManager.SwirlParticles(1f, 0.7f);
 
-                        Main.AnalysisManager.CurrentRunAnalysis.RegisterEncounterReport(this, 0, 0, actualPhyiscalStrength, 0);
+                        Main.AnalysisManager.CurrentRunAnalysis.RegisterEncounterReport(this, 0, 0, actualPhysicalStrength, 0);
 
                         if (Main.HealthManager.CurrentHealth <= 0)
                         {
