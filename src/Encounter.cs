@@ -595,11 +595,11 @@ public class Encounter : MonoBehaviour
                     case SpecialAction.Type.Heal:
                         Main.UIFeedbackManager.PrintMessageToDisplay(Main.LocalizationManager.miscEncounterHealing.GetLocalizedString(), 70f, 0.5f);
 
-                        var heldVisual = UnityEngine.Object.Instantiate(Main.EncounterManager.actionVisualizerPrefab, Main.EncounterSceneCentrePosition + (Vector3.down * 0.2f), Quaternion.identity);
+                        var healVisual = UnityEngine.Object.Instantiate(Main.EncounterManager.actionVisualizerPrefab, Main.EncounterSceneCentrePosition + (Vector3.down * 0.2f), Quaternion.identity);
 
                         Main.UIFeedbackManager.PrintMessageToDisplay(messageEncounterHealed.GetLocalizedString(), 70f, 0.5f);
 
-                        heldVisual.Animate(ActionVisualizer.ActionType.Heal, false, 0.6f, true);
+                        healVisual.Animate(ActionVisualizer.ActionType.Heal, false, 0.6f, true);
 
                         // remove poison
                         HealPoisonComplete();
@@ -1120,8 +1120,8 @@ public class Encounter : MonoBehaviour
     public void SpawnPoisonIcon()
     {
         Main.AudioManager.PlayEvent(Main.AudioManager.poison, this);
-        var heldVisual = UnityEngine.Object.Instantiate(Main.EncounterManager.actionVisualizerPrefab, Main.EncounterSceneCentrePosition + (Vector3.down * 0.2f), Quaternion.identity);
-        heldVisual.Animate(ActionVisualizer.ActionType.Poison, false, 0.6f, true);
+        var poisonVisual = UnityEngine.Object.Instantiate(Main.EncounterManager.actionVisualizerPrefab, Main.EncounterSceneCentrePosition + (Vector3.down * 0.2f), Quaternion.identity);
+        poisonVisual.Animate(ActionVisualizer.ActionType.Poison, false, 0.6f, true);
 
     }
 
