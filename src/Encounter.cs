@@ -689,12 +689,11 @@ public class Encounter : MonoBehaviour
 
                         if (attackFXPrefabPhysical)
                         {
-                            var actualPhysAttacks = actualPhysicalAttacks;
                             var angleRange = 30f;
                             // Multiple strikes fan out across 30 degrees starting at 45. For
                             // example, 3 attacks use 45, 30 and 15 degrees. Max(…,1) keeps a
                             // single attack from dividing by zero.
-                            var angleDistance = angleRange/Mathf.Max(actualPhysAttacks - 1, 1);
+                            var angleDistance = angleRange/Mathf.Max(actualPhysicalAttacks - 1, 1);
                             var angle = 45f + attackIndex * -angleDistance;
                             var go = UnityEngine.Object.Instantiate(attackFXPrefabPhysical, attackFXPos + (Vector3.back * 0.2f) , Quaternion.Euler(0, 0, angle));
                             // The effect scales from 0.5 at strength 10 or less up to 1 at
