@@ -555,17 +555,17 @@ public class EncounterManager : MonoBehaviour
             encounterAttackDisplayScalePunchParent.DOPunchScale(Vector3.one * 0.2f, 0.3f, 3, 0.2f).OnKill(() => encounterAttackDisplayScalePunchParent.localScale = Vector3.one);
         }
         
-        IncrementCounter(encounterAttackDisplayPhysicalStrength);
-        IncrementCounter(encounterAttackDisplayMagicalStrength);
-        IncrementCounter(encounterAttackDisplayHeal);
-        IncrementCounter(encounterAttackDisplayShield);
-        IncrementCounter(encounterAttackDisplayCoin);
-        IncrementCounter(encounterAttackDisplaySteal);
+        BlinkText(encounterAttackDisplayPhysicalStrength);
+        BlinkText(encounterAttackDisplayMagicalStrength);
+        BlinkText(encounterAttackDisplayHeal);
+        BlinkText(encounterAttackDisplayShield);
+        BlinkText(encounterAttackDisplayCoin);
+        BlinkText(encounterAttackDisplaySteal);
 
         Main.AudioManager.PlayEvent(Main.AudioManager.attackDisplayBlink, this);
         return;
         
-        void IncrementCounter(TextMeshProUGUI textElement)
+        void BlinkText(TextMeshProUGUI textElement)
         {
             // Killing the previous blink by target runs its OnKill, which restores the original
             // color, so an interrupted blink never leaves the text white.
