@@ -706,9 +706,9 @@ public class EncounterManager : MonoBehaviour
             if (encountersToLoad.Count > 1)
             {
                 Encounter lastEncounter = encountersToLoad[^1];
-                List<Encounter> temp = encountersToLoad.GetRange(0, encountersToLoad.Count - 1);
-                temp.Shuffle();
-                encountersToLoad = temp;
+                List<Encounter> shuffledEncounters = encountersToLoad.GetRange(0, encountersToLoad.Count - 1);
+                shuffledEncounters.Shuffle();
+                encountersToLoad = shuffledEncounters;
                 encountersToLoad.Add(lastEncounter);
             }
         }
