@@ -901,21 +901,21 @@ public class UpgradeShopManager : MonoBehaviour
                 }
 
                 // Try to upgrade the same items until they are maxed out - starting with the ones first acquired
-                int random = i % upgradableItems.Count;
-                if (upgradableItems[random] is SlotSymbol symbol)
+                int itemIndex = i % upgradableItems.Count;
+                if (upgradableItems[itemIndex] is SlotSymbol symbol)
                 {
                     symbol.LevelUp();
                     if (symbol.CurrentLevel == symbol.MaxLevel)
                     {
-                        upgradableItems.RemoveAt(random);
+                        upgradableItems.RemoveAt(itemIndex);
                     }
                 }
-                else if (upgradableItems[random] is PowerUp powerUp)
+                else if (upgradableItems[itemIndex] is PowerUp powerUp)
                 {
                     powerUp.LevelUp();
                     if (powerUp.CurrentLevel == powerUp.MaxLevel)
                     {
-                        upgradableItems.RemoveAt(random);
+                        upgradableItems.RemoveAt(itemIndex);
                     }
                 }
             }
