@@ -59,7 +59,7 @@ public class PlayerInventory : MonoBehaviour {
     /// </summary>
     private Color coinSymbolOriginalColor;
     private Color coinCostDisplayOriginalColor;
-    private Vector3 coincontainerOriginalPosition;
+    private Vector3 coinContainerOriginalPosition;
 
     private List<Coin> coinsInventory = new List<Coin>();
 
@@ -78,7 +78,7 @@ public class PlayerInventory : MonoBehaviour {
         coinSymbolOriginalColor = coinSymbol.color;
         coinCostDisplayOriginalColor = coinCostDisplay.color;
         coinCostDisplay.gameObject.SetActive(false);
-        coincontainerOriginalPosition = coinContainerParent.position;
+        coinContainerOriginalPosition = coinContainerParent.position;
     }
 
     private void Update () {
@@ -255,9 +255,9 @@ public class PlayerInventory : MonoBehaviour {
                     // Kills any earlier punch and restores the base position first, so overlapping
                     // coin arrivals don't make the container drift.
                     DOTween.Kill(coinContainerParent);
-                    coinContainerParent.position = coincontainerOriginalPosition;
+                    coinContainerParent.position = coinContainerOriginalPosition;
                 }).Join(coinContainerParent.DOPunchPosition(new Vector3(0f, -0.07f, 0f), 0.05f, 0).OnComplete(() => {
-                    coinContainerParent.position = coincontainerOriginalPosition;
+                    coinContainerParent.position = coinContainerOriginalPosition;
                 })).JoinCallback(() => {
                     Main.UIFeedbackManager.EmitcloudParticlesCoins();
                 }).OnComplete(() => {
