@@ -20,8 +20,7 @@ public class PlayerInventory : MonoBehaviour {
         // Scales the steal time linearly with the amount. For example, 50 coins with the default
         // range 0.4 to 1.5 gives 0.95 s; 100 coins or more always gives the maximum.
         float t = Mathf.Clamp01(amount / 100f);
-        float duration = Mathf.Lerp(coinStealDurationMinMax.x, coinStealDurationMinMax.y, t);
-        return duration;
+        return Mathf.Lerp(coinStealDurationMinMax.x, coinStealDurationMinMax.y, t);
     }
     
     // [INSPECTOR]: How long it takes for each coin to start collecting after the previous one has started collecting.
@@ -148,8 +147,7 @@ public class PlayerInventory : MonoBehaviour {
             // the pouch, so paying doesn't always pick the coins in the same order.
             if (UnityEngine.Random.value > 0.5f) {
                 coinsInventory.Sort((a, b) => {
-                    Vector3 aPosition = a.transform.position;
-                    return aPosition.z.CompareTo(b.transform.position.z);
+                    return a.transform.position.z.CompareTo(b.transform.position.z);
                 });
             }
             else {
