@@ -175,7 +175,7 @@ public class PlayerInventory : MonoBehaviour {
                 // A steal spreads the removals over 85% of the steal duration instead of the fixed
                 // interval. Example: 4 coins over 1.0 s give delays of 0, 0.2125, 0.425 and
                 // 0.6375 as i falls from 3 to 0.
-                delay = duration * 0.85f / (float)numCoinsToRemove * (numCoinsToRemove - i);
+                delay = duration * 0.85f / numCoinsToRemove * (numCoinsToRemove - i);
             }
         }
 
