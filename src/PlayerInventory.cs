@@ -20,8 +20,7 @@ public class PlayerInventory : MonoBehaviour {
         // Scales the steal time linearly with the amount. For example, 50 coins with the default
         // range 0.4 to 1.5 gives 0.95 s; 100 coins or more always gives the maximum.
         float t = Mathf.Clamp01(amount / 100f);
-        float duration = Mathf.Lerp(coinStealDurationMinMax.x, coinStealDurationMinMax.y, t);
-        return duration;
+        return Mathf.Lerp(coinStealDurationMinMax.x, coinStealDurationMinMax.y, t);
     }
     
     // [INSPECTOR]: How long it takes for each coin to start collecting after the previous one has started collecting.
@@ -59,7 +58,7 @@ public class PlayerInventory : MonoBehaviour {
     /// </summary>
     private Color coinSymbolOriginalColor;
     private Color coinCostDisplayOriginalColor;
-    private Vector3 coincontainerOriginalPosition;
+    private Vector3 coinContainerOriginalPosition;
 
     private List<Coin> coinsInventory = new List<Coin>();
 
@@ -78,7 +77,7 @@ public class PlayerInventory : MonoBehaviour {
         coinSymbolOriginalColor = coinSymbol.color;
         coinCostDisplayOriginalColor = coinCostDisplay.color;
         coinCostDisplay.gameObject.SetActive(false);
-        coincontainerOriginalPosition = coinContainerParent.position;
+        coinContainerOriginalPosition = coinContainerParent.position;
     }
 
     private void Update () {
@@ -148,8 +147,7 @@ public class PlayerInventory : MonoBehaviour {
             // the pouch, so paying doesn't always pick the coins in the same order.
             if (UnityEngine.Random.value > 0.5f) {
                 coinsInventory.Sort((a, b) => {
-                    Vector3 aPosition = a.transform.position;
-                    return aPosition.z.CompareTo(b.transform.position.z);
+                    return a.transform.position.z.CompareTo(b.transform.position.z);
                 });
             }
             else {
@@ -177,7 +175,7 @@ public class PlayerInventory : MonoBehaviour {
                 // A steal spreads the removals over 85% of the steal duration instead of the fixed
                 // interval. Example: 4 coins over 1.0 s give delays of 0, 0.2125, 0.425 and
                 // 0.6375 as i falls from 3 to 0.
-                delay = duration * 0.85f / (float)numCoinsToRemove * (numCoinsToRemove - i);
+                delay = duration * 0.85f / numCoinsToRemove * (numCoinsToRemove - i);
             }
         }
 
@@ -255,9 +253,9 @@ public class PlayerInventory : MonoBehaviour {
                     // Kills any earlier punch and restores the base position first, so overlapping
                     // coin arrivals don't make the container drift.
                     DOTween.Kill(coinContainerParent);
-                    coinContainerParent.position = coincontainerOriginalPosition;
+                    coinContainerParent.position = coinContainerOriginalPosition;
                 }).Join(coinContainerParent.DOPunchPosition(new Vector3(0f, -0.07f, 0f), 0.05f, 0).OnComplete(() => {
-                    coinContainerParent.position = coincontainerOriginalPosition;
+                    coinContainerParent.position = coinContainerOriginalPosition;
                 })).JoinCallback(() => {
                     Main.UIFeedbackManager.EmitcloudParticlesCoins();
                 }).OnComplete(() => {
