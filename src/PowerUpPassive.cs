@@ -207,7 +207,7 @@ public class PowerUpPassive : PowerUp
 				desc = Main.LocalizationManager.powerUpPassiveVampirism.GetLocalizedString();
 				// Only the physical lifesteal value is shown; the magical value is applied but not
 				// displayed.
-				desc = desc.Replace("{value}", $"<color=#{Main.UIManager.TextColorLifeaSteal}>{effectPrefix}{(Mathf.Max(1, CurrentLevel) * additionalLifestealPhyiscal) * 100}%</color>");
+				desc = desc.Replace("{value}", $"<color=#{Main.UIManager.TextColorLifeSteal}>{effectPrefix}{(Mathf.Max(1, CurrentLevel) * additionalLifestealPhyiscal) * 100}%</color>");
 				break;
 			case Type.AutoHeal:
 				desc = Main.LocalizationManager.powerUpPassiveAutoHeal.GetLocalizedString();

@@ -319,7 +319,7 @@ public class SlotSymbolAttack : SlotSymbol
         {
             descLifeSteal = Main.LocalizationManager.slotSymbolAttackLifeSteal.GetLocalizedString();
             // Only the larger of the two life steal percentages is shown.
-            descLifeSteal = descLifeSteal.Replace("{value}", string.Format("<color=#{0}>{1}</color>", Main.UIManager.TextColorLifeaSteal, Mathf.Max(lifeStealPercentPhysical, lifeStealPercentMagical)));
+            descLifeSteal = descLifeSteal.Replace("{value}", string.Format("<color=#{0}>{1}</color>", Main.UIManager.TextColorLifeSteal, Mathf.Max(lifeStealPercentPhysical, lifeStealPercentMagical)));
             descLifeSteal = (descDamage.Length > 0 ? "\n\n" : "") + descLifeSteal;
             descDamage += descLifeSteal;
         }

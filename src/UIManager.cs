@@ -59,7 +59,7 @@ public class UIManager : MonoBehaviour
     public string TextColorDamageMagical => ColorUtility.ToHtmlStringRGBA(textColorDamageMagical);
     public string TextColorShield => ColorUtility.ToHtmlStringRGBA(textColorShield);
     public string TextColorHeal => ColorUtility.ToHtmlStringRGBA(textColorHeal);
-    public string TextColorLifeaSteal => ColorUtility.ToHtmlStringRGBA(textColorLifeSteal);
+    public string TextColorLifeSteal => ColorUtility.ToHtmlStringRGBA(textColorLifeSteal);
     public string TextColorHighlight => ColorUtility.ToHtmlStringRGBA(textColorHighlight);
     public Color buttonColorLocked => lockedButtonColor;
     public Color buttonColorUnlocked => unlockedButtonColor;
