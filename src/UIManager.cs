@@ -419,7 +419,7 @@ public class UIManager : MonoBehaviour
         screenHistory.Clear();
         currentScreen = null;
 
-        EnableIngameCanvesGroup();
+        EnableInGameCanvasGroup();
 
         // Blends back from the menu colour scheme used by Show to the current game scheme.
         Main.ColorSchemeManager.BlendTo(Main.ColorSchemeManager.CurrentColorScheme, Main.ColorSchemeManager.BlendTimeUI, this);
@@ -532,7 +532,7 @@ public class UIManager : MonoBehaviour
         canvasGroupMenus.blocksRaycasts = true;
     }
 
-    private void EnableIngameCanvesGroup()
+    private void EnableInGameCanvasGroup()
     {
         canvasGroupInGame.interactable = true;
         canvasGroupInGame.blocksRaycasts = true;
