@@ -919,7 +919,7 @@ public class Encounter : MonoBehaviour
         {
             Main.UIFeedbackManager.EmitSparkParticlesLids();
             Main.UIFeedbackManager.EmitCoinSparkParticles();
-            Main.UIFeedbackManager.EmitcloudParticlesWheels();
+            Main.UIFeedbackManager.EmitCloudParticlesWheels();
         }
     }
 
@@ -1293,7 +1293,7 @@ public class Encounter : MonoBehaviour
         Main.UIFeedbackManager.EmitImpactSmokeParticlesMedium(defeatedFXPos, 4, 1f);
         Main.UIFeedbackManager.EmitImpactSmokeParticlesLarge(defeatedFXPos, 4, 1f);
         Main.UIFeedbackManager.EmitCloudParticlesEncounterHealth();
-        Main.UIFeedbackManager.EmitcloudParticlesWheels();
+        Main.UIFeedbackManager.EmitCloudParticlesWheels();
         Main.UIFeedbackManager.EmitImpactFireParticlesA(defeatedFXPos + UtilityBasic.RotatedForward * -0.2f, 4, 1f);
 
         Main.UIFeedbackManager.BumpLightStrength(0.5f, 1f);

@@ -359,7 +359,7 @@ public class HealthManager : MonoBehaviour
         RemoveHealth(magicalStrength, true);
         
         if(physicalStrength + magicalStrength > 0)
-            Main.UIFeedbackManager.EmitcloudParticlesHealth();
+            Main.UIFeedbackManager.EmitCloudParticlesHealth();
         
         Main.DiceManager.RollDice((new Vector3(UnityEngine.Random.Range(-0.1f, 0.3f), UnityEngine.Random.Range(-0.2f, 0.1f), -1)).normalized * UnityEngine.Random.Range(0.3f, 1f));
     }

@@ -259,7 +259,7 @@ public class PlayerInventory : MonoBehaviour {
                 }).Join(coinContainerParent.DOPunchPosition(new Vector3(0f, -0.07f, 0f), 0.05f, 0).OnComplete(() => {
                     coinContainerParent.position = coincontainerOriginalPosition;
                 })).JoinCallback(() => {
-                    Main.UIFeedbackManager.EmitcloudParticlesCoins();
+                    Main.UIFeedbackManager.EmitCloudParticlesCoins();
                 }).OnComplete(() => {
                     Destroy(coin.gameObject);
                     // Kills the previous flash so fast successive coins restart it from the

@@ -960,7 +960,7 @@ public class SkillCheckManager : MonoBehaviour
         Main.UIFeedbackManager.PlayWheelParticlesUp();
         Main.UIFeedbackManager.PlayWheelParticlesDown();
         Main.UIFeedbackManager.EmitCloudParticlesEncounterHealth();
-        Main.UIFeedbackManager.EmitcloudParticlesWheels();
+        Main.UIFeedbackManager.EmitCloudParticlesWheels();
         
         Timing.InvokeDelayed(() => Main.UIFeedbackManager.PlayFireWorks(3, .2f, 10), .4f);
         

@@ -342,7 +342,7 @@ public class SpinnerWheel : MonoBehaviour
             // paused.
             wheelLid.transform.DOScaleY(0, 0.2f).SetEase(Ease.OutBack).SetUpdate(true).SetDelay(delay);
             lidClosed = false;
-            Main.UIFeedbackManager.EmitcloudParticlesWheels();
+            Main.UIFeedbackManager.EmitCloudParticlesWheels();
         }
     }
 

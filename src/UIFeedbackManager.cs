@@ -687,17 +687,17 @@ public class UIFeedbackManager : MonoBehaviour
         cloudParticlesEncounterHealth.Emit(burstParticleCount);
     }
 
-    public void EmitcloudParticlesWheels()
+    public void EmitCloudParticlesWheels()
     {
         cloudParticlesWheels.Emit(burstParticleCount);
     }
 
-    public void EmitcloudParticlesHealth()
+    public void EmitCloudParticlesHealth()
     {
         cloudParticlesHealth.Emit(burstParticleCount);
     }
 
-    public void EmitcloudParticlesCoins()
+    public void EmitCloudParticlesCoins()
     {
         cloudParticlesCoins.Emit(burstParticleCount);
     }
