@@ -233,10 +233,10 @@ public class GameOverScreenUGUI : UIMenuScreenUGUI
 
         // chipsEarnedOnGameOverScreen is only ever reset to 0 in this class, so the target is
         // effectively ChipsEarnedThisRun.
-        int totalMinusLeftover = Main.ScoreManager.ChipsEarnedThisRun + chipsEarnedOnGameOverScreen;
+        int totalChipsEarned = Main.ScoreManager.ChipsEarnedThisRun + chipsEarnedOnGameOverScreen;
         DOTween.To(() => chipsDisplayValue,
                 value => chipsDisplayValue = value,
-                totalMinusLeftover,
+                totalChipsEarned,
                 1f)
             .SetEase(Ease.OutSine);
 
