@@ -23,7 +23,7 @@ public class ProgressIcon : MonoBehaviour
     /// <summary>
     /// Read live, so unlocks made since the grid was built show on the next visit.
     /// </summary>
-    public bool UnLocked => powerUp != null ? powerUp.Unlocked : slotSymbol.Unlocked;
+    public bool Unlocked => powerUp != null ? powerUp.Unlocked : slotSymbol.Unlocked;
 
     public void Setup(PowerUp _powerUp, TextMeshProUGUI _descriptionDisplay)
     {

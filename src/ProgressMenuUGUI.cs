@@ -93,7 +93,7 @@ public class ProgressMenuUGUI : UIMenuScreenUGUI
         // Lock state is refreshed on every show because unlocks can change between visits.
         foreach (var icon in iconGrid.GetComponentsInChildren<ProgressIcon>())
         {
-            if (icon.UnLocked)
+            if (icon.Unlocked)
                 icon.Unlock();
             else
                 icon.Lock();
