@@ -107,15 +107,15 @@ public class SaveGameManager : MonoBehaviour
 	{
 		// Loading on the splash screen restores permanent progress and any run in progress from
 		// slot 0, the only slot these handlers use.
-		LoadGame(0);
+		LoadGame(SaveSlot.AUTO);
 	}
 	private void HandleSpinningEnter()
 	{
-		SaveGame(0);
+		SaveGame(SaveSlot.AUTO);
 	}
 	private void HandleUpgradeShopEnter()
 	{
-		SaveGame(0);
+		SaveGame(SaveSlot.AUTO);
 	}
 	private void HandleStartNewGameEnter()
 	{
@@ -123,7 +123,7 @@ public class SaveGameManager : MonoBehaviour
 		// A fresh session is saved immediately; CollectSaveableData still stores it as null until
 		// an encounter has been defeated.
 		currentGameSession = new GameSession();
-		SaveGame(0);
+		SaveGame(SaveSlot.AUTO);
 	}
 	private void HandleGameOverEnter()
 	{
@@ -131,7 +131,7 @@ public class SaveGameManager : MonoBehaviour
 		// run to resume.
 		currentGameSession = null;
 		Debug.Log("Cleared current game session on game over.");
-		SaveGame(0);
+		SaveGame(SaveSlot.AUTO);
 	}
 
 	public void SetSaveSlot(int _slot)
@@ -398,7 +398,7 @@ public class SaveGameManager : MonoBehaviour
 		// can be started, so this step is skipped.
 		if (Application.isPlaying)
 		{
-			LoadGame(0);
+			LoadGame(SaveSlot.AUTO);
 		}
 	}
 	
