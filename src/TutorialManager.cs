@@ -491,9 +491,9 @@ public class TutorialManager : MonoBehaviour
     /// </summary>
     public void MarkAllTutorialsAsSeen()
     {
-        var names = GetAllTutorialNoteNames();
+        var guids = GetAllTutorialNoteGUIDs();
 
-        Main.SaveGameManager.TutorialProgress.tutorialsShown = names;
+        Main.SaveGameManager.TutorialProgress.tutorialsShown = guids;
         Main.SaveGameManager.SaveTutorialProgress();
 
         // Also mark each internal tutorial note as done
@@ -526,21 +526,21 @@ public class TutorialManager : MonoBehaviour
         tutorialNotesModShopDone = false;
     }
 
-    List<string> GetAllTutorialNoteNames()
+    List<string> GetAllTutorialNoteGUIDs()
     {
-        var names = new List<string>();
+        var guids = new List<string>();
 
-        names.AddRange(tutorialNotesEquipmentSelection.Select(note => note.UniqueGUID));
-        names.AddRange(tutorialNotesUpgradeShop.Select(note => note.UniqueGUID));
-        names.AddRange(tutorialNotesFirstSpin.Select(note => note.UniqueGUID));
-        names.AddRange(tutorialNotesSecondSpin.Select(note => note.UniqueGUID));
-        names.AddRange(tutorialNotesThirdSpin.Select(note => note.UniqueGUID));
-        names.AddRange(tutorialNotesSymbolInventory.Select(note => note.UniqueGUID));
-        names.AddRange(tutorialNotesPowerUpsShop.Select(note => note.UniqueGUID));
-        names.AddRange(tutorialNotesFirstPowerUpsPhase.Select(note => note.UniqueGUID));
-        names.AddRange(tutorialNotesModShop.Select(note => note.UniqueGUID));
+        guids.AddRange(tutorialNotesEquipmentSelection.Select(note => note.UniqueGUID));
+        guids.AddRange(tutorialNotesUpgradeShop.Select(note => note.UniqueGUID));
+        guids.AddRange(tutorialNotesFirstSpin.Select(note => note.UniqueGUID));
+        guids.AddRange(tutorialNotesSecondSpin.Select(note => note.UniqueGUID));
+        guids.AddRange(tutorialNotesThirdSpin.Select(note => note.UniqueGUID));
+        guids.AddRange(tutorialNotesSymbolInventory.Select(note => note.UniqueGUID));
+        guids.AddRange(tutorialNotesPowerUpsShop.Select(note => note.UniqueGUID));
+        guids.AddRange(tutorialNotesFirstPowerUpsPhase.Select(note => note.UniqueGUID));
+        guids.AddRange(tutorialNotesModShop.Select(note => note.UniqueGUID));
 
-        return names;
+        return guids;
     }
 
     /// <summary>
