@@ -93,8 +93,7 @@ public class TutorialNote : MonoBehaviour
     {
         if (followTransform)
         {
-            Vector3 targetPos = followTransform.position + originalOffsetFromFollow;
-            transform.position = targetPos;
+            transform.position = followTransform.position + originalOffsetFromFollow;
         }
     }
 
