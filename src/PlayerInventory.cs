@@ -257,7 +257,7 @@ public class PlayerInventory : MonoBehaviour {
                 }).Join(coinContainerParent.DOPunchPosition(new Vector3(0f, -0.07f, 0f), 0.05f, 0).OnComplete(() => {
                     coinContainerParent.position = coinContainerOriginalPosition;
                 })).JoinCallback(() => {
-                    Main.UIFeedbackManager.EmitcloudParticlesCoins();
+                    Main.UIFeedbackManager.EmitCloudParticlesCoins();
                 }).OnComplete(() => {
                     Destroy(coin.gameObject);
                     // Kills the previous flash so fast successive coins restart it from the

@@ -59,7 +59,7 @@ public class UIManager : MonoBehaviour
     public string TextColorDamageMagical => ColorUtility.ToHtmlStringRGBA(textColorDamageMagical);
     public string TextColorShield => ColorUtility.ToHtmlStringRGBA(textColorShield);
     public string TextColorHeal => ColorUtility.ToHtmlStringRGBA(textColorHeal);
-    public string TextColorLifeaSteal => ColorUtility.ToHtmlStringRGBA(textColorLifeSteal);
+    public string TextColorLifeSteal => ColorUtility.ToHtmlStringRGBA(textColorLifeSteal);
     public string TextColorHighlight => ColorUtility.ToHtmlStringRGBA(textColorHighlight);
     public Color buttonColorLocked => lockedButtonColor;
     public Color buttonColorUnlocked => unlockedButtonColor;
@@ -419,7 +419,7 @@ public class UIManager : MonoBehaviour
         screenHistory.Clear();
         currentScreen = null;
 
-        EnableIngameCanvesGroup();
+        EnableInGameCanvasGroup();
 
         // Blends back from the menu colour scheme used by Show to the current game scheme.
         Main.ColorSchemeManager.BlendTo(Main.ColorSchemeManager.CurrentColorScheme, Main.ColorSchemeManager.BlendTimeUI, this);
@@ -532,7 +532,7 @@ public class UIManager : MonoBehaviour
         canvasGroupMenus.blocksRaycasts = true;
     }
 
-    private void EnableIngameCanvesGroup()
+    private void EnableInGameCanvasGroup()
     {
         canvasGroupInGame.interactable = true;
         canvasGroupInGame.blocksRaycasts = true;
