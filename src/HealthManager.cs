@@ -165,7 +165,7 @@ public class HealthManager : MonoBehaviour
         else
         {
             Main.SaveGameManager.ClearGameSession();
-            Main.SaveGameManager.SaveGame(0);
+            Main.SaveGameManager.SaveGame(SaveSlot.AUTO);
         }
 
         // This pause lets the death messages show before the revive or game over.
