@@ -58,7 +58,7 @@ public class PowerUpAttack : PowerUp
         get { return damagePhysical; }
     }
     
-    public float AnalysisOnlyBaseStrengtMagical
+    public float AnalysisOnlyBaseStrengthMagical
     {
         get { return damageMagical; }
     }

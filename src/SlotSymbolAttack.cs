@@ -31,7 +31,7 @@ public class SlotSymbolAttack : SlotSymbol
     /// multiplied by CurrentLevelMultiplier.
     /// </summary>
     public float AnalysisOnlyBaseStrengthPhysical => strengthPhysical;
-    public float AnalysisOnlyBaseStrengtMagical => strengthMagical;
+    public float AnalysisOnlyBaseStrengthMagical => strengthMagical;
     public int AnalysisOnlyMultiplierCritical => multiplierCritical;
     public float AnalysisOnlyMultiplierCriticalSkillCheck => multiplierCriticalSkillcheck;
     public float CurrentStrengthPhysical => strengthPhysical * CurrentLevelMultiplier;
