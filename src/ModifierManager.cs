@@ -106,45 +106,45 @@ public class ModifierManager : MonoBehaviour
     /// </summary>
     private void FindModifiers()
     {
-        foreach (var modififier in Main.BalancingConfig.Modifiers)
+        foreach (var modifier in Main.BalancingConfig.Modifiers)
         {
-            switch (modififier.ModType)
+            switch (modifier.ModType)
             {
                 case Modifier.Type.PhysicalAttackBoost:
-                    physicalAttackBoost = modififier;
+                    physicalAttackBoost = modifier;
                     break;
                 case Modifier.Type.MagicalAttackBoost:
-                    magicalAttackBoost = modififier;
+                    magicalAttackBoost = modifier;
                     break;
                 case Modifier.Type.SelfHeal:
-                    selfHeal = modififier;
+                    selfHeal = modifier;
                     break;
                 case Modifier.Type.HealthBoost:
-                    healthBoost = modififier;
+                    healthBoost = modifier;
                     break;
                 case Modifier.Type.UpgradePriceReduction:
-                    upgradePriceReduction = modififier;
+                    upgradePriceReduction = modifier;
                     break;
                 case Modifier.Type.AdditionalStartWheel:
-                    additionalStartWheel = modififier;
+                    additionalStartWheel = modifier;
                     break;
                 case Modifier.Type.CoinGainBoost:
-                    coinGainBoost = modififier;
+                    coinGainBoost = modifier;
                     break;
                 case Modifier.Type.MagicalAttackResistance:
-                    magicalAttackResistance = modififier;
+                    magicalAttackResistance = modifier;
                     break;
                 case Modifier.Type.PhysicalAttackResistance:
-                    physicalAttackResistance = modififier;
+                    physicalAttackResistance = modifier;
                     break;
                 case Modifier.Type.ReducePowerUpUseCost:
-                    reducePowerUpUseCost = modififier;
+                    reducePowerUpUseCost = modifier;
                     break;
                 case Modifier.Type.Revive:
-                    revive = modififier;
+                    revive = modifier;
                     break;
                 case Modifier.Type.Luck:
-                    luck = modififier;
+                    luck = modifier;
                     break;
             }
         }
