@@ -33,7 +33,7 @@ public class ModDongle : MonoBehaviour
     /// While true, Update keeps every level light off, so the lights only show the level once the
     /// install drop has finished.
     /// </summary>
-    private bool instalAnimationActive;
+    private bool installAnimationActive;
 
     public void SetInteractable(bool interactable)
     {
@@ -46,7 +46,7 @@ public class ModDongle : MonoBehaviour
         Main.AudioManager.PlayEvent(Main.AudioManager.modDongleUninstall, this);
         // This never goes back to false, so the lights stay dark for the two seconds before the
         // object is destroyed.
-        instalAnimationActive = true;
+        installAnimationActive = true;
         hoverParent.DOLocalMoveY(hoverParent.localPosition.y + 1, .3f).SetEase(Ease.OutBack);
         hoverParent.DOScale(0, .2f).SetEase(Ease.InBack).SetDelay(.2f).OnComplete(() =>
         {
@@ -67,7 +67,7 @@ public class ModDongle : MonoBehaviour
         // Turns the token to face into its container: 180 degrees in a horizontal layout group,
         // -90 in any other.
         transform.rotation = Quaternion.Euler(0, 0, parentLayoutGroup.GetType() == typeof(HorizontalLayoutGroup) ? 180 : -90);
-        instalAnimationActive = true;
+        installAnimationActive = true;
         // Particles are emitted one frame late, presumably once the new layout position has been
         // applied.
         Timing.InvokeNextFrame(() =>
@@ -83,7 +83,7 @@ public class ModDongle : MonoBehaviour
         hoverParent.localPosition += Vector3.up * 1;
         hoverParent.DOLocalMoveY(startY, .3f).SetEase(Ease.InBack).SetDelay(.2f).OnComplete(() =>
         {
-            instalAnimationActive = false;
+            installAnimationActive = false;
         });
     }
 
@@ -180,7 +180,7 @@ public class ModDongle : MonoBehaviour
     {
         for (int i = 0; i < activationLights.Length; i++)
         {
-            if (!instalAnimationActive)
+            if (!installAnimationActive)
             {
                 // Light i is lit when i < CurrentLevel. For example, level 2 lights lights 0 and
                 // 1.
