@@ -142,11 +142,11 @@ public class Modifier
             default:
                 break;
         }
-        string tmp = Main.LocalizationManager.modifierCostChips.GetLocalizedString();
+        string costText = Main.LocalizationManager.modifierCostChips.GetLocalizedString();
         // The price is wrapped in a TextMeshPro rich-text color tag. For example, a cost of 40
         // becomes <color=#...>40</color>.
-        tmp = tmp.Replace("{value}", $"<color=#{Main.UIManager.TextColorPrice}>{CurrentCost}</color>");
-        descr += " (" + tmp + ")";
+        costText = costText.Replace("{value}", $"<color=#{Main.UIManager.TextColorPrice}>{CurrentCost}</color>");
+        descr += " (" + costText + ")";
         return descr;
     }
 
