@@ -221,14 +221,14 @@ public class AttackManager : MonoBehaviour
     /// Multiplies the strength already gathered and, when applyToDamageAfterThis is set, raises the
     /// multiplier for later damage; a 2x then a 1.5x leaves the multiplier at 2.5 by addition, not 3.
     /// </summary>
-    public void AddMultiplier(float multiplierPhyiscal = 1, float multiplierMagical = 1, bool applyToDamageAfterThis = false)
+    public void AddMultiplier(float multiplierPhysical = 1, float multiplierMagical = 1, bool applyToDamageAfterThis = false)
     {
         PunchScaleDisplay();
-        currentStrengthPhysical *= multiplierPhyiscal;
+        currentStrengthPhysical *= multiplierPhysical;
         currentStrengthMagical *= multiplierMagical;
         if (applyToDamageAfterThis)
         {
-            currentMultiplierPhysical += multiplierPhyiscal - 1;
+            currentMultiplierPhysical += multiplierPhysical - 1;
             currentMultiplierMagical += multiplierMagical - 1;
         }
 
