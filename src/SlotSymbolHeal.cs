@@ -122,7 +122,7 @@ public class SlotSymbolHeal : SlotSymbol
     {
         string description = "";
         string descriptionCanIncreaseMaxHealth = "";
-        string descriptionCritcalHit = "";
+        string descriptionCriticalHit = "";
         string descriptionSkillCheck = "";
         // Optional sections are joined by blank lines. Any that do not apply stay empty.
         description = GetNuclearDescription();
@@ -134,16 +134,16 @@ public class SlotSymbolHeal : SlotSymbol
         }
         if(multiplierCritical > 1)
         {
-            descriptionCritcalHit= Main.LocalizationManager.miscCriticalHit.GetLocalizedString();
-            descriptionCritcalHit = descriptionCritcalHit.Replace("{value}", "<color=#" + Main.UIManager.TextColorHighlight + ">x" + multiplierCritical + "</color>");
-            descriptionCritcalHit = "\n\n" + descriptionCritcalHit;
+            descriptionCriticalHit= Main.LocalizationManager.miscCriticalHit.GetLocalizedString();
+            descriptionCriticalHit = descriptionCriticalHit.Replace("{value}", "<color=#" + Main.UIManager.TextColorHighlight + ">x" + multiplierCritical + "</color>");
+            descriptionCriticalHit = "\n\n" + descriptionCriticalHit;
         }
         if(UseSkillCheck)
         {
             descriptionSkillCheck = "\n\n" + Main.LocalizationManager.slotSymbolAttackUseSkillCheck.GetLocalizedString();
         }
 
-        return description + descriptionCanIncreaseMaxHealth + descriptionCritcalHit + descriptionSkillCheck;
+        return description + descriptionCanIncreaseMaxHealth + descriptionCriticalHit + descriptionSkillCheck;
     }
     
     public override string GetNuclearDescriptionInternal()

@@ -98,18 +98,18 @@ public class SlotSymbolShield : SlotSymbol
     protected override string GetDescriptionInternal()
     {
         string description = "";
-        string descriptionCritcalHit = "";
+        string descriptionCriticalHit = "";
         
         description = GetNuclearDescription();
         // The crit line is shown only when the multiplier actually changes the value.
         if(multiplierCritical > 1)
         {
-            descriptionCritcalHit= Main.LocalizationManager.miscCriticalHit.GetLocalizedString();
-            descriptionCritcalHit = descriptionCritcalHit.Replace("{value}", "<color=#" + Main.UIManager.TextColorHighlight + ">x" + multiplierCritical + "</color>");
-            descriptionCritcalHit = "\n\n" + descriptionCritcalHit;
+            descriptionCriticalHit= Main.LocalizationManager.miscCriticalHit.GetLocalizedString();
+            descriptionCriticalHit = descriptionCriticalHit.Replace("{value}", "<color=#" + Main.UIManager.TextColorHighlight + ">x" + multiplierCritical + "</color>");
+            descriptionCriticalHit = "\n\n" + descriptionCriticalHit;
         }
         
-        return description + descriptionCritcalHit;
+        return description + descriptionCriticalHit;
     }
 
     public override string GetNuclearDescriptionInternal()
