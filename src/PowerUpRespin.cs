@@ -32,7 +32,7 @@ public class PowerUpRespin : PowerUp
         // The respin runs as a coroutine on the wheel manager, so this returns before the wheels
         // stop.
         spinnerWheelManager.StartCoroutine(spinnerWheelManager.RespinAndExecuteWheels(
-            RandomlySelectIndexesOfUnlockedWheelsToRespin(spinnerWheelManager),
+            SelectIndexesOfUnlockedWheelsToRespin(spinnerWheelManager),
             99, 
             null,
             false,
@@ -46,7 +46,7 @@ public class PowerUpRespin : PowerUp
     /// Picks the first unlocked wheels in array order, up to wheelsToRespin; returns an empty list
     /// when none are unlocked.
     /// </summary>
-    private List<int> RandomlySelectIndexesOfUnlockedWheelsToRespin(SpinnerWheelManager spinnerWheelManager)
+    private List<int> SelectIndexesOfUnlockedWheelsToRespin(SpinnerWheelManager spinnerWheelManager)
     {
         List<int> indexes = new List<int>();
         
