@@ -228,10 +228,9 @@ public class SlotSymbolAttack : SlotSymbol
             if (Main.MultiplierManager.CurrentCriticalRespinEnabled && skillCheckCritical && Main.EncounterManager.CurrentEncounter && !Main.EncounterManager.CurrentEncounter.Defeated && executingWheel.CritRespinsThisTurn < Main.BalancingConfig.maxCritRespins)
             {
                 executingWheel.DeSelect();
-                SpinnerWheelManager manager = Main.SpinnerWheelManager;
                 // The wheel is deselected before it is respun and executed again. The respin is
                 // awaited, so this coroutine ends only after it finishes.
-                yield return manager.RespinAndExecuteWheels(new System.Collections.Generic.List<int>() { executingWheel.WheelIndex }, executingWheel.WheelIndex + 1, null, true);
+                yield return Main.SpinnerWheelManager.RespinAndExecuteWheels(new System.Collections.Generic.List<int>() { executingWheel.WheelIndex }, executingWheel.WheelIndex + 1, null, true);
             }
 
             yield return null;

@@ -88,8 +88,7 @@ public class SlotSymbolCoin : SlotSymbol
         if (Main.MultiplierManager.CurrentCriticalRespinEnabled && skillCheckCritical && Main.EncounterManager.CurrentEncounter && !Main.EncounterManager.CurrentEncounter.Defeated && executingWheel.CritRespinsThisTurn < Main.BalancingConfig.maxCritRespins)
         {
             executingWheel.DeSelect();
-            SpinnerWheelManager manager = Main.SpinnerWheelManager;
-            yield return manager.RespinAndExecuteWheels(new System.Collections.Generic.List<int>() { executingWheel.WheelIndex }, executingWheel.WheelIndex + 1, null, true);
+            yield return Main.SpinnerWheelManager.RespinAndExecuteWheels(new System.Collections.Generic.List<int>() { executingWheel.WheelIndex }, executingWheel.WheelIndex + 1, null, true);
         }
 
         yield return null;
