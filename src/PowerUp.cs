@@ -90,8 +90,7 @@ public abstract class PowerUp : ScriptableObject
         {
             // Reduction rounds up; with a large enough reduction level the cost can go to zero or
             // below.
-            int value = executeCost - Mathf.CeilToInt(Main.ModifierManager.ReducePowerUpUseCost.CurrentLevel * Main.ModifierManager.ReducePowerUpUseCost.ReduceCostPerLevel * executeCost);;
-            return value;
+            return executeCost - Mathf.CeilToInt(Main.ModifierManager.ReducePowerUpUseCost.CurrentLevel * Main.ModifierManager.ReducePowerUpUseCost.ReduceCostPerLevel * executeCost);
         }
     }
 
