@@ -92,18 +92,16 @@ public class ModDongle : MonoBehaviour
         Main.AudioManager.PlayEvent(Main.AudioManager.modDongleHighlight, this);
         floatingTween?.Kill();
         rotationTween?.Kill();
-        var currentY = hoverParent.localPosition;
         // SetUpdate(true) makes these loops ignore timeScale, so they keep running while the game
         // is paused.
-        floatingTween = hoverParent.DOLocalMoveY(currentY.y + hoverAmount, hoverDuration).SetUpdate(true).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutSine);
+        floatingTween = hoverParent.DOLocalMoveY(hoverParent.localPosition.y + hoverAmount, hoverDuration).SetUpdate(true).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutSine);
         // Sweeps the tilt axis once around the vertical in the XZ plane per tiltRotationDuration,
         // so the token wobbles at a constant tiltAngle.
         rotationTween = DOTween.To(() => 0f, t =>
         {
             float radian = t * Mathf.Deg2Rad;
             Vector3 direction = new Vector3(Mathf.Sin(radian), 0, Mathf.Cos(radian));
-            Quaternion newRotation = Quaternion.AngleAxis(tiltAngle, direction);
-            hoverParent.localRotation = newRotation;
+            hoverParent.localRotation = Quaternion.AngleAxis(tiltAngle, direction);
         }, 360, tiltRotationDuration).SetUpdate(true)
             .SetEase(Ease.Linear)
             .SetLoops(-1, LoopType.Restart);
@@ -220,8 +218,7 @@ public class ModDongle : MonoBehaviour
 
     public void UpdatePriceTag()
     {
-        string priceString = modifier.CurrentCost + "";
-        priceTag.SetText(priceString);
+        priceTag.SetText(modifier.CurrentCost + "");
         // Font size grows with price: 25 or less gives 35, 250 or more gives 50, and 137.5 gives
         // 42.5.
         priceTag.fontSize = Mathf.Lerp(35, 50, Mathf.Clamp01(Mathf.InverseLerp(25, 250, modifier.CurrentCost)));
