@@ -33,7 +33,7 @@ public class ModDongle : MonoBehaviour
     /// While true, Update keeps every level light off, so the lights only show the level once the
     /// install drop has finished.
     /// </summary>
-    private bool instalAnimationActive;
+    private bool installAnimationActive;
 
     public void SetInteractable(bool interactable)
     {
@@ -46,7 +46,7 @@ public class ModDongle : MonoBehaviour
         Main.AudioManager.PlayEvent(Main.AudioManager.modDongleUninstall, this);
         // This never goes back to false, so the lights stay dark for the two seconds before the
         // object is destroyed.
-        instalAnimationActive = true;
+        installAnimationActive = true;
         hoverParent.DOLocalMoveY(hoverParent.localPosition.y + 1, .3f).SetEase(Ease.OutBack);
         hoverParent.DOScale(0, .2f).SetEase(Ease.InBack).SetDelay(.2f).OnComplete(() =>
         {
@@ -67,7 +67,7 @@ public class ModDongle : MonoBehaviour
         // Turns the token to face into its container: 180 degrees in a horizontal layout group,
         // -90 in any other.
         transform.rotation = Quaternion.Euler(0, 0, parentLayoutGroup.GetType() == typeof(HorizontalLayoutGroup) ? 180 : -90);
-        instalAnimationActive = true;
+        installAnimationActive = true;
         // Particles are emitted one frame late, presumably once the new layout position has been
         // applied.
         Timing.InvokeNextFrame(() =>
@@ -83,7 +83,7 @@ public class ModDongle : MonoBehaviour
         hoverParent.localPosition += Vector3.up * 1;
         hoverParent.DOLocalMoveY(startY, .3f).SetEase(Ease.InBack).SetDelay(.2f).OnComplete(() =>
         {
-            instalAnimationActive = false;
+            installAnimationActive = false;
         });
     }
 
@@ -92,18 +92,16 @@ public class ModDongle : MonoBehaviour
         Main.AudioManager.PlayEvent(Main.AudioManager.modDongleHighlight, this);
         floatingTween?.Kill();
         rotationTween?.Kill();
-        var currentY = hoverParent.localPosition;
         // SetUpdate(true) makes these loops ignore timeScale, so they keep running while the game
         // is paused.
-        floatingTween = hoverParent.DOLocalMoveY(currentY.y + hoverAmount, hoverDuration).SetUpdate(true).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutSine);
+        floatingTween = hoverParent.DOLocalMoveY(hoverParent.localPosition.y + hoverAmount, hoverDuration).SetUpdate(true).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InOutSine);
         // Sweeps the tilt axis once around the vertical in the XZ plane per tiltRotationDuration,
         // so the token wobbles at a constant tiltAngle.
         rotationTween = DOTween.To(() => 0f, t =>
         {
             float radian = t * Mathf.Deg2Rad;
             Vector3 direction = new Vector3(Mathf.Sin(radian), 0, Mathf.Cos(radian));
-            Quaternion newRotation = Quaternion.AngleAxis(tiltAngle, direction);
-            hoverParent.localRotation = newRotation;
+            hoverParent.localRotation = Quaternion.AngleAxis(tiltAngle, direction);
         }, 360, tiltRotationDuration).SetUpdate(true)
             .SetEase(Ease.Linear)
             .SetLoops(-1, LoopType.Restart);
@@ -180,7 +178,7 @@ public class ModDongle : MonoBehaviour
     {
         for (int i = 0; i < activationLights.Length; i++)
         {
-            if (!instalAnimationActive)
+            if (!installAnimationActive)
             {
                 // Light i is lit when i < CurrentLevel. For example, level 2 lights lights 0 and
                 // 1.
@@ -220,8 +218,7 @@ public class ModDongle : MonoBehaviour
 
     public void UpdatePriceTag()
     {
-        string priceString = modifier.CurrentCost + "";
-        priceTag.SetText(priceString);
+        priceTag.SetText(modifier.CurrentCost + "");
         // Font size grows with price: 25 or less gives 35, 250 or more gives 50, and 137.5 gives
         // 42.5.
         priceTag.fontSize = Mathf.Lerp(35, 50, Mathf.Clamp01(Mathf.InverseLerp(25, 250, modifier.CurrentCost)));
