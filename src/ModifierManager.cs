@@ -270,7 +270,7 @@ public class ModifierManager : MonoBehaviour
             dongle.UpdatePriceTag();
         }
         // Saved at once so the refunded chips and cleared levels persist together.
-        Main.SaveGameManager.SaveGame(0, false);
+        Main.SaveGameManager.SaveGame(SaveSlot.AUTO, false);
     }
 
     void Update()
